@@ -1,0 +1,7 @@
+namespace MelviNex.Interface
+{
+    public interface IExceptionLogger
+    {
+        void SaveExceptionToFile(System.Exception e);
+    }
+}

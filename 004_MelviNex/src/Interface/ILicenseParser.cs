@@ -1,0 +1,11 @@
+using MelviNex.Models;
+
+namespace MelviNex.Interface
+{
+    public interface ILicenseParser
+    {
+        LicenseObject CheckLicense(string cipherLicense);
+
+        LicenseObject TryDecodeLicense(string cipherLicense);
+    }
+}

@@ -1,0 +1,7 @@
+namespace MelviNex.Interface
+{
+    public interface IMachineNumber
+    {
+        string DevID();
+    }
+}

@@ -1,0 +1,20 @@
+namespace MelviNex.Interface
+{
+    public enum InternalMessageEnum
+    {
+        OperationSuccessful = 1,
+
+        GeneralErrorOccured = 5000,
+        ProblemWithApiCommunicationToken = 5001,
+        ValueCannotBeNullOrWhitespace = 5002,
+        ValueCannotBeEmptyCollection = 5003,
+
+        LicenseFilePathCreationFailed = 5100,
+        InvalidLicenseString = 5101,
+        LicenseSerialNumberDifferentThanCurrentDeviceNumber = 5102,
+        LicenseIsNotCompatibleWithCurrentProject = 5103,
+        LicenseIsNoLongerActive = 5104,
+        LicenseAlreadyPresentInStore = 5105,
+        DevIdReturnsEmptyString = 5106,
+    }
+}
