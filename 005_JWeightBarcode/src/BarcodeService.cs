@@ -245,9 +245,9 @@ namespace JWeightBarcode
                 weighterCodeContent.DataIsPrice = wcd.DataIsPrice;
 
                 weighterCodeContent.IsValidCode = true;
-                // Replaces the run of code letters in the return pattern with the product code.
-                // CodeFormatReturn must be set or this throws.
-                weighterCodeContent.ReturnCode = wcd.CodeFormatReturn.Replace(wcd.Code.Value, weighterCodeContent.Code);
+                // Replaces the run of code letters in the return pattern with the product code;
+                // without a return pattern the product code itself is returned.
+                weighterCodeContent.ReturnCode = (wcd.CodeFormatReturn ?? wcd.Code.Value).Replace(wcd.Code.Value, weighterCodeContent.Code);
                 weighterCodeContent.SourceCode = barcodeSource;
 
                 var strPow = 0.ToString($"D{wcd.DecimalPointPostition}");

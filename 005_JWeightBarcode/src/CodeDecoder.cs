@@ -91,13 +91,19 @@ namespace JWeightBarcode
         /// <returns></returns>
         private IWeighterCodeDefintion FindWeighterCodeDefinitionByFullCode(string barcode)
         {
-            // CreateFullCode can throw for a definition that does not fit, for example a short
-            // barcode or a bad weight length, and that aborts the search instead of moving on.
+            // CreateFullCode throws for a definition that does not fit, for example a short
+            // barcode or a bad weight length; the search then moves on to the next one.
             foreach (var wcd in weighterCodeDefintions)
             {
-                if (barcode == barcodeService.CreateFullCode(barcode, wcd))
+                try
                 {
-                    return wcd;
+                    if (barcode == barcodeService.CreateFullCode(barcode, wcd))
+                    {
+                        return wcd;
+                    }
+                }
+                catch (Exception)
+                {
                 }
             }
             return null;

@@ -103,13 +103,13 @@ public class ListFromFile<T>
                     {
                         // The field list entry wins over the Index attribute when both are
                         // present.
-                        int Idx = field != null ? field.FieldNoInFile : indexAttribute.Index;
+                        int Idx = field != null && field.FieldNoInFile > 0 ? field.FieldNoInFile : indexAttribute.Index;
                         // With IgnoreIfNotExist, a line too short for the column yields an empty
                         // value instead of an index error.
                         if (ignoreIfNotExistAttribute != null && ignoreIfNotExistAttribute.IgnoreIfNotExist == true && arrayLine != null && arrayLine.Length < Idx)
                             value = string.Empty;
                         else
-                            value = (indexAttribute == null) || (indexAttribute != null && indexAttribute.Index < 1) ? arrayLine[field.FieldNoInFile - 1] : arrayLine[indexAttribute.Index - 1];
+                            value = arrayLine[Idx - 1];
 
                         if (!string.IsNullOrWhiteSpace(value))
                         {

@@ -16,5 +16,19 @@ namespace MelviNex.Interface
         LicenseIsNoLongerActive = 5104,
         LicenseAlreadyPresentInStore = 5105,
         DevIdReturnsEmptyString = 5106,
+
+        UnKnown = 0,
+        LicenseAddedSuccessfully = OperationSuccessful,
+        InitException = GeneralErrorOccured,
+        MessageLicenseIncorrectFormat = InvalidLicenseString,
+        MessageMachineNotMatchingLicense = LicenseSerialNumberDifferentThanCurrentDeviceNumber,
+        MessageLicensesWasOutdated = LicenseIsNoLongerActive,
+        MessageLicenseInternetIsRequired = ProblemWithApiCommunicationToken,
+        InitLucky = 2,
+        InitUnlucky = 3,
+        LicenseVaultModifyDateLucky = 4,
+        LicenseVaultModifyDateUnlucky = 5,
+        MessageLicensesDatabaseEmpty = 6,
+        ClearLastFetchData = 7,
     }
 }

@@ -308,7 +308,7 @@ namespace MelviNex.Services
             {
                 if (!Directory.Exists(Path.Combine(path, _licenseFolderName)))
                 {
-                    return Directory.CreateDirectory(Path.Combine(path, _licenseFolderName)).ToString();
+                    return Directory.CreateDirectory(Path.Combine(path, _licenseFolderName)).Name;
                 }
                 return _licenseFolderName;
             }

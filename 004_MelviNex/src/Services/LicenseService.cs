@@ -25,6 +25,7 @@ namespace MelviNex.Services
                 throw new ArgumentException(InternalMessageEnum.ValueCannotBeNullOrWhitespace.ToString(), nameof(webAddress));
             }
             _webAddress = webAddress;
+            _logger = logger;
 
             _machineNumber = machineNumber ?? throw new ArgumentException(InternalMessageEnum.ValueCannotBeNullOrWhitespace.ToString(), nameof(machineNumber));
             if (string.IsNullOrWhiteSpace(_machineNumber.DevID()))
