@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Hardware;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
@@ -23,7 +22,6 @@ using System.Linq;
 using System.Timers;
 using System.Threading;
 using JRetailCommon.Models.Documents;
-using JRetailCommon.Models.Api;
 using JRetailCommon.Models.Enums;
 using JRetailCommon.Models;
 using System.Threading.Tasks;

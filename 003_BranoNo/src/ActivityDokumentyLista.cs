@@ -20,10 +20,9 @@ using BranoNo.Utilities;
 using JRetailCommon.Models.Enums;
 using BranoNo.Services.OnLine;
 using BranoNo.Configuration;
-using BranoNo.Services.OnLine.Utility;
-using JRetailCommon.Models.PostGetApi;
 using static BranoNo.Configuration.Parametry;
 using Android.Text;
+using Android.Runtime;
 
 namespace BranoNo
 {

@@ -1,13 +1,13 @@
 using Android.App;
 using Android.Content;
 using Android.OS;
+using Environment = System.Environment;
 using Android.Widget;
 using Android.Views;
 using System;
 using System.Linq;
 using System.Threading;
 using System.Timers;
-using JRetailCommon.Common;
 using Android.Runtime;
 using BranoNo.Configuration;
 using System.Threading.Tasks;
@@ -89,7 +89,7 @@ namespace BranoNo
                 cmdFtpFileName = cmdProdFileName;
                 isDialogModeForCysatixFtp = true;
                 // Started automatically with both flags set, so the read uses the
-                // SaleByPridatroCsv settings and the result is handled in FTP dialog mode.
+                // ImpProdCsvByPridatro settings and the result is handled in FTP dialog mode.
                 ImportProductsFromFile(true, true, cmdFtpPublicStamp, cmdFtpFileName);
             }
         }
@@ -298,7 +298,7 @@ namespace BranoNo
                 }
 
 
-                Parametry.EnumDynamicSettings e = isSaleByPridatro ? Parametry.EnumDynamicSettings.SaleByPridatroCsv : Parametry.EnumDynamicSettings.ImpProdCsv;
+                Parametry.EnumDynamicSettings e = isSaleByPridatro ? Parametry.EnumDynamicSettings.ImpProdCsvByPridatro : Parametry.EnumDynamicSettings.ImpProdCsv;
 
                 var return_importResult =  await ProcessRead(importResult, e);
 
@@ -328,7 +328,7 @@ namespace BranoNo
                 msgImportErrors = Environment.NewLine + GetString(Resource.String.ErrorsDetails) + " " + GetString(Resource.String.readCaption) + Environment.NewLine +
                                                         String.Join(Environment.NewLine, importResult.importService.Errors?.ToArray()) + Environment.NewLine;
 
-                // The insert always uses ImpProdCsv, even when the read used SaleByPridatroCsv.
+                // The insert always uses ImpProdCsv, even when the read used ImpProdCsvByPridatro.
                 var return_importResult2 = await ProcessInsert(importResult, Parametry.EnumDynamicSettings.ImpProdCsv);
 
                 msgInsert = Environment.NewLine + GetString(Resource.String.ProductsFile) + " " + GetString(Resource.String.readMoreCaption) + Environment.NewLine +

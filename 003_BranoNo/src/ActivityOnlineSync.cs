@@ -2,6 +2,7 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
+using Environment = System.Environment;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -48,8 +49,8 @@ namespace BranoNo
         }
 
         /// <summary>
-        /// The connection is created once and kept across restarts; only TestingServiceUsage binds
-        /// it.
+        /// The connection is created and bound once and kept across restarts; the plain product
+        /// download runs in the bound service.
         /// </summary>
         protected override void OnStart()
         {
@@ -57,6 +58,7 @@ namespace BranoNo
             if (serviceConnection == null)
             {
                 serviceConnection = new SyncServiceConnection(this);
+                BindService(new Intent(this, typeof(SynchronisationService)), serviceConnection, Bind.AutoCreate);
             }
         }
 
@@ -158,7 +160,7 @@ namespace BranoNo
                         // DownloadStatusChanged.
                         if (!Parametry.UseAcceleratedDownloadStockItems)
                 {
-                            await LocalDbOnlineUpdater.UpdateStockItemsAsync();
+                            await serviceConnection.StartProductDownload();
                 }
                 else
                 {

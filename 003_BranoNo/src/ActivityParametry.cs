@@ -10,7 +10,6 @@ using BranoNo.Configuration;
 using BranoNo.Services.LocalDB;
 using BranoNo.Services.OnLine;
 using BranoNo.Utilities;
-using JRetailCommon.Models.Settings;
 using MelviNex;
 using MelviNex.Interface;
 using MelviNex.Models;

@@ -16,7 +16,6 @@ using Math = System.Math;
 using Message = BranoNo.Utilities.Message;
 using Android.Text;
 using ZXing.Mobile;
-using Android.OS.Health;
 
 
 

@@ -14,7 +14,6 @@ using Android.Widget;
 
 using BranoNo.Configuration;
 using BranoNo.DataStructures;
-using XamarinZebraRFID;
 
 namespace BranoNo
 {

@@ -97,7 +97,7 @@ namespace BranoNo
 
             // This must be set before any tag arrives, because the "not in base" comparisons
             // depend on it.
-            txt_NoItemInBase = "? " + GetString(Resource.String.txt_NoItemInBase);
+            txt_NoItemInBase = "? " + GetString(Resource.String.b_spojnik2);
 
             base.OnCreate(bundle);
 
@@ -802,6 +802,7 @@ namespace BranoNo
         /// </summary>
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data)
         {
+            if (resultCode == Android.App.Result.Canceled) return;
             Parametry.EnumRfidTagsToDoc resultCode2 = (Parametry.EnumRfidTagsToDoc)resultCode;
             RfidTagsInsertToDoc(listItemsAdapter, resultCode2);
         }

@@ -20,15 +20,11 @@ using BranoNo.DataStructures;
 using Android.Content.Res;
 using System.Net.Sockets;
 using Android.Bluetooth;
-using BranoNo.Configuration.Static;
 using Android.Views.InputMethods;
-using JRetailCommon.Models.Settings;
 using BranoNo.Services.OnLine;
 using System.IO;
 using System.Globalization;
-using JRetailCommon.Models.Helpers;
 using Android.Content.PM;
-using JRetailCommon.Extensions;
 
 namespace BranoNo
 {

@@ -12,7 +12,6 @@ using BranoNo.DataStructures;
 using BranoNo.Services;
 using BranoNo.Services.LocalDB;
 using BranoNo.Utilities;
-using JRetail.Client;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

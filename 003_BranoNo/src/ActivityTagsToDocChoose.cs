@@ -5,11 +5,9 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Com.Journeyapps.Barcodescanner;
 using Com.Zebra.Rfid.Api3;
 using BranoNo;
 using BranoNo.Configuration;
-using BranoNo.Database;
 using BranoNo.Utilities;
 
 namespace BranoNo

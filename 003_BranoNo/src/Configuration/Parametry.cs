@@ -450,7 +450,7 @@ namespace BranoNo.Configuration
         /// <summary>
         /// The value is restricted to 0, 1 or 2 when read from the settings file.
         /// </summary>
-        public static int Par54_pozwalac_na_pozycje_nie_bedaca_w_bazie = 0; // 0 - nie pozwalac dodawac, 1 - pozwalac dodawac z info o ID istniejacym, 2 - pozwalac dodawac dowolne
+        public static int Par54_pozwalac_na_pozycje_nie_bedaca_w_bazie = 0; // jak w ustawieniach: 0 - pozwalac dodawac, 1 - nie pozwalac dodawac, 2 - pytac
         public static bool Par54_show_enable_qty_first = false;
         public static bool Par54_niepokazuj_zbednych = false;
         /// <summary>

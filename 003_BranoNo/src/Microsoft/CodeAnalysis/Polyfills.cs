@@ -18,6 +18,7 @@ namespace System.Runtime.CompilerServices
         AllowMultiple = false, Inherited = false)]
     internal sealed partial class NullableAttribute : Attribute
     {
+        public readonly byte[] NullableFlags;
         /// <summary>
         /// A single byte describes the whole type; the array form gives one flag per nested type
         /// part.
@@ -33,6 +34,7 @@ namespace System.Runtime.CompilerServices
         AllowMultiple = false, Inherited = false)]
     internal sealed partial class NullableContextAttribute : Attribute
     {
+        public readonly byte Flag;
         /// <summary>
         /// Sets the default nullability for a whole scope, so members need no own
         /// NullableAttribute.

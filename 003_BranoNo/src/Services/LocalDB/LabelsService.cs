@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using Android.Content;
 using Android.App;
 using Android.Graphics;
-using Android.Graphics.Drawables;
 
 namespace BranoNo.Services.LocalDB
 {

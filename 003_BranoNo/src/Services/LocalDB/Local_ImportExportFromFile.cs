@@ -123,7 +123,7 @@ namespace BranoNo.Services.LocalDB
                 var outputPath = System.IO.Path.Combine(Parametry.CreateOrGetDirectoryForFileExchange(), filename);
 
                 var outputText = string.Empty;
-                var docPos = dbLocal.GetAllDocPos(doc.DocId, orderAfterLastScan: SortingDocPosLastScanOnTopInExportApiOrFile);
+                var docPos = dbLocal.GetAllDocPos(doc.DocId, "", SortingDocPosLastScanOnTopInExportApiOrFile);
 
 
                 foreach (var pos in docPos)
@@ -164,7 +164,7 @@ namespace BranoNo.Services.LocalDB
                 var outputPath = System.IO.Path.Combine(Parametry.CreateOrGetDirectoryForFileExchange(), filename);
 
                 var outputText = string.Empty;
-                var docPos = dbLocal.GetAllDocPos(doc.DocId, orderAfterLastScan: SortingDocPosLastScanOnTopInExportApiOrFile);
+                var docPos = dbLocal.GetAllDocPos(doc.DocId, "", SortingDocPosLastScanOnTopInExportApiOrFile);
 
                 foreach (var pos in docPos)
                 {

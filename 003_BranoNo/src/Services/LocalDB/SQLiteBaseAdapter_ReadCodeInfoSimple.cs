@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Graphics;
 using BranoNo.DataStructures;
 using BranoNo.Configuration;
-using BranoNo.Dictionaries;
 
 namespace BranoNo.Services.LocalDB
 {

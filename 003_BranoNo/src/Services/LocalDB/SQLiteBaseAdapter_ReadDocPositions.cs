@@ -4,8 +4,6 @@ using Android.App;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
-using Android.Graphics.Drawables;
-using Android.Hardware;
 using Android.Media;
 using Android.Provider;
 using Android.Runtime;

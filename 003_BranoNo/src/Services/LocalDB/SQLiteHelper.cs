@@ -2321,16 +2321,16 @@ or ? =''
 
                 _dokument = InventoryDocument_AddPositions(_dokument, _lista);
 
-                var _result = this.InsertDocumentPositions(_dokument.Positions, docId);
-                if (_result == StatusEnum.Success)
-                {
-                    WritableDatabase.SetTransactionSuccessful();
-                }
-
                 // aktualizacje istnejących pozycji
                 foreach (var itemPosition in _positionsToUpdate)
                 {
                     this.UpdateDocumentPosition(itemPosition, docId);
+                }
+
+                var _result = this.InsertDocumentPositions(_dokument.Positions, docId);
+                if (_result == StatusEnum.Success)
+                {
+                    WritableDatabase.SetTransactionSuccessful();
                 }
 
                 // CounterPlus is reported as 0 here. Only SumzParser reflects the number of tags
@@ -2427,19 +2427,17 @@ or ? =''
 
                 _dokument = InventoryDocument_AddPositions(_dokument, _lista);
 
-                var _result = this.InsertDocumentPositions(_dokument.Positions, docId);
-                var _result2 = this.InsertDocumentPositionsExtend(_dokument.PositionsExtend, docId);
-                // The commit depends only on the Table2Extend inserts. The result of the Table2
-                // inserts is not checked.
-                if (_result2 == StatusEnum.Success)
-                {
-                    WritableDatabase.SetTransactionSuccessful();
-                }
-
                 // aktualizacje istnejących pozycji
                 foreach (var itemPosition in _positionsToUpdate)
                 {
                     this.UpdateDocumentPosition(itemPosition, docId);
+                }
+
+                var _result = this.InsertDocumentPositions(_dokument.Positions, docId);
+                var _result2 = this.InsertDocumentPositionsExtend(_dokument.PositionsExtend, docId);
+                if (_result == StatusEnum.Success && _result2 == StatusEnum.Success)
+                {
+                    WritableDatabase.SetTransactionSuccessful();
                 }
 
                 CounterPlus = 0;

@@ -11,7 +11,6 @@ using System.Threading.Tasks;
 using Android.Content;
 using Android.Util;
 using BranoNo.Configuration;
-using BranoNo.DataBase.SQLite;
 using BranoNo.DataStructures;
 using BranoNo.Services.LocalDB;
 using BranoNo.Tools;
@@ -351,7 +350,7 @@ namespace BranoNo.Services.OnLine
                     invDoc.DocIsCC = document.DocIsCC;
                     // Position order follows the configured last-scan-on-top setting, so the
                     // payload order may differ from the order stored in the database.
-                    var docPositions = _currentDbHelper.GetAllDocPos(document.DocId, sortingDocPosLastScanOnTop: Parametry.SortingDocPosLastScanOnTopInExportApiOrFile);
+                    var docPositions = _currentDbHelper.GetAllDocPos(document.DocId, "", Parametry.SortingDocPosLastScanOnTopInExportApiOrFile);
                     foreach (var docPosition in docPositions)
                     {
                         invDoc.Positions.Add(

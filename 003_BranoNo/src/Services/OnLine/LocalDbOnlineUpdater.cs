@@ -13,9 +13,9 @@ using Android.Util;
 using Android.Widget;
 using BranoNo.Configuration;
 using BranoNo.Services.LocalDB;
-using ZenveTraCommon.Models.API;
-using ZenveTraCommon.Models.Enums;
-using ZenveTraCommon.Models.StockItems;
+using JRetailCommon.Models.API;
+using JRetailCommon.Models.Enums;
+using JRetailCommon.Models.StockItems;
 using Newtonsoft.Json;
 
 namespace BranoNo.Services.OnLine
@@ -768,7 +768,7 @@ namespace BranoNo.Services.OnLine
             var rezult = false;
 
             // A fixed public download path. Any existing file there is deleted first.
-            var fileInDevice = "/storage/emulated/0/Download/ZenvetraDownloadDatabase.db";
+            var fileInDevice = "/storage/emulated/0/Download/JretailDownloadDatabase.db";
 
             var url = $"{Parametry.ApiRootFullPath}/{Parametry.ApiControllerDownload}/{Parametry.ApiControllerDownloadGetBase}";
 

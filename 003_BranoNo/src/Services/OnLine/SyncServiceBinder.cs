@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 using Android.OS;
 
 using Android.Util;
-using ZenveTraCommon.Models.Enums;
+using JRetailCommon.Models.Enums;
 
 namespace BranoNo.Services.OnLine
 {

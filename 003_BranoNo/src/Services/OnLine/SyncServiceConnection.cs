@@ -6,7 +6,7 @@ using Android.Content;
 using Android.OS;
 
 using Android.Util;
-using ZenveTraCommon.Models.Enums;
+using JRetailCommon.Models.Enums;
 
 namespace BranoNo.Services.OnLine
 {

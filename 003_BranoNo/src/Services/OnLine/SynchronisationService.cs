@@ -11,7 +11,7 @@ using Android.OS;
 using Android.Util;
 
 using Android.Widget;
-using ZenveTraCommon.Models.Enums;
+using JRetailCommon.Models.Enums;
 
 namespace BranoNo.Services.OnLine
 {
