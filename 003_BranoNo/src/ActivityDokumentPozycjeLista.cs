@@ -635,17 +635,13 @@ namespace BranoNo
                 float ilosc_scan = dbC.GetFloat(dbC.GetColumnIndex("Ilosc"));
                 float ilosc_zadana = dbC.GetFloat(dbC.GetColumnIndex("IloscZad"));
 
-                // The dot is replaced with a comma before parsing, so the number is read in the
-                // device's current culture. Example: "2.5" becomes "2,5", which parses to 2.5 only
-                // under a comma-decimal culture. In a dot-decimal culture the comma is taken as a
-                // group separator, so "2,5" parses to 25.
-                float ilosc_do_update_temp = float.Parse(input.Replace(".", ","));
+                float ilosc_do_update_temp = float.Parse(input.Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
 
                 DataStructures.Table2 item = new DataStructures.Table2
                 {
                     DocId1 = Parametry.DocId,
                     KodKreskowy1 = item_Kod,
-                    Ilosc = float.Parse(input.Replace(".", ",")),
+                    Ilosc = ilosc_do_update_temp,
                     Table2Id = docInfo.Table2Id
                 };
 

@@ -558,6 +558,7 @@ namespace BranoNo
             try
             {
                 Parametry.LoadParameters();
+                Parametry.Par0_serial = new MachineNumberProvider(ContentResolver).DevID();
                 Parametry.LoadParameters_ForFileSynch(Parametry.EnumDynamicSettings.ImpProdCsv);
             }
             catch (Exception e)

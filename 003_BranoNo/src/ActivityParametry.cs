@@ -110,8 +110,8 @@ namespace BranoNo
             LanguageTools.SetLanguageFromSettings(this, BranoNo.Configuration.Parametry.currentLanguageSymbol);
             SetContentView(Resource.Layout.jmi_act_parametry);
             localMessage = new BranoNo.Utilities.Message(this);
-            RefreshSerialNumber();
             LoadConfigurationParametersFromFile();
+            RefreshSerialNumber();
 
             SetUpActivityElements();
 

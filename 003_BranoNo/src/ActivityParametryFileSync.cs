@@ -160,21 +160,20 @@ namespace BranoNo
             tbl1_headToClick = FindViewById<TableLayout>(Resource.Id.tbl1_headToClick);
             tbl1_headToClick_img_lessOrMore = FindViewById<ImageView>(Resource.Id.tbl1_headToClick_img_lessOrMore);
 
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_CsvFileNameFilter));
             editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_SeparationChar));
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_Col1));
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_Col2));
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_Col3));
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_Col4));
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_Col5));
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_Col6));
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_Col7));
+            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_PricePurchase));
+            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_PriceSell));
+            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_QtyStock));
+            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_Divisor));
+            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_QtyPreset));
+            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_PriceMin));
+            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_Deposit));
             editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_Col8));
             editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_divisor_Col9));
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_fieldNo_ean));
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_fieldNo_nr));
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_fieldNo_nazwa));
-            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_fieldNo_cena_zak));
+            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_fieldNo_Barcode));
+            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_fieldNo_Index));
+            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_fieldNo_Name));
+            editTexts.Add(FindViewById<EditText>(Resource.Id.et_inMode_fieldNo_PricePurchase));
 
             foreach (var item in editTexts)
             {

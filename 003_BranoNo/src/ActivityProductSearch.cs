@@ -73,13 +73,9 @@ namespace BranoNo
             //INicjalizacja klasy Message
             localMessage = new Message(this);
 
-            // Test button: always returns the fixed code with Result.Ok, whatever is typed or
-            // listed.
             btnBack.Click += (object sender, EventArgs e) =>
             {
-                Intent i = new Intent();
-                i.PutExtra("barcode", "1234567");
-                SetResult(Result.Ok, i);
+                SetResult(Result.Canceled);
                 this.Finish();
             };
 
@@ -315,6 +311,7 @@ namespace BranoNo
             // The adapter is built on the same listProducts that lv_ItemClick indexes, so list
             // positions match rows.
             lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSearchProducts(this, listProducts, false);
+            lv.ItemClick -= lv_ItemClick;
             lv.ItemClick += lv_ItemClick;
             lv.ItemLongClick += lv_ItemLongClick;
         }

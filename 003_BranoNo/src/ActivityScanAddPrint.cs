@@ -38,10 +38,10 @@ namespace BranoNo
         private IWeighterCodeDefintionService weighterCodeDefintionService;
         private static string SCAN = "com.google.zxing.client.android";
         private List<IWeighterCodeDefintion> weighterCodeDefintionList;
-        bool weighterCodeIsEnabled = false;
+        protected bool weighterCodeIsEnabled = false;
         private BarcodeInUse barcodeInUse;
-        private ProductSale productSale;
-        LabelsService labelsService;
+        protected ProductSale productSale;
+        protected LabelsService labelsService;
         Stream Par_46_outputstream;
         Stream Par_46_inputstream;
         private string kod_szukany = "";
@@ -77,12 +77,19 @@ namespace BranoNo
 
         ListView lv;
         ListView lv_docinfo;
-        IList<Table_ReadCodeInfoSimple> listItsms;
+        protected IList<Table_ReadCodeInfoSimple> listItsms;
         IList<DocTable1> listDocInfoItsms;
         bool Par_local_pokazywac_imager, Par_local_demo, Par_local_461_printer_bluetooth, Par_local_461_printer_tcpip;
 
         EditText txtOdczytanyKod;
         BranoNo.Utilities.Message localMessage;
+
+        // The sale screen (ActivityScanAddPrintSale) sets its own licence, templates and list row.
+        protected virtual bool DemoLicence => Parametry.Par0_demo1_drukowanie;
+        protected virtual int LabelInUse { get => Parametry.Par55_LabelInUse; set => Parametry.Par55_LabelInUse = value; }
+        protected virtual string LabelBaseName => Parametry.Par461_base_par_label1;
+        protected virtual List<(string, string)> LabelsInBase() => labelsService.GetLabelsInBase();
+        protected virtual BaseAdapter NewAdapter(IList<Table_ReadCodeInfoSimple> items) => new SQLiteBaseAdapter_ReadCodeInfoSimple(this, items, false);
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -134,7 +141,7 @@ namespace BranoNo
             });
             // rob co trzeba na page
             Par_local_pokazywac_imager = Parametry.Par0_pokazywac_scan_from_imager;
-            Par_local_demo = Parametry.Par0_demo1_drukowanie;
+            Par_local_demo = DemoLicence;
             Par_local_461_printer_bluetooth = Parametry.Par461_printer_bluetooth;
             Par_local_461_printer_bluetooth_name = Parametry.Par461_printer_bluetooth_name;
             Par_local_461_printer_tcpip = Parametry.Par461_printer_tcpip;
@@ -179,9 +186,7 @@ namespace BranoNo
                     LoadKodInfo(txtOdczytanyKod.Text, GetString(Resource.String.app_info_odczytanykod), false, -1);
                     // The first row is painted red to mark the product just read.
                     View item = lv.Adapter.GetView(0, null, null);
-                    txtKomunikat = item.FindViewById<TextView>(Resource.Id.productname);
                     item.SetBackgroundColor(Color.Red);
-                    txtKomunikat.SetBackgroundColor(Color.Red);
 
                 }
                 else if (txtOdczytanyKod.Text != "")
@@ -377,7 +382,7 @@ namespace BranoNo
             // dynamiczne menu
             menu.Menu.Add("   " + GetString(Resource.String.app_menu_usunieto_etykiete_z_pliku)); // 2
             menu.Menu.GetItem(2).SetIcon(Resource.Drawable.menu_bladetykieta);
-            List<(string, string)> listExtendedLabel = labelsService.GetLabelsInBase();
+            List<(string, string)> listExtendedLabel = LabelsInBase();
             int count_listExtendedLabel = listExtendedLabel?.Count ?? 0;
             if (listExtendedLabel != null)
             {
@@ -389,7 +394,7 @@ namespace BranoNo
                     int labelNo = Convert.ToInt32(item.Item2.Replace("info_label", ""));
                     menu.Menu.Add($" {labelNo}. " + item.Item1.Replace("#EXT", " >"));
                     item_index++;
-                    bool labelInUse = Parametry.Par55_LabelInUse == (int)GetEnumLabels(labelNo);
+                    bool labelInUse = LabelInUse == (int)GetEnumLabels(labelNo);
                     menu.Menu.GetItem(2 + item_index).SetCheckable(true).SetChecked(labelInUse).SetEnabled(isFromWebLabel);
                 }
             }
@@ -401,12 +406,12 @@ namespace BranoNo
             menu.Menu.GetItem(3 + count_listExtendedLabel).SetIcon(Resource.Drawable.menu_etykieta);
             menu.Menu.GetItem(3 + count_listExtendedLabel).SetEnabled(weighterCodeIsEnabled);
             //
-            if (Parametry.Par55_LabelInUse != 1)
+            if (LabelInUse != 1)
             {
                 menu.Menu.GetItem(2).SetChecked(true);
 
             }
-            else if (Parametry.Par55_LabelInUse == 1)
+            else if (LabelInUse == 1)
             {
                 menu.Menu.GetItem(3 + count_listExtendedLabel).SetChecked(true);
             }
@@ -464,7 +469,7 @@ namespace BranoNo
                 if (arg1.Item.TitleFormatted.ToString() == menu.Menu.GetItem(2).TitleFormatted.ToString())
                 {
                     // Etykieta x z javy
-                    Parametry.Par55_LabelInUse = 0;
+                    LabelInUse = (int)GetEnumLabels(1);
                     Parametry.SaveParameters();
                     Czytaj_label();
 
@@ -477,7 +482,7 @@ namespace BranoNo
                 {
                     // Etykieta x z javy
                     int labelNo = Convert.ToInt32(listExtendedLabel[0].Item2.Replace("info_label", ""));
-                    Parametry.Par55_LabelInUse = (int)GetEnumLabels(labelNo);
+                    LabelInUse = (int)GetEnumLabels(labelNo);
                     Parametry.SaveParameters();
                     Czytaj_label();
                 }
@@ -485,7 +490,7 @@ namespace BranoNo
                 {
                     // Etykieta x z javy
                     int labelNo = Convert.ToInt32(listExtendedLabel[1].Item2.Replace("info_label", ""));
-                    Parametry.Par55_LabelInUse = (int)GetEnumLabels(labelNo);
+                    LabelInUse = (int)GetEnumLabels(labelNo);
                     Parametry.SaveParameters();
                     Czytaj_label();
                 }
@@ -493,7 +498,7 @@ namespace BranoNo
                 {
                     // Etykieta x z javy
                     int labelNo = Convert.ToInt32(listExtendedLabel[2].Item2.Replace("info_label", ""));
-                    Parametry.Par55_LabelInUse = (int)GetEnumLabels(labelNo);
+                    LabelInUse = (int)GetEnumLabels(labelNo);
                     Parametry.SaveParameters();
                     Czytaj_label();
                 }
@@ -501,7 +506,7 @@ namespace BranoNo
                 {
                     // Etykieta x z javy
                     int labelNo = Convert.ToInt32(listExtendedLabel[3].Item2.Replace("info_label", ""));
-                    Parametry.Par55_LabelInUse = (int)GetEnumLabels(labelNo);
+                    LabelInUse = (int)GetEnumLabels(labelNo);
                     Parametry.SaveParameters();
                     Czytaj_label();
                 }
@@ -509,7 +514,7 @@ namespace BranoNo
                 {
                     // Etykieta x z javy
                     int labelNo = Convert.ToInt32(listExtendedLabel[4].Item2.Replace("info_label", ""));
-                    Parametry.Par55_LabelInUse = (int)GetEnumLabels(labelNo);
+                    LabelInUse = (int)GetEnumLabels(labelNo);
                     Parametry.SaveParameters();
                     Czytaj_label();
                 }
@@ -517,14 +522,14 @@ namespace BranoNo
                 {
                     // Etykieta x z javy
                     int labelNo = Convert.ToInt32(listExtendedLabel[5].Item2.Replace("info_label", ""));
-                    Parametry.Par55_LabelInUse = (int)GetEnumLabels(labelNo);
+                    LabelInUse = (int)GetEnumLabels(labelNo);
                     Parametry.SaveParameters();
                     Czytaj_label();
                 }
                 if (arg1.Item.TitleFormatted.ToString() == menu.Menu.GetItem(3 + count_listExtendedLabel).TitleFormatted.ToString())
                 {
                     // Etykieta x z java
-                    Parametry.Par55_LabelInUse = 1;
+                    LabelInUse = 1;
                     Parametry.SaveParameters();
                     Czytaj_label();
                 }
@@ -589,10 +594,10 @@ namespace BranoNo
 
             try
             {
-                _lblPrintModeDescription.Text = Parametry.Par55_LabelInUse == 1 ? (GetString(Resource.String.app_info_etykieta_z_bufora_ean)) : $"{GetString(Resource.String.app_info_etykieta_z_bufora)} {GetEnumLabelsInLabelFormatName((int)Parametry.Par55_LabelInUse)}";
+                _lblPrintModeDescription.Text = LabelInUse == 1 ? (GetString(Resource.String.app_info_etykieta_z_bufora_ean)) : $"{GetString(Resource.String.app_info_etykieta_z_bufora)} {GetEnumLabelsInLabelFormatName((int)LabelInUse)}";
                 // Every "1" in the base parameter name is replaced by the file number. Par55 value
                 // 1 means the weight-barcode label and uses its own parameter name.
-                var nameLabel = Parametry.Par55_LabelInUse == 1 ? Parametry.Par55_base_par_label1_weight : Parametry.Par461_base_par_label1.Replace("1", $"{GetEnumLabelsInLabelFormatName((int)Parametry.Par55_LabelInUse)}");
+                var nameLabel = LabelInUse == 1 ? Parametry.Par55_base_par_label1_weight : LabelBaseName.Replace("1", $"{GetEnumLabelsInLabelFormatName((int)LabelInUse)}");
                 label = dbhelper.GetSQLiteUniversal("select wartosc from Table1Info where Parametr_Name = '" + nameLabel.Replace("'", "''") + "'");
             }
             catch
@@ -638,10 +643,10 @@ namespace BranoNo
 
             if (BranoNo.Configuration.ParametryGlobal.DistributionBy == BranoNo.Configuration.Parametry.Par512_DistributionBy_Enum.ByDranovio && labelNo > 0 && labelNo <= 6)
             {
-                var nameLabelS = Parametry.Par55_LabelInUse == 1 ? Parametry.Par55_base_par_label1_weight : Parametry.Par461_base_par_label1.Replace("1", $"{labelNo}");
+                var nameLabelS = LabelInUse == 1 ? Parametry.Par55_base_par_label1_weight : LabelBaseName.Replace("1", $"{labelNo}");
                 var alternativeLabelFulL = dbhelper.GetSQLiteUniversal("select wartosc from Table1Info where Parametr_Name = '" + nameLabelS.Replace("'", "''") + "'");
 
-                var nameLabelL = Parametry.Par55_LabelInUse == 1 ? Parametry.Par55_base_par_label1_weight : Parametry.Par461_base_par_label1.Replace("1", $"{secondLabelNo}");
+                var nameLabelL = LabelInUse == 1 ? Parametry.Par55_base_par_label1_weight : LabelBaseName.Replace("1", $"{secondLabelNo}");
                 var alternativeSecondLabelFulL = dbhelper.GetSQLiteUniversal("select wartosc from Table1Info where Parametr_Name = '" + nameLabelL.Replace("'", "''") + "'");
 
                 if (alternativeLabelFulL != "?")
@@ -851,6 +856,21 @@ namespace BranoNo
                         {
                             dbhelper.DeleteLabel(par_InfoLabel_no);
                         }
+                        dbhelper.Close();
+                    }
+                }
+                for (int i = 1; i <= 6; i++)
+                {
+                    string TextFileVfr_SaleName22 = TextFileVfr_SaleName2.Replace("1", $"{i}");
+                    if (System.IO.File.Exists(TextFileVfr_SaleName22))
+                    {
+                        string textfilecontent = System.IO.File.ReadAllText(TextFileVfr_SaleName22);
+                        string par_InfoLabel_no = Parametry.Par5139_base_par_label1_sale.Replace("1", $"{i}");
+                        SQLiteHelper dbhelper = new SQLiteHelper(this);
+                        if (!string.IsNullOrEmpty(textfilecontent))
+                            dbhelper.SetTable1Info(textfilecontent, par_InfoLabel_no);
+                        else
+                            dbhelper.DeleteLabel(par_InfoLabel_no);
                         dbhelper.Close();
                     }
                 }
@@ -1464,7 +1484,7 @@ namespace BranoNo
 
         #region Print
         // Executes print sequence 
-        private void Print(string par_zpl = "")
+        protected virtual void Print(string par_zpl = "")
         {
             string strPrint = "";
             string zakodujDate = "@Nazwa@";
@@ -1485,12 +1505,10 @@ namespace BranoNo
                 // the printed barcode is the scanned measurement code, not the catalogue code.
                 var isWagaZKoduPomiarowego = barcodeInUse?.WeighterCodeContent?.SourceCode != null;
                 strPrint = Par_local_zpl;
-                // The product code is read back from the first row of the list adapter, so
-                // LoadKodInfo must have filled lv before Print runs. items[0] is assumed to exist.
-                View item = lv.Adapter.GetView(0, null, null);
-                TextView tvWybranyKodKreskowy = item.FindViewById<TextView>(Resource.Id.posproduct);
+                // The product code is read back from the first item of the list LoadKodInfo
+                // filled, so LoadKodInfo must have run before Print. items[0] is assumed to exist.
                 SQLiteHelper dbhelper = new SQLiteHelper(this);
-                IList<Table_ReadCodeInfoSimple> items = dbhelper.GetReadCodeInfoSimple(tvWybranyKodKreskowy.Text, Parametry.DocId, "");
+                IList<Table_ReadCodeInfoSimple> items = dbhelper.GetReadCodeInfoSimple(listItsms[0].KodKreskowy, Parametry.DocId, "");
                 // For the Dranovio distribution the template depends on product data. When both
                 // Par1 and Par2 parse as decimals, the first alternative is used. When Dzielnik is
                 // above 1, the second alternative replaces it, so the divisor rule wins if both
@@ -1557,7 +1575,7 @@ namespace BranoNo
                         // For a price code the barcode carries the amount, so the quantity is
                         // worked back as amount ÷ unit price. For example, 5.70 ÷ 12.50 = 0.456,
                         // printed with three decimals. A missing or zero price gives 0.
-                        strPrint = strPrint.Replace("@Nalezonosc@", barcodeInUse.WeighterCodeContent.WeightOrPrice.ToString("N" + barcodeInUse.WeighterCodeContent.WeighterCodeDefintion.DecimalPointPostition));
+                        strPrint = strPrint.Replace("@Naleznosc@", barcodeInUse.WeighterCodeContent.WeightOrPrice.ToString("N" + barcodeInUse.WeighterCodeContent.WeighterCodeDefintion.DecimalPointPostition));
                         decimal ilosc = (items[0].CenaPC2 == null || items[0].CenaPC2 == 0) ? 0 : barcodeInUse.WeighterCodeContent.WeightOrPrice / Convert.ToDecimal(items[0].CenaPC2);
                         strPrint = strPrint.Replace("@MasaLubIlosc@", ilosc.ToString("N3"));
                     }
@@ -1690,6 +1708,11 @@ namespace BranoNo
                 strPrint = strPrint.Replace("@CenaPC2GR@", items[0].CenaPC2 == null ? "" : (items[0].CenaPC2 == 0 ? "" : GetStringFromDecimalWithoutRound(((decimal)items[0].CenaPC2).ToString("0.00"), 2)));
                 strPrint = strPrint.Replace("@CenaPCGR@", items[0].CenaPC == null ? "" : (GetStringFromDecimalWithoutRound(((decimal)items[0].CenaPC).ToString("0.00"), 2)));
                 strPrint = strPrint.Replace("@CenaPCMinGR@", items[0].CenaPCMin == null ? "" : (GetStringFromDecimalWithoutRound(((decimal)items[0].CenaPCMin).ToString("0.00"), 2)));
+                if (productSale != null)
+                {
+                    strPrint = strPrint.Replace("@CenaPC2Nowa@", productSale.CenaPC2Nowa == null ? "" : ((decimal)productSale.CenaPC2Nowa).ToString("0.00"));
+                    strPrint = strPrint.Replace("@Rabat@", $"{productSale.Rabat}").Replace("@ArtykulNiekompletny@", productSale.ArtykulNiekompletny ?? "");
+                }
 
                 // obliczenie ceny za jednostkę
                 string CenaZaJednostke = "";
@@ -1845,7 +1868,7 @@ namespace BranoNo
                 // init
                 TcpClient client = new TcpClient();
                 // client connection
-                IAsyncResult ar = client.BeginConnect(ip, Convert.ToInt32(port), null, null);
+                IAsyncResult ar = client.BeginConnect(ip, string.IsNullOrEmpty(port) ? 9100 : Convert.ToInt32(port), null, null);
                 System.Threading.WaitHandle wh = ar.AsyncWaitHandle;
                 // attempt to connect, if can't or fails then...
                 if (wh.WaitOne(TimeSpan.FromMilliseconds(3000)))
@@ -2065,15 +2088,13 @@ namespace BranoNo
                 lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItsms);
 
                 listItsms = dbhelper.GetReadCodeInfoSimple(szukany_kod_temp, Parametry.DocId, komunikat);
-                lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimple(this, listItsms, false);
+                lv.Adapter = NewAdapter(listItsms);
                 //----------------------
 
                 iloscPozNaDokumencie = 0;
                 iloscSpisano = 0;
                 iloscSpisanoGrupa = 0;
                 iloscZadano = 0;
-                View item = lv.Adapter.GetView(0, null, null);
-                var _tvCodeInsideCode = item.FindViewById<TextView>(Resource.Id.uwagi);
 
                 // sprawdzenie czy produkt był spisany
                 if (szukany_kod_temp.Length > 0 && kod_zapisany == "")
@@ -2081,10 +2102,9 @@ namespace BranoNo
                     // po zwazeniu
                     if (!p9_po_akceptacji)
                     {
-                        // The first row's remark equal to "? " plus the verification text means
-                        // the code was not found. Only a found product opens the quantity
-                        // controls.
-                        jakie_kody2 = _tvCodeInsideCode.Text != "? " + this.GetString(Resource.String.app_info_weryfikacjapozycji) ? 0 : 3;
+                        // The first row's name equal to "? " plus b_spojnik2 means the code was
+                        // not found. Only a found product opens the quantity controls.
+                        jakie_kody2 = listItsms[0].Nazwa != "? " + this.GetString(Resource.String.b_spojnik2) ? 0 : 3;
 
                         // A valid weight or price code that has not yet had its value entered
                         // opens the input dialog first. LoadKodInfo is called again from that
@@ -2342,7 +2362,7 @@ namespace BranoNo
         {
             // Weight and price barcodes are decoded only while the weight label (value 1) is
             // active. Otherwise the code is used as read.
-            if (Parametry.Par55_LabelInUse != 1)
+            if (LabelInUse != 1)
             {
                 barcodeInUse = new BarcodeInUse { InputCode = searchCode };
                 return barcodeInUse;
@@ -2402,10 +2422,9 @@ namespace BranoNo
         #endregion
 
         /// <summary>
-        /// Menu label numbers 2 to 5 map to their enum values, and anything else, 6 included, maps
-        /// to Standard.
+        /// Menu label numbers 2 to 6 map to their enum values, and anything else maps to Standard.
         /// </summary>
-        private Parametry.EnumLabels GetEnumLabels(int i)
+        protected virtual Parametry.EnumLabels GetEnumLabels(int i)
         {
             if (i == 2)
                 return Parametry.EnumLabels.Standard2;
@@ -2415,15 +2434,17 @@ namespace BranoNo
                 return Parametry.EnumLabels.Standard4;
             else if (i == 5)
                 return Parametry.EnumLabels.Standard5;
+            else if (i == 6)
+                return Parametry.EnumLabels.Standard6;
             else
                 return Parametry.EnumLabels.Standard;
         }
 
         /// <summary>
         /// This turns the stored Par55 value back into a file number: 3 gives 2, 4 gives 3, 5 gives
-        /// 4, 6 gives 5, and anything else gives 1.
+        /// 4, 6 gives 5, 7 gives 6, and anything else gives 1.
         /// </summary>
-        private int GetEnumLabelsInLabelFormatName(int i)
+        protected virtual int GetEnumLabelsInLabelFormatName(int i)
         {
             if (i == 3)
                 return 2;
@@ -2433,6 +2454,8 @@ namespace BranoNo
                 return 4;
             else if (i == 6)
                 return 5;
+            else if (i == 7)
+                return 6;
             else
                 return 1;
         }

@@ -125,7 +125,7 @@ namespace BranoNo
                     // a fresh copy and is not the one the ListView shows, and the first row must
                     // exist.
                     View firstItem = lv.Adapter.GetView(0, null, null);
-                    txtKomunikat = (TextView)firstItem.FindViewById(Resource.Id.item_info_komunikat);
+                    txtKomunikat = (TextView)firstItem.FindViewById(Parametry.Par514_Analyze_GS128_In_Veryfication ? Resource.Id.txtKomunikat : Resource.Id.Tv_komunikat);
                     firstItem.SetBackgroundColor(Color.Red);
                     txtKomunikat.SetBackgroundColor(Color.Red);
 
@@ -300,7 +300,7 @@ namespace BranoNo
 
                 if (Parametry.Par514_Analyze_GS128_In_Veryfication)
                 {
-                    string _UNKNOWN_BARCODE = "? " + GetString(Resource.String.fd_other);
+                    string _UNKNOWN_BARCODE = "? " + GetString(Resource.String.b_spojnik2);
                     var usiStatus = gS1128Service.GS1128BarcodeAnalyze(szukany_kod_temp);
 
                     // A warning about an expired date is shown even when the item itself is found.

@@ -18,7 +18,7 @@ namespace BranoNo
         string path_baza_work = "/data/data/" + BranoNo.Configuration.ParametryGlobal.PackageName + "/databases/BranoNoDatabase3.5v4.db";
         string path_dysk = "/storage/emulated/0/";
         string path_plik_bazy = "BranoNoDatabase3.5v4.db";
-        string path_plik_status = "statusPC.txt";
+        string path_plik_status = "StatusPC.txt";
 
         Button btnBack, btnPrzerwij;
         TextView txtKomentarz;

@@ -24,6 +24,7 @@ namespace AndroidStandIn
         static readonly Dictionary<string, Func<string, string>> extra = new Dictionary<string, Func<string, string>>();
         static readonly object logLock = new object();
         static bool quit;
+        internal static bool CameraCancels;
         internal static bool Exited { get; private set; }
 
         public static void Start(Assembly app)
@@ -85,6 +86,7 @@ namespace AndroidStandIn
                     "wait" => Settle(20000),
                     "scan" => Set(() => scans.Enqueue(rest)),
                     "pick" => Set(() => picks.Enqueue(rest)),
+                    "camera" => Set(() => CameraCancels = rest == "cancel"),
                     "bt" => Set(() => File.AppendAllText(PrinterFile(rest), "")) + "printer " + rest + " paired; what it is sent is in " + PrinterFile(rest),
                     _ when handler != null => handler(rest),
                     _ => UiThread.Invoke(() => OnUi(verb, rest)),
@@ -212,17 +214,26 @@ namespace AndroidStandIn
         }
 
         // Waits until the UI queue, the async handlers, the thread pool and timers have been quiet for a moment.
+        static int idleBusy = int.MaxValue;
+
         static string Settle(int capMs)
         {
             long end = Environment.TickCount64 + capMs, quietSince = Environment.TickCount64;
-            long done = ThreadPool.CompletedWorkItemCount, timers = Timer.ActiveCount;
+            long timers = Timer.ActiveCount;
+            int self = Thread.CurrentThread.IsThreadPoolThread ? 1 : 0;
             while (Environment.TickCount64 < end)
             {
                 Thread.Sleep(20);
-                long d = ThreadPool.CompletedWorkItemCount, t = Timer.ActiveCount;
-                if (!UiThread.Settled || ThreadPool.PendingWorkItemCount > 0 || d != done || t != timers)
+                long t = Timer.ActiveCount;
+                ThreadPool.GetMaxThreads(out int max, out _);
+                ThreadPool.GetAvailableThreads(out int free, out _);
+                // busy pool threads, not the count of finished items: a test host finishes small items all the time,
+                // and may keep a thread blocked for good, so the fewest ever seen busy counts as idle
+                int busy = max - free - self;
+                idleBusy = Math.Min(idleBusy, busy);
+                if (!UiThread.Settled || ThreadPool.PendingWorkItemCount > 0 || busy > idleBusy || t != timers)
                 {
-                    done = d; timers = t; quietSince = Environment.TickCount64;
+                    timers = t; quietSince = Environment.TickCount64;
                 }
                 else if (Environment.TickCount64 - quietSince >= 300) return "";
             }

@@ -175,6 +175,7 @@ namespace AndroidX.Core.Content
     public class FileProvider : Java.Lang.Object
     {
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file) =>
+            Array.IndexOf(ResTable.Authorities, authority) < 0 ? throw new ArgumentException("Couldn't find meta-data for provider with authority " + authority) :
             new Android.Net.Uri("content://" + authority + "/" + file.Name, file.AbsolutePath);
     }
 }

@@ -43,7 +43,7 @@ namespace Android.Graphics
         }
         public int Width { get; }
         public int Height { get; }
-        public int ByteCount => Width * Height * 4;
+        public int ByteCount => IsRecycled ? 0 : Width * Height * 4;
         public bool IsRecycled { get; private set; }
         public void Recycle() { IsRecycled = true; }
         public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight);

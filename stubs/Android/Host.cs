@@ -189,17 +189,19 @@ namespace AndroidStandIn
             if (n == Top) Resume(n);
         }
 
-        // Intents for other apps: the camera writes a blank JPEG where it was asked to; the rest is recorded.
+        // Intents for other apps: the camera writes a blank JPEG where it was asked to (after `camera cancel` it is cancelled once); the rest is recorded.
         static void Implicit(Activity from, Intent intent, int requestCode)
         {
             if (intent.Action == Android.Provider.MediaStore.ActionImageCapture)
             {
                 var uri = intent.extras.TryGetValue(Android.Provider.MediaStore.ExtraOutput, out var o) ? o as Android.Net.Uri : null;
+                bool ok = uri?.LocalPath != null && !Device.CameraCancels;
+                Device.CameraCancels = false;
                 External(() =>
                 {
-                    if (uri?.LocalPath != null) File.WriteAllBytes(uri.LocalPath, Device.BlankJpeg(640, 480));
+                    if (ok) File.WriteAllBytes(uri.LocalPath, Device.BlankJpeg(640, 480));
                     if (requestCode >= 0 && from != null)
-                        from.pendingResults.Add(() => from.DeliverResult(requestCode, uri?.LocalPath != null ? Result.Ok : Result.Canceled, null));
+                        from.pendingResults.Add(() => from.DeliverResult(requestCode, ok ? Result.Ok : Result.Canceled, null));
                     return 0;
                 });
                 return;

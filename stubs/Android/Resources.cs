@@ -25,6 +25,7 @@ namespace AndroidStandIn
         internal static string PackageName { get; private set; } = "com.fentevo.branono";
         static string versionName = "1.0";
         static int versionCode = 1;
+        internal static string[] Authorities = new string[0];
         static string Dir => Path.Combine(AppContext.BaseDirectory, "Resources");
 
         internal static void Load(Assembly app)
@@ -40,6 +41,7 @@ namespace AndroidStandIn
                 PackageName = (string)m.Attribute("package") ?? PackageName;
                 versionName = (string)m.Attribute(A + "versionName") ?? versionName;
                 versionCode = int.TryParse((string)m.Attribute(A + "versionCode"), out var vc) ? vc : versionCode;
+                Authorities = m.Descendants("provider").SelectMany(p => ((string)p.Attribute(A + "authorities") ?? "").Split(';')).ToArray();
             }
         }
 

@@ -143,7 +143,7 @@ namespace BranoNo.Services.LocalDB
             }
             catch(Exception e)
             {
-                throw e;
+                new BranoNo.Utilities.Message(_Context).ShowMessage(e.Message, true);
             }
         }
 
@@ -181,7 +181,7 @@ namespace BranoNo.Services.LocalDB
             }
             catch (Exception e)
             {
-                throw e;
+                new BranoNo.Utilities.Message(_Context).ShowMessage(e.Message, true);
             }
         }
 

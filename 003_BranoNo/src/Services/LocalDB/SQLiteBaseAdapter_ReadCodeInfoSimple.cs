@@ -42,7 +42,7 @@ namespace BranoNo.Services.LocalDB
             // Built on each call and compared with the product name to detect an unknown product.
             // It must match exactly how that name is composed elsewhere: "?", a space, then the
             // resource text.
-            string messageWhenProductIsNotKnown = "?" + " " + activity.GetString(Resource.String.RIS_nieznany_produkt);
+            string messageWhenProductIsNotKnown = "?" + " " + activity.GetString(Resource.String.b_spojnik2);
             // Falls back to an empty caption if the resource lookup returns null.
             string messageDeposit = activity.GetString(Resource.String.RIS_txt_kaucja) ?? "";
             bool createFullLayout = false;

@@ -63,7 +63,7 @@ namespace BranoNo.Services.LocalDB
         /// </summary>
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            string noProduct = "? " + activity.GetString(Resource.String.ScanProductsView_No_product);
+            string noProduct = "? " + activity.GetString(Resource.String.b_spojnik2);
             // A null resource string becomes empty so the deposit label can be assigned directly.
             string KaucjaOpis = activity.GetString(Resource.String.ScanProductsView_Kaucja) ?? "";
 
