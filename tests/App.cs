@@ -87,10 +87,18 @@ namespace BranoNo.Tests
             });
         }
 
+        // Waits until the bytes stop coming (at most 3 s when none come).
         public string Take()
         {
-            System.Threading.Thread.Sleep(300);
-            lock (got) { string text = got.ToString(); got.Clear(); return text; }
+            string text = "", last;
+            for (int quiet = 0, waited = 0; quiet < 3 && waited < 30; waited++)
+            {
+                System.Threading.Thread.Sleep(100);
+                last = text;
+                lock (got) text = got.ToString();
+                quiet = text.Length > 0 && text == last ? quiet + 1 : 0;
+            }
+            lock (got) { text = got.ToString(); got.Clear(); return text; }
         }
 
         public void Dispose() => listener.Stop();

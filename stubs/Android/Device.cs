@@ -47,6 +47,9 @@ namespace AndroidStandIn
             lock (events) { events.Clear(); crashes.Clear(); }
             Activities.Start(null, new Intent(Application.Instance, main), -1);
             UiThread.Drain(30000);
+            idleBusy = int.MaxValue;
+            for (int i = 0; i < 10; i++, Thread.Sleep(20))
+                idleBusy = Math.Min(idleBusy, Busy() - (Thread.CurrentThread.IsThreadPoolThread ? 1 : 0));
         }
 
         public static void Run(TextReader input, TextWriter output)
@@ -216,6 +219,13 @@ namespace AndroidStandIn
         // Waits until the UI queue, the async handlers, the thread pool and timers have been quiet for a moment.
         static int idleBusy = int.MaxValue;
 
+        static int Busy()
+        {
+            ThreadPool.GetMaxThreads(out int max, out _);
+            ThreadPool.GetAvailableThreads(out int free, out _);
+            return max - free;
+        }
+
         static string Settle(int capMs)
         {
             long end = Environment.TickCount64 + capMs, quietSince = Environment.TickCount64;
@@ -225,11 +235,9 @@ namespace AndroidStandIn
             {
                 Thread.Sleep(20);
                 long t = Timer.ActiveCount;
-                ThreadPool.GetMaxThreads(out int max, out _);
-                ThreadPool.GetAvailableThreads(out int free, out _);
                 // busy pool threads, not the count of finished items: a test host finishes small items all the time,
-                // and may keep a thread blocked for good, so the fewest ever seen busy counts as idle
-                int busy = max - free - self;
+                // and may keep threads blocked for good, so the fewest seen busy since the app started counts as idle
+                int busy = Busy() - self;
                 idleBusy = Math.Min(idleBusy, busy);
                 if (!UiThread.Settled || ThreadPool.PendingWorkItemCount > 0 || busy > idleBusy || t != timers)
                 {

@@ -27,8 +27,9 @@ namespace BranoNo.Tests.Jobs
             Open();
             App.Scalar("UPDATE Table1 SET Kaucja = 0.5, CenaZaJednostke = '3,49 zł/l' WHERE KodKreskowy = '5900000000015'");
 
-            Assert.Matches(@"\[0\] 5900000000015 \| Mleko 2% 1L \|.*IDX001\\nszt\\n3,49 zł/l\\n1 l \| Kaucja \| 0,500* \| 2,100* \| 3,490* \| 24 \|", Dbg(Read("5900000000015")));
-        static string Dbg(string s) { System.Console.Error.WriteLine("XXX" + s); return s; }
+            string card = Read("5900000000015");
+            Assert.Matches(@"\[0\] 5900000000015 \| Mleko 2% 1L \|.*IDX001\\nszt\\n3,49 zł/l\\n1 l \| Kaucja \| 0,500* \| 2,100* \| 3,490* \| 24 \|", card);
+            Assert.DoesNotContain("app exception", card);
         }
 
         [Fact]
