@@ -1,5 +1,5 @@
 #!/bin/bash
-# Stand-in of the PC exchange program (JMI-Serwer): the PC's side of the status files in the device's Download folder.
+# Stand-in of the PC exchange program: the PC's side of the status files in the device's Download folder.
 d=$1
 for i in $(seq 300); do [ -f "$d/StatusPC.txt" ] && break; sleep 0.1; done
 [ -f "$d/StatusPC.txt" ] || { echo "the device offers no database" >&2; exit 1; }

@@ -385,7 +385,7 @@ namespace BranoNo
         void lv_ItemLongClick(object sender, AdapterView.ItemLongClickEventArgs e)
         {
             int pos = 0;
-            if (e.Position + 1 <= lv.Count)
+            if (e.Position + 1 <= lv_photos.Count)
             {
                 pos = e.Position + 1;
             }
