@@ -72,8 +72,14 @@ namespace Android.Views
         }
         public void SetBackgroundColor(Graphics.Color color) { }
         public void SetBackgroundResource(int resid) { }
-        public View FindViewById(int id) => Find(id);
-        public T FindViewById<T>(int id) where T : View => (T)Find(id);
+        public View FindViewById(int id) => Found(Find(id), id);
+        public T FindViewById<T>(int id) where T : View => (T)Found(Find(id), id);
+        // A lookup of an id the layout doesn't hold is shown by the next `screen`.
+        static View Found(View v, int id)
+        {
+            if (v == null) Device.Event("missing view", ResTable.Name(id) ?? "#" + id);
+            return v;
+        }
         internal virtual View Find(int id) => Id == id ? this : null;
 
         public class KeyEventArgs : EventArgs
