@@ -19,7 +19,7 @@ namespace BranoNo.Tests.Jobs
         {
             App.Fresh();
             App.Manager();
-            string download = App.Do("tap btn_parametry", "type par0_api_key KLUCZ1", "tap btnBezcenny", "wait", "screen");
+            string download = App.Do("tap btn_parametry", "type par0_api_key KLUCZ1", "tap btnBezcenny", "wait", "wait", "wait", "screen"); // a name lookup may take a while to fail
             Assert.Contains("toast: Błąd obsługi licencji.", download);
             InDemo(download);
 
