@@ -260,7 +260,6 @@ namespace Android.Util
     {
         public static int Debug(string tag, string msg) => Device.Logcat("D", tag, msg);
         public static int Info(string tag, string msg) => Device.Logcat("I", tag, msg);
-        public static int Warn(string tag, string msg) => Device.Logcat("W", tag, msg);
         public static int Error(string tag, string msg) => Device.Logcat("E", tag, msg);
     }
 }

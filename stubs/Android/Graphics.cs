@@ -15,7 +15,6 @@ namespace Android.Graphics
         public Color(int argb) { this.argb = argb; }
         public Color(int r, int g, int b) : this(r, g, b, 255) { }
         public Color(int r, int g, int b, int a) { argb = (a << 24) | (r << 16) | (g << 8) | b; }
-        public int ToArgb() => argb;
         public static implicit operator int(Color c) => c.argb;
         public static Color Black => new Color(unchecked((int)0xFF000000));
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));

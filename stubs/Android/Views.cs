@@ -33,7 +33,6 @@ namespace Android.Views
         public bool Enabled { get; set; } = true;
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
         public OS.IBinder WindowToken => null;
-        public bool IsFocused => Owner?.focused == this;
         internal App.Activity Owner => Context as App.Activity;
 
         public event EventHandler Click;
@@ -123,7 +122,6 @@ namespace Android.Views
         public class LayoutParams : Java.Lang.Object
         {
             public const int MatchParent = -1;
-            public const int WrapContent = -2;
             public LayoutParams(int width, int height) { Width = width; Height = height; }
             public int Width { get; set; }
             public int Height { get; set; }

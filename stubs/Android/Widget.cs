@@ -179,12 +179,10 @@ namespace Android.Widget
 
     public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
     {
-        internal event Action Changed;
         public abstract int Count { get; }
         public abstract Java.Lang.Object GetItem(int position);
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
-        public virtual void NotifyDataSetChanged() => Changed?.Invoke();
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -231,13 +229,10 @@ namespace Android.Widget
             ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, view, position, GetItemIdAtPosition(position)));
         internal void SetAdapter(IAdapter value)
         {
-            if (adapter is BaseAdapter old) old.Changed -= Relayout;
             adapter = value;
-            if (adapter is BaseAdapter b) b.Changed += Relayout;
             first = 0;
-            Relayout();
+            Layouts.Schedule(this);
         }
-        void Relayout() => Layouts.Schedule(this);
         internal abstract void Layout();
 
         public class ItemClickEventArgs : EventArgs
