@@ -47,12 +47,14 @@ namespace BranoNo.Tests
         public static void ImportSampleProducts() =>
             Do("tap btn_synchro_file", $"pick {Download}/Jretail/Jretail-produkty-test.csv", "tap btnImpProdFromCSV", "wait", "dialog positive", "back");
 
-        public static object Scalar(string sql)
+        public static object Scalar(string sql, params object[] values)
         {
             using var connection = new SqliteConnection($"Data Source={Db};Pooling=False");
             connection.Open();
             using var command = connection.CreateCommand();
             command.CommandText = sql;
+            for (int i = 0; i < values.Length; i++)
+                command.Parameters.AddWithValue($"$p{i}", values[i]);
             return command.ExecuteScalar();
         }
 

@@ -16,11 +16,6 @@ namespace TorteRel.Parser.Client.Services
         {
             _hash = "<ENCRYPTION_KEY>";
         }
-
-        public TorteRelParserClientService(string hash)
-        {
-            _hash = hash;
-        }
         #endregion
 
         #region Decrypt

@@ -90,6 +90,7 @@ namespace BranoNo
         protected virtual string LabelBaseName => Parametry.Par461_base_par_label1;
         protected virtual List<(string, string)> LabelsInBase() => labelsService.GetLabelsInBase();
         protected virtual BaseAdapter NewAdapter(IList<Table_ReadCodeInfoSimple> items) => new SQLiteBaseAdapter_ReadCodeInfoSimple(this, items, false);
+        protected virtual string DefaultLabel(string shelfDefault) => shelfDefault;
 
         protected override void OnCreate(Bundle bundle)
         {
@@ -605,10 +606,10 @@ namespace BranoNo
             }
 
             // "?" is what the lookup returns for a missing row. Both it and an empty value fall
-            // back to the built-in 45x25 template, so Par_local_zpl is never empty.
+            // back to the default template (the built-in 45x25 one on this screen), so Par_local_zpl is never empty.
             if (label == "" || label == "?")
             {
-                label = _default;
+                label = DefaultLabel(_default);
             }
 
             if (label != "?")
@@ -837,16 +838,36 @@ namespace BranoNo
                 }
 
                 // Files 2 to 6 are found by replacing "1" in the file name, so "info_label1.prn"
-                // becomes "info_label3.prn" for 3; the sale files 1 to 6 likewise. An empty file
-                // removes that stored label. An empty info_label1.prn is stored as empty and later
-                // falls back to the default template.
-                var labelFiles = Enumerable.Range(2, 5).Select(i => (TextFileVfr_Name2.Replace("1", $"{i}"), Parametry.Par461_base_par_label1.Replace("1", $"{i}")))//zamienia np. "info_label1.prn" na "info_label2.prn" wszedzie gdzie 1 wystepuje zwiekszajac liczbe do 6
-                    .Concat(Enumerable.Range(1, 6).Select(i => (TextFileVfr_SaleName2.Replace("1", $"{i}"), Parametry.Par5139_base_par_label1_sale.Replace("1", $"{i}"))));
-                foreach (var (TextFileVfr_Name22, par_InfoLabel_no) in labelFiles)
+                // becomes "info_label3.prn" for 3. An empty file removes that stored label. An
+                // empty info_label1.prn is stored as empty and later falls back to the default
+                // template.
+                for (int i = 2; i <= 6; i++)
                 {
+                    string TextFileVfr_Name22 = TextFileVfr_Name2.Replace("1", $"{i}");//zamienia np. "info_label1.prn" na "info_label2.prn" wszedzie gdzie 1 wystepuje zwiekszajac liczbe do 6
                     if (System.IO.File.Exists(TextFileVfr_Name22))
                     {
                         string textfilecontent = System.IO.File.ReadAllText(TextFileVfr_Name22);
+                        string par_InfoLabel_no = Parametry.Par461_base_par_label1.Replace("1", $"{i}");
+                        SQLiteHelper dbhelper = new SQLiteHelper(this);
+                        if (!string.IsNullOrEmpty(textfilecontent))
+                        {
+                            dbhelper.SetTable1Info(textfilecontent, par_InfoLabel_no);
+                        }
+                        else
+                        {
+                            dbhelper.DeleteLabel(par_InfoLabel_no);
+                        }
+                        dbhelper.Close();
+                    }
+                }
+                // The sale files 1 to 6 likewise: "info_label1_sale.prn" becomes "info_label2_sale.prn" for 2.
+                for (int i = 1; i <= 6; i++)
+                {
+                    string TextFileVfr_SaleName22 = TextFileVfr_SaleName2.Replace("1", $"{i}");
+                    if (System.IO.File.Exists(TextFileVfr_SaleName22))
+                    {
+                        string textfilecontent = System.IO.File.ReadAllText(TextFileVfr_SaleName22);
+                        string par_InfoLabel_no = Parametry.Par5139_base_par_label1_sale.Replace("1", $"{i}");
                         SQLiteHelper dbhelper = new SQLiteHelper(this);
                         if (!string.IsNullOrEmpty(textfilecontent))
                         {
@@ -1853,7 +1874,7 @@ namespace BranoNo
                 // init
                 TcpClient client = new TcpClient();
                 // client connection
-                IAsyncResult ar = client.BeginConnect(ip, string.IsNullOrEmpty(port) ? 9100 : Convert.ToInt32(port), null, null);
+                IAsyncResult ar = client.BeginConnect(ip, Convert.ToInt32(port), null, null);
                 System.Threading.WaitHandle wh = ar.AsyncWaitHandle;
                 // attempt to connect, if can't or fails then...
                 if (wh.WaitOne(TimeSpan.FromMilliseconds(3000)))

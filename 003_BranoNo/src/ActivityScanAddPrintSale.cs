@@ -29,6 +29,12 @@ namespace BranoNo
         // label 1 is Sale, labels 2..6 are Sale2..Sale6
         protected override Parametry.EnumLabels GetEnumLabels(int i) => i >= 2 && i <= 6 ? (Parametry.EnumLabels)(i + 6) : Parametry.EnumLabels.Sale;
         protected override int GetEnumLabelsInLabelFormatName(int i) => i >= 8 && i <= 12 ? i - 6 : 1;
+        // without a sale template in the database the sale label the app ships is the default
+        protected override string DefaultLabel(string shelfDefault)
+        {
+            using (var reader = new System.IO.StreamReader(Assets.Open("info_label1_sale.prn")))
+                return reader.ReadToEnd();
+        }
 
         protected override void OnCreate(Bundle bundle)
         {

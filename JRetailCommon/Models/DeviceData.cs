@@ -1,8 +1,9 @@
 // The device as it names itself to the API.
-namespace JRetailCommon.Models;
-
-public class DeviceData
+namespace JRetailCommon.Models
 {
-    public string UniqueIdentifier { get; set; }
-    public string SoftwareVersion { get; set; }
+    public class DeviceData
+    {
+        public string UniqueIdentifier { get; set; }
+        public string SoftwareVersion { get; set; }
+    }
 }

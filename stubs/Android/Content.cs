@@ -21,7 +21,6 @@ namespace Android.Content
         public virtual Res.AssetManager Assets => new Res.AssetManager();
         public string GetString(int resId) => Resources.GetString(resId);
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
-        public Java.Lang.ICharSequence GetText(int resId) => Resources.GetText(resId);
         public virtual Java.Lang.Object GetSystemService(string name) => name switch
         {
             InputMethodService => new Views.InputMethods.InputMethodManager(),
@@ -95,7 +94,6 @@ namespace Android.Content.PM
     public class PackageInfo : Java.Lang.Object
     {
         public string VersionName { get; internal set; }
-        public int VersionCode { get; internal set; }
     }
 
     public class PackageManager : Java.Lang.Object
@@ -134,7 +132,6 @@ namespace Android.Content.Res
         }
         public string GetString(int id) => AndroidStandIn.ResTable.String(id, Configuration.Locale.Language);
         public string GetString(int id, params Java.Lang.Object[] formatArgs) => AndroidStandIn.ResTable.Format(GetString(id), formatArgs);
-        public Java.Lang.ICharSequence GetText(int id) => new Java.Lang.String(GetString(id));
         public string GetResourceName(int resid) => AndroidStandIn.ResTable.FullName(resid);
         public int GetColor(int id) => AndroidStandIn.ResTable.Color(id);
     }

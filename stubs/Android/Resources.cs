@@ -24,7 +24,6 @@ namespace AndroidStandIn
         static int nextId = 0x7f0a8000;
         internal static string PackageName { get; private set; } = "com.fentevo.branono";
         static string versionName = "1.0";
-        static int versionCode = 1;
         internal static string[] Authorities = new string[0];
         static string Dir => Path.Combine(AppContext.BaseDirectory, "Resources");
 
@@ -40,7 +39,6 @@ namespace AndroidStandIn
                 var m = XElement.Load(manifest);
                 PackageName = (string)m.Attribute("package") ?? PackageName;
                 versionName = (string)m.Attribute(A + "versionName") ?? versionName;
-                versionCode = int.TryParse((string)m.Attribute(A + "versionCode"), out var vc) ? vc : versionCode;
                 Authorities = m.Descendants("provider").SelectMany(p => ((string)p.Attribute(A + "authorities") ?? "").Split(';')).ToArray();
             }
         }
@@ -54,7 +52,7 @@ namespace AndroidStandIn
             byId.TryGetValue(id, out var n) ? PackageName + ":" + n.type + "/" + n.name : throw new Exception("Unable to find resource ID #0x" + id.ToString("x"));
 
         internal static Android.Content.PM.PackageInfo PackageInfo() =>
-            new Android.Content.PM.PackageInfo { VersionName = versionName, VersionCode = versionCode };
+            new Android.Content.PM.PackageInfo { VersionName = versionName };
 
         static Dictionary<string, string> Values(string folder, string file, string element) => values.GetOrAdd(folder + "/" + file, _ =>
         {
@@ -93,6 +91,7 @@ namespace AndroidStandIn
         // Android's string rules: \n \t \uXXXX and \x escapes, quotes keep white space, other runs of white space become one space.
         internal static string Unescape(string raw)
         {
+            raw = raw.Trim();
             var sb = new StringBuilder();
             bool quoted = false;
             for (int i = 0; i < raw.Length; i++)
@@ -108,7 +107,7 @@ namespace AndroidStandIn
                 else if (!quoted && char.IsWhiteSpace(c)) { if (sb.Length == 0 || sb[sb.Length - 1] != ' ') sb.Append(' '); }
                 else sb.Append(c);
             }
-            return raw.TrimStart().StartsWith("\"") ? sb.ToString() : sb.ToString().Trim();
+            return sb.ToString();
         }
 
         internal static XElement Xml(string folder, int id)

@@ -65,8 +65,8 @@ namespace Android.Views
             if (a == null || a.focused == this) return true;
             var old = a.focused;
             a.focused = this;
-            old?.FocusChange?.Invoke(old, new FocusChangeEventArgs(false));
-            FocusChange?.Invoke(this, new FocusChangeEventArgs(true));
+            old?.FocusChange?.Invoke(old, new FocusChangeEventArgs());
+            FocusChange?.Invoke(this, new FocusChangeEventArgs());
             return true;
         }
         public void SetBackgroundColor(Graphics.Color color) { }
@@ -93,11 +93,7 @@ namespace Android.Views
             public LongClickEventArgs(bool handled) { Handled = handled; }
             public bool Handled { get; set; }
         }
-        public class FocusChangeEventArgs : EventArgs
-        {
-            public FocusChangeEventArgs(bool hasFocus) { HasFocus = hasFocus; }
-            public bool HasFocus { get; }
-        }
+        public class FocusChangeEventArgs : EventArgs { }
     }
 
     public class ViewGroup : View
@@ -195,12 +191,9 @@ namespace Android.Text
 
     public class TextChangedEventArgs : EventArgs
     {
-        public TextChangedEventArgs(IEnumerable<char> text, int start, int beforeCount, int afterCount)
-        { Text = text; Start = start; BeforeCount = beforeCount; AfterCount = afterCount; }
+        public TextChangedEventArgs(IEnumerable<char> text, int start) { Text = text; Start = start; }
         public IEnumerable<char> Text { get; }
         public int Start { get; }
-        public int BeforeCount { get; }
-        public int AfterCount { get; }
     }
 
     public class AfterTextChangedEventArgs : EventArgs { }

@@ -53,7 +53,7 @@ namespace Android.Widget
             var old = text;
             text = old.Substring(0, start) + source + old.Substring(end);
             SelectionStart = SelectionEnd = typed ? start + source.Length : 0;
-            TextChanged?.Invoke(this, new TextChangedEventArgs(text, start, end - start, source.Length));
+            TextChanged?.Invoke(this, new TextChangedEventArgs(text, start));
             AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs());
             return true;
         }
@@ -281,11 +281,6 @@ namespace Android.Widget
     public class ListView : AbsListView
     {
         public ListView(Context context) : base(context) { }
-    }
-
-    public class GridView : AbsListView
-    {
-        public GridView(Context context) : base(context) { }
     }
 
     public abstract class AbsSpinner : AdapterView

@@ -11,7 +11,7 @@ namespace BranoNo.Tests.Jobs
         static string Edit(int row, string qty) =>
             App.Do($"longitem lvDocPosL {row}", "menu Zmień ilość", $"type txtDocPosUpdate_IloscSpisana {qty}", "dialog positive", "screen");
 
-        static object Counted(string code) => App.Scalar($"select Ilosc from Table2 where KodKreskowy1 = '{code}'");
+        static object Counted(string code) => App.Scalar("select Ilosc from Table2 where KodKreskowy1 = $p0", code);
 
         static string ImportCc(string name, string lines)
         {
@@ -73,7 +73,7 @@ namespace BranoNo.Tests.Jobs
             App.Do("longitem lv 1", "menu Zmień typ", "menu DOS", "dialog positive", "longitem lv 1", "menu Do eksportu");
             Assert.Equal("A2|DOS|1", App.Scalar("select DocOpis || '|' || DocTyp || '|' || DocDoEksportu from DocTable1 where DocId = 1"));
 
-            // Sending (J12) marks documents as sent; here the app's own helper does it.
+            // Sending to the API marks documents as sent; here the app's own helper does it.
             foreach (int id in new[] { 1, 2 })
                 new SQLiteHelper(Android.App.Application.Context).UpdateDocSendStatus_Simple(new DocTable1 { DocId = id, DocSendStatus = 1 });
             Assert.Contains("lv ListView (2 rows)", App.Do("tap btnMenu", "menu Tylko wysłane", "screen"));

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace BranoNo.Tests.Jobs
 {
-    // J15-J18: the choice of sync method, the exchange with the PC program (stubs/pc-exchange.sh), the product CSV and its layout.
+    // The choice of sync method, the exchange with the PC program (stubs/pc-exchange.sh), the product CSV and its layout.
     public class FileSyncTests
     {
         static string Products() => App.Scalar("select group_concat(KodKreskowy || '|' || Nazwa || '|' || round(CenaPC2, 2), ';') from Table1")?.ToString();

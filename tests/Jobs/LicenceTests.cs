@@ -3,7 +3,7 @@ using Xunit;
 
 namespace BranoNo.Tests.Jobs
 {
-    // J36: the licence server's fixed address resolves nowhere, so no licence ever comes and the app stays in its demo limits.
+    // The licence server's fixed address resolves nowhere, so no licence ever comes and the app stays in its demo limits.
     public class LicenceTests
     {
         const string Vault = App.Data + "/Licenses/jretail.lic";

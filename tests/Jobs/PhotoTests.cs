@@ -1,5 +1,4 @@
 using System.IO;
-using BranoNo.Configuration;
 using Xunit;
 
 namespace BranoNo.Tests.Jobs
@@ -11,7 +10,6 @@ namespace BranoNo.Tests.Jobs
         static void Open()
         {
             App.Fresh();
-            Parametry.Par0_demo1_zdjecia_ilosc_odczytow = 0;
             App.Do("tap btn_foto", "dialog positive", "type txtOdczytanyKod 5900000000015", "tap btnAfterRead");
         }
 

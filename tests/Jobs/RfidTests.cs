@@ -3,7 +3,7 @@ using Xunit;
 
 namespace BranoNo.Tests.Jobs
 {
-    // J29-J31: RFID inventory, tags into a document, locate; tags come from the reader stand-in through `rfid`.
+    // RFID inventory, tags into a document, locate; tags come from the reader stand-in through `rfid`.
     public class RfidTests
     {
         // SGTIN-96 EPCs: milk 5900000000015 (serials 1, 2), bread 5900000000022, and 5900000000091 that is not in the base.
@@ -24,7 +24,7 @@ namespace BranoNo.Tests.Jobs
         static string NewDocumentRfid() =>
             App.Do("tap btn_doc", "tap buttonAdd", "type txtNewDocName R1", "enter txtNewDocName", "tap btnDocPos", "tap btnDocPosL_Rfid");
 
-        static double Counted(string code) => (double)App.Scalar($"select total(Ilosc) from Table2 where KodKreskowy1 = '{code}'");
+        static double Counted(string code) => (double)App.Scalar("select total(Ilosc) from Table2 where KodKreskowy1 = $p0", code);
 
         [Fact]
         public void ReadsAndListsKnownAndUnknownTagsClearsAndSetsPower()

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BranoNo.Tests.Jobs
 {
-    // J07: counting goods into a document on ActivityDokumentScanAddUniversal.
+    // Counting goods into a document on ActivityDokumentScanAddUniversal.
     public class ScanUniversalTests
     {
         const string Milk = "5900000000015", Bread = "5900000000022";
@@ -16,7 +16,7 @@ namespace BranoNo.Tests.Jobs
 
         static long Lines() => (long)App.Scalar("select count(*) from Table2");
 
-        static double Counted(string code) => (double)App.Scalar($"select sum(Ilosc) from Table2 where KodKreskowy1 = '{code}'");
+        static double Counted(string code) => (double)App.Scalar("select sum(Ilosc) from Table2 where KodKreskowy1 = $p0", code);
 
         [Fact]
         public void CountsScannedAndTypedCodesIntoANewDocument()

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BranoNo.Tests.Jobs
 {
-    // J01, J03, J32-J35, J37: start-up, exit, the settings screen, the update site (started here on 127.0.0.1).
+    // Start-up, exit, the settings screen, the update site (started here on 127.0.0.1).
     public class SettingsTests
     {
         static readonly string Cfg = App.Data + "/app_cfg";

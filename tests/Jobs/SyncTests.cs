@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BranoNo.Tests.Jobs
 {
-    // J12, J13, J19, J20, J21: the API jobs against the JRetail API stand-in, started here on 127.0.0.1.
+    // The API jobs (documents sent and fetched, products, settings, the base download) against the JRetail API stand-in, started here on 127.0.0.1.
     public class SyncTests : IDisposable
     {
         readonly string data = Directory.CreateTempSubdirectory("jretailapi").FullName;

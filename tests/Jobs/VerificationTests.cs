@@ -10,7 +10,6 @@ namespace BranoNo.Tests.Jobs
         static void Open()
         {
             App.Fresh();
-            Parametry.Par0_demo1_weryfikacja_ilosc_odczytow = 0;
             Parametry.Par514_Analyze_GS128_In_Veryfication = false;
             App.Manager();
             App.ImportSampleProducts();

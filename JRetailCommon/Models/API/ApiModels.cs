@@ -2,28 +2,29 @@
 using System;
 using System.Collections.Generic;
 
-namespace JRetailCommon.Models.API;
-
-public class ApiJsonContainer<T>
+namespace JRetailCommon.Models.API
 {
-    public DeviceData DeviceData { get; set; }
-    public List<T> Items { get; set; }
-    public DateTime Timestamp { get; set; }
-}
+    public class ApiJsonContainer<T>
+    {
+        public DeviceData DeviceData { get; set; }
+        public List<T> Items { get; set; }
+        public DateTime Timestamp { get; set; }
+    }
 
-public class ApiJsonCollection<T>
-{
-    public int Length { get; set; }
-    public List<T> Items { get; set; } = new();
-}
+    public class ApiJsonCollection<T>
+    {
+        public int Length { get; set; }
+        public List<T> Items { get; set; } = new List<T>();
+    }
 
-public class ApiMessagesList
-{
-    public List<string> Items { get; set; } = new();
-}
+    public class ApiMessagesList
+    {
+        public List<string> Items { get; set; } = new List<string>();
+    }
 
-public class ApiSettingCollection
-{
-    public int Length { get; set; }
-    public Dictionary<string, string> Settings { get; set; } = new();
+    public class ApiSettingCollection
+    {
+        public int Length { get; set; }
+        public Dictionary<string, string> Settings { get; set; } = new Dictionary<string, string>();
+    }
 }
