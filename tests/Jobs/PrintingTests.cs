@@ -117,14 +117,12 @@ namespace BranoNo.Tests.Jobs
             Assert.Contains("Nie wybrano drukarki", screen);
         }
 
-        [Fact]
-        public void UnknownCodePrintsNothingAndDemoStopsAfterTenReads() => UnknownCodeAndDemoCap("btn_print");
-
         // Without confirmation each read prints at once: an unknown code nothing, and in demo mode the 11th read nothing.
-        internal static void UnknownCodeAndDemoCap(string button)
+        [Fact]
+        public void UnknownCodePrintsNothingAndDemoStopsAfterTenReads()
         {
             using var printer = Ready();
-            App.Do($"tap {button}", "dialog positive", "tap btnMenu", "menu Potwierdzaj", "type txtkodREAD 5999999999994", "enter txtkodREAD");
+            App.Do("tap btn_print", "dialog positive", "tap btnMenu", "menu Potwierdzaj", "type txtkodREAD 5999999999994", "enter txtkodREAD");
             Assert.Equal("", printer.Take());
 
             for (int read = 2; read <= 10; read++)
