@@ -263,18 +263,20 @@ namespace Android.Widget
     }
 
     // Rows are realised through the adapter after the current UI message, as a layout pass would: the ones that fit a screen.
+    // The rows shown before are handed back to the adapter as convertView, as Android recycles them; a new adapter starts afresh.
     public abstract class AbsListView : AdapterView
     {
         internal const int ScreenRows = 10;
         protected AbsListView(Context context) : base(context) { }
-        public IListAdapter Adapter { get => adapter as IListAdapter; set => SetAdapter(value); }
+        public IListAdapter Adapter { get => adapter as IListAdapter; set { children.Clear(); SetAdapter(value); } }
         public void DeferNotifyDataSetChanged() => Layouts.Schedule(this);
         internal override void Layout()
         {
+            var scrap = new Queue<View>(children);
             children.Clear();
             first = Math.Max(0, Math.Min(first, Count - ScreenRows));
             for (int i = first; i < Math.Min(Count, first + ScreenRows); i++)
-                AddView(adapter.GetView(i, null, this));
+                AddView(adapter.GetView(i, scrap.Count > 0 ? scrap.Dequeue() : null, this));
         }
     }
 
