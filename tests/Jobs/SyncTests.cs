@@ -181,6 +181,37 @@ namespace BranoNo.Tests.Jobs
             Assert.Equal(7.5, (double)App.Scalar("select sum(IloscZad) from Table2 join DocTable1 on DocId1 = DocId where DocOpis = 'Dostawa7'"));
         }
 
+        void Post(string items) =>
+            new HttpClient().PostAsync(url + "/inventorydoc", new StringContent("{\"DeviceData\":{\"UniqueIdentifier\":\"office\"},\"Items\":[" + items + "]}", Encoding.UTF8, "application/json")).Wait();
+
+        [Fact]
+        public void TickOnAFetchedDocumentOutlivesScrollingTheList()
+        {
+            Serve(1);
+            Post(string.Join(",", Enumerable.Range(1, 12).Select(i => $"{{\"Id\":\"{i}\",\"Name\":\"Dok{i}\",\"DocumentType\":\"STD\",\"Positions\":[]}}")));
+            App.Fresh();
+            Configure(url);
+            App.Do("tap btn_doc", "tap btnMenu", "menu 0");
+            Until("Dok1");
+            App.Do("tap cb_is_select 0", "longitem listViewIt 11", "longitem listViewIt 0");
+
+            Assert.Contains("[0] [x]  | Dok12 |", App.Screen());
+        }
+
+        [Fact]
+        public void FetchedDocumentWithoutPositionsIsListed()
+        {
+            Serve(1);
+            Post("{\"Id\":\"8\",\"Name\":\"Pusty8\",\"DocumentType\":\"STD\",\"Positions\":null}");
+            App.Fresh();
+            Configure(url);
+            App.Do("tap btn_doc", "tap btnMenu", "menu 0");
+
+            string seen = Until("Pusty8");
+            Assert.Contains("[0] [ ]  | Pusty8 | STD |", seen);
+            Assert.DoesNotContain("app exception", seen);
+        }
+
         [Fact]
         public void ServerDownGivesTheErrorAndLeavesTheData()
         {

@@ -67,10 +67,6 @@ namespace BranoNo.Services.LocalDB
 
                 convertView.Tag = holder;
 
-                // The handler reads the document index from this Tag, so the Tag must hold the int
-                // position of the row.
-                holder.isSelect.Tag = position;
-
             }
 
             else
@@ -83,8 +79,11 @@ namespace BranoNo.Services.LocalDB
             holder.txtDocName.Text = readdocsinfoListArrayList[position].Name;
             holder.txtDocType.Text = readdocsinfoListArrayList[position].DocumentType;           
             // The counted quantity is the sum of Amount over all positions. For example, amounts
-            // 2, 3 and 5 show as "10".
-            holder.txtDocIloscSpisana.Text = readdocsinfoListArrayList[position].Positions.Sum(item => item.Amount).ToString();
+            // 2, 3 and 5 show as "10". A null Positions shows an empty field, as above.
+            holder.txtDocIloscSpisana.Text = readdocsinfoListArrayList[position].Positions?.Sum(item => item.Amount).ToString();
+            // The handler reads the document index from this Tag, so the Tag must hold the int
+            // position of the row, also when the row is reused for another document.
+            holder.isSelect.Tag = position;
             // Assigning Checked raises CheckedChange, which writes the value back into the
             // document at the Tag position.
             holder.isSelect.Checked = readdocsinfoListArrayList[position].IsSelectedToDownloadFromAPI;
