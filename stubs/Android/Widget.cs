@@ -183,6 +183,8 @@ namespace Android.Widget
         public abstract Java.Lang.Object GetItem(int position);
         public abstract long GetItemId(int position);
         public abstract View GetView(int position, View convertView, ViewGroup parent);
+        internal event Action Changed;
+        public void NotifyDataSetChanged() => Changed?.Invoke();
     }
 
     public abstract class BaseAdapter<T> : BaseAdapter
@@ -231,6 +233,7 @@ namespace Android.Widget
         {
             adapter = value;
             first = 0;
+            if (value is BaseAdapter b) b.Changed += () => { if (adapter == b) Layouts.Schedule(this); };
             Layouts.Schedule(this);
         }
         internal abstract void Layout();

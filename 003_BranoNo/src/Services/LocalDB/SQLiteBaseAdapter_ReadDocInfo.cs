@@ -95,9 +95,10 @@ namespace BranoNo.Services.LocalDB
                 {
                     // after client's entry
                     Parametry.Par56_ShowSecondLineDocHead = !Parametry.Par56_ShowSecondLineDocHead;
-                    // The visibility is applied before saving, so the row updates even if saving
-                    // the parameters fails.
+                    // The visibility is applied before saving, so the rows update even if saving
+                    // the parameters fails; the list redraws the other rows with the new setting.
                     local_action2();
+                    NotifyDataSetChanged();
                     Parametry.SaveParameters();
                 }
 
@@ -117,8 +118,7 @@ namespace BranoNo.Services.LocalDB
                         holder.lessOrMore.SetImageResource(Resource.Drawable.icona);
                     }
                 }
-                // Applied once when the row is built, so a row reused later keeps the state it had
-                // then until it is tapped.
+                // Applied when the row is built; a reused row gets the current state below.
                 local_action2();
                 // The handler is attached only to newly built rows, so reused rows never get a
                 // second handler.
@@ -130,6 +130,8 @@ namespace BranoNo.Services.LocalDB
             else
             {
                 holder = convertView.Tag as ContactsViewHolder;
+                holder.tableRow_linia2.Visibility = holder.tableRow_linia3.Visibility = Parametry.Par56_ShowSecondLineDocHead ? ViewStates.Visible : ViewStates.Gone;
+                holder.lessOrMore.SetImageResource(Parametry.Par56_ShowSecondLineDocHead ? Resource.Drawable.icona : Resource.Drawable.iconc);
             }
 
             // DocName is a string, so ToString does not change it.
