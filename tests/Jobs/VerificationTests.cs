@@ -31,6 +31,21 @@ namespace BranoNo.Tests.Jobs
             Assert.DoesNotContain("app exception", card);
         }
 
+        // A worker sees "?" for the purchase price beside the minimum price too, with GS1-128 analysis on or off.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void WorkerSeesNoPurchasePriceBesideTheMinimumPrice(bool gs1)
+        {
+            App.Fresh();
+            Parametry.Par514_Analyze_GS128_In_Veryfication = gs1;
+            App.ImportSampleProducts();
+            App.Scalar("UPDATE Table1 SET CenaPCMin = 2.5 WHERE KodKreskowy = '5900000000015'");
+            App.Do("tap btn_view", "dialog positive");
+
+            Assert.Matches(@"\| \? \| 3,490* \| \? \| \? \| 2,50* \|", Read("5900000000015"));
+        }
+
         [Fact]
         public void Gs1CodeIsParsedAndItsExpiryFlagged()
         {

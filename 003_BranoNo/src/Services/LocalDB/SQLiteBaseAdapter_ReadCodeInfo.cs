@@ -54,7 +54,7 @@ namespace BranoNo.Services.LocalDB
                     showgramatura = true;
                     // The extended layout adds catalogue price, shop price and deposit-quantity
                     // fields. Only rows built from it look these views up, so they stay null
-                    // otherwise.
+                    // otherwise; a reused row takes the flag from its holder below.
                     convertView = mInflater.Inflate(Resource.Layout.row_readstockinfo_extended, null);
                 }
                 holder = new ContactsViewHolder();
@@ -79,6 +79,7 @@ namespace BranoNo.Services.LocalDB
             else
             {
                 holder = convertView.Tag as ContactsViewHolder;
+                showgramatura = holder.txtCenaZ != null;
             }
             holder.txtKodKreskowy.Text = readcodeinfoListArrayList[position].KodKreskowy.ToString();
             holder.txtNazwa.Text = readcodeinfoListArrayList[position].Nazwa;

@@ -80,6 +80,8 @@ namespace BranoNo.Services.LocalDB
             else
             {
                 holder = convertView.Tag as ContactsViewHolder;
+                // A reused row carries the same price fields, so they are written for its new item too.
+                createFullLayout = holder.txtCenaZ != null;
             }
             holder.txtKodKreskowy.Text = readcodeinfoListArrayList[position].KodKreskowy.ToString();
             holder.txtNazwa.Text = readcodeinfoListArrayList[position].Nazwa;
@@ -102,11 +104,17 @@ namespace BranoNo.Services.LocalDB
             {
                 holder.txtIndeks.Text = readcodeinfoListArrayList[position].Indeks.ToString();
             }            
-            // The deposit amount and its caption are written only when Kaucja has a value.
+            // The deposit amount and its caption are written only when Kaucja has a value, and
+            // cleared otherwise.
             if(readcodeinfoListArrayList[position].Kaucja != null)
             {
                 holder.txtKaucja.Text = Convert.ToDecimal(readcodeinfoListArrayList[position].Kaucja).ToString("N");
                 holder.txtKaucjaOpis.Text = messageDeposit;
+            }
+            else
+            {
+                holder.txtKaucja.Text = "";
+                holder.txtKaucjaOpis.Text = "";
             }
             if (createFullLayout)
             {
@@ -177,19 +185,23 @@ namespace BranoNo.Services.LocalDB
             }
 
 
-            // The price table is filled only when a minimum price exists. It shows the purchase
-            // price as the first price next to the minimum.
+            // The price table is filled only when a minimum price exists, and hidden otherwise. It
+            // shows the purchase price as the first price next to the minimum ("?" for non-managers).
             if (readcodeinfoListArrayList[position].CenaPCMin != null)
             {
                 //ustaw Tawlica cen
                 holder.tbl_Prices.Visibility = ViewStates.Visible;
-                holder.txtCena1.Text = readcodeinfoListArrayList[position].CenaPC != null ? Convert.ToDecimal(readcodeinfoListArrayList[position].CenaPC).ToString("N") : "";
+                holder.txtCena1.Text = readcodeinfoListArrayList[position].CenaPC != null ? (Parametry.Par0_kierownik ? Convert.ToDecimal(readcodeinfoListArrayList[position].CenaPC).ToString("N") : "?") : "";
                 holder.txtCenaMin.Text = readcodeinfoListArrayList[position].CenaPCMin != null ? Convert.ToDecimal(readcodeinfoListArrayList[position].CenaPCMin).ToString("N") : "";             
                 // The minimum-price caption depends on the global distribution setting.
                 if (ParametryGlobal.DistributionBy == Parametry.Par512_DistributionBy_Enum.ByPridatro)
                 {
                     holder.txtCenaMinOpis.Text = activity.GetString(Resource.String.RIS_txt_distribution_by) ?? "";
                 }                
+            }
+            else
+            {
+                holder.tbl_Prices.Visibility = ViewStates.Gone;
             }
             return convertView;
         }

@@ -60,8 +60,8 @@ namespace BranoNo.Services.LocalDB
             if (convertView == null)
             {
                 convertView = mInflater.Inflate(Resource.Layout.ReadCodeInfoSimplePrintSale_ListView, null);
-                // True only for freshly inflated views. Price and stock text is filled once per
-                // view and not refreshed when the view is recycled.
+                // True for freshly inflated views; a recycled view sets it from its holder below,
+                // so price and stock text is refreshed for the current item.
                 first = true;
 
                 holder = new ContactsViewHolder();
@@ -86,6 +86,7 @@ namespace BranoNo.Services.LocalDB
             else
             {
                 holder = convertView.Tag as ContactsViewHolder;
+                first = holder.txtCenaZ != null;
             }
 
             // Barcode, name and index are rewritten on every call, so they always match the

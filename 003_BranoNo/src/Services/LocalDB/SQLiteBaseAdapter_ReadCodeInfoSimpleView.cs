@@ -73,8 +73,8 @@ namespace BranoNo.Services.LocalDB
             if (convertView == null)
             {
                 convertView = mInflater.Inflate(Resource.Layout.ReadCodeInfoSimple_ListView, null);
-                // Set only when a new view is inflated. Blocks guarded by it run once per view, so
-                // recycled rows keep the price and stock text from their first item.
+                // Set when a new view is inflated; a recycled row sets it from its holder below, so
+                // the price and stock text always follows the current item.
                 first = true;
                 holder = new ContactsViewHolder();
 
@@ -116,6 +116,7 @@ namespace BranoNo.Services.LocalDB
             else
             {
                 holder = convertView.Tag as ContactsViewHolder;
+                first = holder.txtCenaZ != null;
             }
 
             holder.txtKodKreskowy.Text = readcodeinfoListArrayList[position].KodKreskowy.ToString();
@@ -181,6 +182,11 @@ namespace BranoNo.Services.LocalDB
                 holder.txtKaucja.Text = System.Convert.ToDecimal(readcodeinfoListArrayList[position].Kaucja).ToString("N");
                 holder.txtKaucjaOpis.Text = KaucjaOpis;
             }
+            else
+            {
+                holder.txtKaucja.Text = "";
+                holder.txtKaucjaOpis.Text = "";
+            }
 
             if (first)
             {
@@ -244,12 +250,12 @@ namespace BranoNo.Services.LocalDB
                 holder.txtNazwa.SetTextColor(Color.Red);
             }
 
-            // The price row appears only when a minimum price exists. Otherwise it keeps its
-            // layout visibility.
+            // The price row appears only when a minimum price exists. Otherwise it is hidden.
+            // Non-managers see "?" instead of the purchase price here too.
             if (readcodeinfoListArrayList[position].CenaPCMin.HasValue)
             {
                 holder.tbl_Prices.Visibility = ViewStates.Visible;
-                holder.txtCena1.Text = readcodeinfoListArrayList[position].CenaPC.HasValue ? System.Convert.ToDecimal(readcodeinfoListArrayList[position].CenaPC).ToString("N") : "";
+                holder.txtCena1.Text = readcodeinfoListArrayList[position].CenaPC.HasValue ? (Parametry.Par0_kierownik ? System.Convert.ToDecimal(readcodeinfoListArrayList[position].CenaPC).ToString("N") : "?") : "";
                 holder.txtCenaMin.Text = readcodeinfoListArrayList[position].CenaPCMin.HasValue ? System.Convert.ToDecimal(readcodeinfoListArrayList[position].CenaPCMin).ToString("N") : "";
 
                 // Under this distribution mode, the minimum price label is replaced with the promo
@@ -258,6 +264,10 @@ namespace BranoNo.Services.LocalDB
                 {
                     holder.txtCenaMinOpis.Text = activity.GetString(Resource.String.ScanProductsView_Cena_promo) ?? "";
                 }
+            }
+            else
+            {
+                holder.tbl_Prices.Visibility = ViewStates.Gone;
             }
 
             return convertView;
