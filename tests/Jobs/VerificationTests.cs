@@ -46,6 +46,18 @@ namespace BranoNo.Tests.Jobs
         }
 
         [Fact]
+        public void Gs1DateAndBatchAreReadWhole()
+        {
+            Open();
+            string date = DateTime.Today.AddDays(30).ToString("dd.MM.yyyy");
+
+            // the GTIN holds "17250101", which is no expiry date
+            Assert.Contains("| (01) GTIN | 05901725010105 | (17) | " + date + " | (10) | LOT4 |", Read(Gs1("05901725010105", 30, "LOT4")));
+
+            Assert.Contains("| (17) | " + date + " | (10) | A10B |", Read(Gs1("05900000000015", 30, "A10B")));
+        }
+
+        [Fact]
         public void UnknownCodeAndBadGtinCheckDigitFindNoProduct()
         {
             Open();

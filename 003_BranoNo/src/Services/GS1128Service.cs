@@ -40,24 +40,21 @@ namespace BranoNo.Services
 			var posCheck02 = barcode.IndexOf("02");
 			var posCheck17 = 0;
 			int posIndex = 0;
-			int posIndex10 = 0;
 			if (posCheck01 >= 0 &&
 				barcode.Length >= posCheck01 + 2 + 14
 				&& ValidateGtin(barcode.Substring(posCheck01 + 2, 14)))
 			{
 				zwrotGS1.IZ_0102Opis = "(01) GTIN";
 				zwrotGS1.IZ_01 = barcode.Substring(posCheck01 + 2, 14);
-				// Both later searches start at the GTIN digits rather than after them.
-				posIndex = posCheck01 + 2;
-				posIndex10 = posIndex;
+				// The date search starts after the GTIN digits.
+				posIndex = posCheck01 + 2 + 14;
 			}
 			else if (posCheck02 >= 0 && barcode.Length >= posCheck02 + 2 + 14
 					 && ValidateGtin(barcode.Substring(posCheck02 + 2, 14)))
 			{
 				zwrotGS1.IZ_0102Opis = "(02) GTIN";
 				zwrotGS1.IZ_02 = barcode.Substring(posCheck02 + 2, 14);
-				posIndex = posCheck02 + 2;
-				posIndex10 = posIndex;
+				posIndex = posCheck02 + 2 + 14;
 			}
 			else
 			{
@@ -105,37 +102,39 @@ namespace BranoNo.Services
 				return zwrotGS1;
 			}
 			string TextSearch10 = "10";
-			posIndex = posIndex10;
+			// The batch search starts after the date.
+			posIndex = posCheck17 + 6;
 			List<string> LastIndexesOfText10 = new List<string>();
 			while ((posIndex = barcode.IndexOf(TextSearch10, posIndex)) != -1)
 			{
 				if (posIndex >= 0)
 				{
-					// Each candidate takes the rest of the barcode. The last one wins: "…10AB10C"
-					// gives batch "C".
+					// Each candidate takes the rest of the barcode. The first one wins: "…10AB10C"
+					// gives batch "AB10C".
 					LastIndexesOfText10.Add(barcode.Substring(posIndex + 2, barcode.Length - (posIndex + 2)));
 				}
 				posIndex = posIndex + TextSearch10.Length;
 			}
-			// Null when no "10" follows the GTIN.
-			zwrotGS1.IZ_10 = LastIndexesOfText10?.LastOrDefault();
+			// Null when no "10" follows the date.
+			zwrotGS1.IZ_10 = LastIndexesOfText10?.FirstOrDefault();
 			return zwrotGS1;
 		}
 
 		/// <summary>
-		/// Parses exactly yyMMdd with invariant culture. On failure, valid is false and the date is
-		/// DateTime.MinValue.
+		/// Parses exactly yyMMdd with invariant culture; day 00 is the last day of the month. On
+		/// failure, valid is false and the date is DateTime.MinValue.
 		/// </summary>
 		public static (bool valid, DateTime date) IsDateValue(string dateValue)
 		{
 			DateTime validDateTime;
 			System.DateTime orderDate;
-			bool validValue = DateTime.TryParseExact(dateValue
+			bool endOfMonth = dateValue?.Length == 6 && dateValue.EndsWith("00");
+			bool validValue = DateTime.TryParseExact(endOfMonth ? dateValue.Substring(0, 4) + "01" : dateValue
 				, "yyMMdd"
 				, System.Globalization.CultureInfo.InvariantCulture
 				, System.Globalization.DateTimeStyles.None
 				, out validDateTime);
-			orderDate = validDateTime;
+			orderDate = endOfMonth && validValue ? validDateTime.AddMonths(1).AddDays(-1) : validDateTime;
 			return (validValue, orderDate);
 		}
 	}
