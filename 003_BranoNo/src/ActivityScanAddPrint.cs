@@ -2287,7 +2287,7 @@ namespace BranoNo
                 }
 
                 this.inputDialogIsShow = false;
-                decimal inputValue2 = decimal.Parse(inputValue.Replace(".", ","));
+                decimal inputValue2 = decimal.Parse(inputValue.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char));
                 BarcodeInUse barcodeInUse = this.JWeightBarcode_SetBarcodeInUSeWeight(this.barcodeInUse, inputValue2);
                 if (barcodeInUse != null && string.IsNullOrEmpty(barcodeInUse.Error))
                 {

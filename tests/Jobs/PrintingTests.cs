@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -44,6 +45,22 @@ namespace BranoNo.Tests.Jobs
 
             App.Do("type txtkodREAD 2200123", "enter txtkodREAD", "type txtCenaMasa 10", "dialog positive", "tap btnPrint");
             Assert.Equal("^XA^FD2200123010001|0,287|10,00^FS^XZ", printer.Take());
+        }
+
+        [Fact]
+        public void WeightTypedWithADotOnADeviceThatWritesADot()
+        {
+            using var printer = Ready();
+            App.Scalar("insert into Table1Info values ('info_weight_formats', '21TTTTTWWWWWK;3;TTTTT'),"
+                + " ('info_label1_weight', '--WAGA' || char(13, 10) || '^XA^FD@KodKreskowy@|@MasaLubIlosc@^FS^XZ')");
+            AndroidStandIn.UiThread.Invoke(() => CultureInfo.CurrentCulture = new CultureInfo("en-US"));
+            try
+            {
+                App.Do("tap btn_print", "dialog positive", "tap btnMenu", "menu Etykieta z kodem wagowym",
+                    "type txtkodREAD 2100123", "enter txtkodREAD", "type txtCenaMasa 0.456", "dialog positive", "tap btnPrint");
+                Assert.Equal("^XA^FD2100123004560|0.456^FS^XZ", printer.Take());
+            }
+            finally { AndroidStandIn.UiThread.Invoke(() => CultureInfo.CurrentCulture = new CultureInfo("pl-PL")); }
         }
 
         [Fact]
