@@ -1539,6 +1539,7 @@ namespace BranoNo
                         {
                             string msg = this.GetString(Resource.String.app_info_brakszablonu) + " " + txtLabelInfo.Text;
                             localMessage.ShowMessage(msg);
+                            dbhelper.Close();
                             return;
                         }
                     }
@@ -1551,6 +1552,7 @@ namespace BranoNo
                         {
                             string msg = this.GetString(Resource.String.app_info_brakszablonu) + " " + txtLabelInfo.Text;
                             localMessage.ShowMessage(msg);
+                            dbhelper.Close();
                             return;
                         }
                     }
@@ -2221,6 +2223,10 @@ namespace BranoNo
             catch (Exception ex)
             {
                 msgerror = (ex.Message).ToString();
+            }
+            finally
+            {
+                dbhelper.Close();
             }
         }
 

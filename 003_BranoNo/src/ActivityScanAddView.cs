@@ -364,6 +364,10 @@ namespace BranoNo
                 // previous lists.
                 localMessage.ShowMessage(ex.Message.ToString(), true);
             }
+            finally
+            {
+                db_bazadanych.Close();
+            }
         }
 
         /// <summary>
