@@ -1670,7 +1670,7 @@ namespace BranoNo
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "Demo " : "Demo " + (items[0].Nazwa).ToString());
                     else
                     {
-                        var tmpValue = (items[0].Nazwa).ToString().Length > nazwa ? (items[0].Nazwa).ToString().Substring(0, nazwa) : (items[0].Nazwa).ToString();
+                        var tmpValue = (items[0].Nazwa ?? "").ToString().Length > nazwa ? (items[0].Nazwa ?? "").ToString().Substring(0, nazwa) : (items[0].Nazwa ?? "").ToString();
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "Demo " : "Demo " + tmpValue);
                     }
                 }
@@ -1680,7 +1680,7 @@ namespace BranoNo
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "" : (items[0].Nazwa).ToString());
                     else
                     {
-                        var tmpValue = (items[0].Nazwa).ToString().Length > nazwa ? (items[0].Nazwa).ToString().Substring(0, nazwa) : (items[0].Nazwa).ToString();
+                        var tmpValue = (items[0].Nazwa ?? "").ToString().Length > nazwa ? (items[0].Nazwa ?? "").ToString().Substring(0, nazwa) : (items[0].Nazwa ?? "").ToString();
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "" : tmpValue);
                     }
                 }
