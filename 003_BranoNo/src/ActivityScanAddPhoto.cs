@@ -340,9 +340,10 @@ namespace BranoNo
                         {
                             Intent intent_CameraPhoto = new Intent(MediaStore.ActionImageCapture);
                             // The name has the pattern JMI_<barcode>_<yyyy-MM-dd_HHmmss>.jpg, so
-                            // each photo is tied to the current code. Two captures in the same
+                            // each photo is tied to the current code ("/" in the code becomes "_",
+                            // so the file stays in the photo folder). Two captures in the same
                             // second for the same code would produce the same name.
-                            tmp_photo_name = String.Format("JMI_{1}_{0}.jpg", DateTime.Now.ToString("yyyy-MM-dd_HHmmss"), txtkodkreskowy.Text);
+                            tmp_photo_name = String.Format("JMI_{1}_{0}.jpg", DateTime.Now.ToString("yyyy-MM-dd_HHmmss"), txtkodkreskowy.Text.Replace('/', '_'));
                             // The file must exist before FileProvider can return a content URI for
                             // it. The camera app then writes into this URI rather than to a path
                             // it picks itself.

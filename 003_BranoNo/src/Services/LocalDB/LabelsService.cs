@@ -44,6 +44,7 @@ namespace BranoNo.Services.LocalDB
                 }
                 catch 
                 {
+                    sql1 = "?";
                 }
                 
                 if (sql1 != "?")
@@ -97,6 +98,7 @@ namespace BranoNo.Services.LocalDB
                 }
                 catch
                 {
+                    sql1 = "?";
                 }
 
                 if (sql1 != "?")
