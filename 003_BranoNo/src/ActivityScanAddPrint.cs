@@ -1539,6 +1539,7 @@ namespace BranoNo
                         {
                             string msg = this.GetString(Resource.String.app_info_brakszablonu) + " " + txtLabelInfo.Text;
                             localMessage.ShowMessage(msg);
+                            dbhelper.Close();
                             return;
                         }
                     }
@@ -1551,6 +1552,7 @@ namespace BranoNo
                         {
                             string msg = this.GetString(Resource.String.app_info_brakszablonu) + " " + txtLabelInfo.Text;
                             localMessage.ShowMessage(msg);
+                            dbhelper.Close();
                             return;
                         }
                     }
@@ -1668,7 +1670,7 @@ namespace BranoNo
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "Demo " : "Demo " + (items[0].Nazwa).ToString());
                     else
                     {
-                        var tmpValue = (items[0].Nazwa).ToString().Length > nazwa ? (items[0].Nazwa).ToString().Substring(0, nazwa) : (items[0].Nazwa).ToString();
+                        var tmpValue = (items[0].Nazwa ?? "").ToString().Length > nazwa ? (items[0].Nazwa ?? "").ToString().Substring(0, nazwa) : (items[0].Nazwa ?? "").ToString();
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "Demo " : "Demo " + tmpValue);
                     }
                 }
@@ -1678,7 +1680,7 @@ namespace BranoNo
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "" : (items[0].Nazwa).ToString());
                     else
                     {
-                        var tmpValue = (items[0].Nazwa).ToString().Length > nazwa ? (items[0].Nazwa).ToString().Substring(0, nazwa) : (items[0].Nazwa).ToString();
+                        var tmpValue = (items[0].Nazwa ?? "").ToString().Length > nazwa ? (items[0].Nazwa ?? "").ToString().Substring(0, nazwa) : (items[0].Nazwa ?? "").ToString();
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "" : tmpValue);
                     }
                 }
@@ -2222,6 +2224,10 @@ namespace BranoNo
             {
                 msgerror = (ex.Message).ToString();
             }
+            finally
+            {
+                dbhelper.Close();
+            }
         }
 
         #region skaner
@@ -2287,7 +2293,7 @@ namespace BranoNo
                 }
 
                 this.inputDialogIsShow = false;
-                decimal inputValue2 = decimal.Parse(inputValue.Replace(".", ","));
+                decimal inputValue2 = decimal.Parse(inputValue.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char));
                 BarcodeInUse barcodeInUse = this.JWeightBarcode_SetBarcodeInUSeWeight(this.barcodeInUse, inputValue2);
                 if (barcodeInUse != null && string.IsNullOrEmpty(barcodeInUse.Error))
                 {
