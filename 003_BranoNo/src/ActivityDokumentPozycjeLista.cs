@@ -491,10 +491,10 @@ namespace BranoNo
             lv.ItemLongClick += lv_ItemLongClick;
             try
             {
-                // Par06_last_docposition is treated as 1-based: the selection scrolls to index
-                // N-1, while the item click below uses N directly. Example: a value of 3 scrolls
-                // row index 2 into view and then clicks row index 3.
-                int lastOrScannedPosition = Parametry.Par06_last_docposition - 1;
+                // Par06_last_docposition is the 0-based row of the last read code, as GetAllDocPos
+                // counts it: the selection scrolls to that row and the item click marks the same
+                // row. Example: a value of 3 scrolls row index 3 into view and then clicks it.
+                int lastOrScannedPosition = Parametry.Par06_last_docposition;
                 lv.SetSelection(lastOrScannedPosition);
                 // When Par06_last_docposition is past the last row, GetItemIdAtPosition throws or
                 // the click lands on no row. The catch shows a toast so the list still loads.
@@ -705,9 +705,13 @@ namespace BranoNo
             alert.SetCancelable(false)
                     .SetPositiveButton(GetString(Resource.String.strSave), (e, i) =>
                     {
-                        // The returned error text is not shown to the user. The list reloads
+                        // The returned error text is shown to the user. The list reloads
                         // whether or not the save worked.
                         string ilosc_zmiana_temp = UpdatePozycji(no, userdata.Text);
+                        if (ilosc_zmiana_temp != "")
+                        {
+                            Toast.MakeText(this, ilosc_zmiana_temp, ToastLength.Long).Show();
+                        }
                         // The barcode is recorded so later screens can tell which entry was
                         // changed last.
                         Parametry.Par06_last_kod = docInfo.KodKreskowy;//zeby dac znac co bylo ostatnia zmieniane

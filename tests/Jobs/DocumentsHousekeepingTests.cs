@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using BranoNo.DataStructures;
 using BranoNo.Services.LocalDB;
 using Xunit;
@@ -42,6 +43,63 @@ namespace BranoNo.Tests.Jobs
             App.Do("longitem lvDocPosL 0", "menu Usuń pozycję", "dialog positive");
             Assert.Equal(3, Count("select count(*) from Table2"));
             Assert.Equal(0, Count("select count(*) from Table2 where KodKreskowy1 = '5900000000039'"));
+        }
+
+        // Fifteen products of unit szt (as many as the demo imports), the second without an index.
+        static void ImportProducts()
+        {
+            string file = $"{App.Download}/Jretail/towary.csv";
+            File.WriteAllLines(file, new[] { "Kod kreskowy;Nazwa;Cena zakupu;Cena sprzedaży;Stan;Indeks;Jednostka;Dzielnik;Gramatura" }
+                .Concat(Enumerable.Range(1, 15).Select(i => $"59000000001{i:D2};Towar {i};1,00;2,00;1;{(i == 2 ? "" : $"IDX{i}")};szt;1;1 szt")));
+            App.Do("tap btn_synchro_file", $"pick {file}", "tap btnImpProdFromCSV", "wait", "dialog positive", "back");
+        }
+
+        [Fact]
+        public void TheListScrollsToTheCorrectedPositionAndMarksIt()
+        {
+            Start();
+            ImportProducts();
+            AssetDoc();
+            App.Do("longitem lv 0", "menu Pozycje", "tap btnDocPosL_Menu", "menu Sortuj wg kolejności odczytu");
+
+            string list = Edit(4, "1");
+            Assert.Contains("txtInfoDocPosNag_Zaznaczona TextView \"Poz: 5/15\"", list);
+            Assert.Contains("lvDocPosL ListView (15 rows)\n    [4] 5900000000105 |", list);
+        }
+
+        [Fact]
+        public void AnEmptyQuantityIsReportedAndNothingSaved()
+        {
+            Start();
+            App.ImportSampleProducts();
+            AssetDoc();
+            App.Do("longitem lv 0", "menu Pozycje");
+
+            Assert.Contains("toast: The input string '' was not in a correct format.", Edit(1, ""));
+            Assert.Equal(0.0, Counted(Bread));
+        }
+
+        [Fact]
+        public void ProductSearchSkipsALeadingSpace()
+        {
+            Start();
+            App.ImportSampleProducts();
+            AssetDoc();
+
+            string found = App.Do("longitem lv 0", "menu Pozycje", "tap ibDocPosL_SearchProduct", "type txtSearch  masło", "screen");
+            Assert.Contains("list ListView (1 rows)\n    [0] 5900000000039 | Masło 200g | IDX003", found);
+            Assert.DoesNotContain("syntax error", found);
+        }
+
+        [Fact]
+        public void ProductSearchShowsAProductWithoutAnIndexWithNone()
+        {
+            Start();
+            ImportProducts();
+            AssetDoc();
+
+            string found = App.Do("longitem lv 0", "menu Pozycje", "tap ibDocPosL_SearchProduct", "type txtSearch Towar", "screen");
+            Assert.Contains("[0] 5900000000101 | Towar 1 | IDX1\n    [1] 5900000000102 | Towar 2\n", found);
         }
 
         [Fact]

@@ -1054,9 +1054,9 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
                 {
                     continue;
                 }
-                // The check uses the index rather than the number of conditions already built. If
-                // the first word is empty, the next one still starts with " And ".
-                if (i != 0)
+                // Only a word after an earlier condition starts with " And ", so empty words
+                // before it (e.g. a leading space) leave the clause valid.
+                if (_szukanaFraza != "")
                 {
                     _szukanaFraza += " And ";
                 }
@@ -1107,6 +1107,10 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
                 if (!cursor.IsNull(5))
                 {
                     _tmp_Index = cursor.GetString(5);
+                }
+                else
+                {
+                    _tmp_Index = "";
                 }
 
                 all.Add(new Table_ReadCodeInfoSimple
