@@ -317,16 +317,15 @@ namespace BranoNo
             }
             catch (Exception ex)
             {
-                // The message is shown and then thrown again. Only the text of the original
-                // exception is carried on.
+                // The message is shown and the form stays open.
                 Toast.MakeText(this, ex.Message.ToString(), ToastLength.Long).Show();
-                throw new Exception(ex.Message);
             }
         }
 
         /// <summary>
-        /// This runs on the background task started by WritePositionsTask. It returns the number of
-        /// positions written, one per matching asset, e.g. 12 matches returns 12.
+        /// This runs on the background task started by WritePositionsTask; the scan screen is opened
+        /// on the UI thread. It returns the number of positions written, one per matching asset,
+        /// e.g. 12 matches returns 12.
         /// </summary>
         private int WritePositionsAndOpenDoc()
         {
@@ -339,7 +338,7 @@ namespace BranoNo
                 DokId += 1;
             }
 
-            OpenNewDocumentToAddPositions(newDokId, txtNewDocName.Text, txtNewDocType.Text);
+            RunOnUiThread(() => OpenNewDocumentToAddPositions(newDokId, txtNewDocName.Text, txtNewDocType.Text));
 
             return DokId;
         }
@@ -353,7 +352,15 @@ namespace BranoNo
 
             progressDialog.SetProgressStyle(ProgressDialogStyle.Spinner);
 
-            var result = await WritePositionsTask();
+            int result = 0;
+            try
+            {
+                result = await WritePositionsTask();
+            }
+            catch (Exception ex)
+            {
+                Toast.MakeText(this, ex.Message.ToString(), ToastLength.Long).Show();
+            }
 
             progressDialog.Dismiss();
 

@@ -65,6 +65,19 @@ namespace BranoNo.Tests.Jobs
         }
 
         [Fact]
+        public void ASuffixThatIsNoDateFormatIsReportedAndTheFormStaysOpen()
+        {
+            Docs.Start();
+            App.Do("tap btn_parametry", "tap par512_sufixInNewDocName_checkbox", "type par512_sufixValueInNewDocName_EditText _yyyy'", "back", "tap btn_doc");
+
+            string form = App.Do("tap buttonAdd", "type txtNewDocName SUF", "enter txtNewDocName", "screen");
+            Assert.Contains("activity: ActivityDokumentAdd", form);
+            Assert.Contains("toast: Cannot find a matching quote character", form);
+            Assert.DoesNotContain("error:", form);
+            Assert.Equal(0, Docs.Count("select count(*) from DocTable1"));
+        }
+
+        [Fact]
         public void ADuplicateNameAndAFourthDocumentInDemoModeAreRefused()
         {
             Docs.Start();
