@@ -440,6 +440,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
                 {
                     sql1 = "pragma journal_mode=delete";
                     ICursor cursor2 = db.RawQuery(sql1, null);
+                    cursor2.MoveToFirst();
                     cursor2.Close();
                 }
 
@@ -2387,6 +2388,7 @@ or ? =''
                             _positionsToUpdate.Add(_tempPosition);
                         }
                     }
+                    _dtNeedPosition?.Close();
                 }
 
                 return _document;
@@ -2529,6 +2531,8 @@ or ? =''
                         }
 
                     }
+                    _dtNeedPosition?.Close();
+                    _dtNeedRowInPosExt?.Close();
                 }
 
                 return _document;
