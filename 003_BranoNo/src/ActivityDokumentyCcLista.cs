@@ -988,6 +988,10 @@ namespace BranoNo
                 .SetPositiveButton(GetString(Resource.String.komunikaty_yes), (e, i) =>
                 {
                     var _oldName = UpdateDocType(no, new_type);
+                    if (_oldName != "")
+                    {
+                        localMessage.ShowMessage(_oldName, true);
+                    }
                 })
                 .SetNeutralButton(GetString(Resource.String.komunikaty_no), (e, i) =>
                 {
@@ -1044,6 +1048,10 @@ namespace BranoNo
                 .SetPositiveButton(GetString(Resource.String.komunikaty_yes), (e, i) =>
                 {
                     var _oldName = UpdateDocName(no, userdata.Text);
+                    if (_oldName != "")
+                    {
+                        localMessage.ShowMessage(_oldName, true);
+                    }
                     Keyboard.HideKeyboard(userdata, Application);
                 })
                 .SetNeutralButton(GetString(Resource.String.komunikaty_no), (e, i) =>

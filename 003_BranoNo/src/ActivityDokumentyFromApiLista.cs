@@ -601,9 +601,9 @@ namespace BranoNo
             try
             {
                 var doc = listItsms[e.Position];
-                // The export flag always starts unchecked, whatever the stored state of the
-                // document is. The lookup only checks that the position is still valid.
-                czy_eksportowac = false;
+                // The export flag starts from the stored state of the document with this id, the
+                // one the export item below updates.
+                czy_eksportowac = new SQLiteHelper(this).GetDocsAll().FirstOrDefault(x => x.DocId == Convert.ToInt32(doc.Id))?.DocDoEksportu ?? false;
             }
             catch
             {
@@ -676,8 +676,8 @@ namespace BranoNo
 
                 if (arg1.Item.TitleFormatted.ToString() == menu.Menu.GetItem(4).TitleFormatted.ToString())//ustaw jako do eksportu
                 {
-                    // Choosing the checkable item inverts the captured flag. Because the flag
-                    // starts false each time, the value written is true.
+                    // Choosing the checkable item inverts the captured flag, so a document
+                    // marked for export is unmarked.
                     if (czy_eksportowac == false)
                     {
                         czy_eksportowac = true;
