@@ -440,6 +440,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
                 {
                     sql1 = "pragma journal_mode=delete";
                     ICursor cursor2 = db.RawQuery(sql1, null);
+                    cursor2.MoveToFirst();
                     cursor2.Close();
                 }
 
@@ -1054,9 +1055,9 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
                 {
                     continue;
                 }
-                // The check uses the index rather than the number of conditions already built. If
-                // the first word is empty, the next one still starts with " And ".
-                if (i != 0)
+                // Only a word after an earlier condition starts with " And ", so empty words
+                // before it (e.g. a leading space) leave the clause valid.
+                if (_szukanaFraza != "")
                 {
                     _szukanaFraza += " And ";
                 }
@@ -1107,6 +1108,10 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
                 if (!cursor.IsNull(5))
                 {
                     _tmp_Index = cursor.GetString(5);
+                }
+                else
+                {
+                    _tmp_Index = "";
                 }
 
                 all.Add(new Table_ReadCodeInfoSimple
@@ -2383,6 +2388,7 @@ or ? =''
                             _positionsToUpdate.Add(_tempPosition);
                         }
                     }
+                    _dtNeedPosition?.Close();
                 }
 
                 return _document;
@@ -2525,6 +2531,8 @@ or ? =''
                         }
 
                     }
+                    _dtNeedPosition?.Close();
+                    _dtNeedRowInPosExt?.Close();
                 }
 
                 return _document;
