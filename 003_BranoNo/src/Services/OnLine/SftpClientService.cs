@@ -43,10 +43,14 @@ namespace BranoNo.Services.OnLine
                     result.Append("\n");
                     line = reader.ReadLine();
                 }
+                if (result.Length == 0)
+                {
+                    return new string[] { };
+                }
                 result.Remove(result.ToString().LastIndexOf('\n'), 1);
                 return result.ToString().Split('\n');
             }
-            catch (Exception)
+            finally
             {
                 if (reader != null)
                 {
@@ -56,7 +60,6 @@ namespace BranoNo.Services.OnLine
                 {
                     response.Close();
                 }
-                throw;
             }
         }
 
@@ -89,6 +92,7 @@ namespace BranoNo.Services.OnLine
             List<string> ftpFilesList = new List<string>();
             var ftpInfo = SetSftpUrlAndLogin();
             SftpClient client = new SftpClient(ftpInfo.sftpurl, 22, ftpInfo.sftpUserName, ftpInfo.sftpPassWord);
+            client.HostKeyReceived += (sender, e) => e.CanTrust = IsKnownHostKey(ftpInfo.sftpurl, e.FingerPrintSHA256);
             client.Connect();
             var filesList = client.ListDirectory(Parametry.FtpDirectory??"").ToList();
             client.Disconnect();
@@ -113,9 +117,10 @@ namespace BranoNo.Services.OnLine
             {
                 var ftpInfo = SetSftpUrlAndLogin();
                 SftpClient client = new SftpClient(ftpInfo.sftpurl, 22, ftpInfo.sftpUserName, ftpInfo.sftpPassWord);
+                client.HostKeyReceived += (sender, e) => e.CanTrust = IsKnownHostKey(ftpInfo.sftpurl, e.FingerPrintSHA256);
                 client.Connect();
 
-                using (Stream fileStream = File.OpenWrite(fileFullNameDestination))
+                using (Stream fileStream = File.Create(fileFullNameDestination))
                 {
                     client.DownloadFile((Parametry.FtpDirectory + "/" + fileNameOnFtp), fileStream);
                 }
@@ -131,6 +136,23 @@ namespace BranoNo.Services.OnLine
                 throw;
             }
 
+        }
+
+        /// <summary>
+        /// The server's host key is remembered at the first connection to a host; later connections
+        /// to that host are trusted only with the same key.
+        /// </summary>
+        private static bool IsKnownHostKey(string host, string fingerPrint)
+        {
+            string knownHostsFileName = $"/data/data/{ParametryGlobal.PackageName}/sftp_known_hosts";
+            string[] knownHosts = File.Exists(knownHostsFileName) ? File.ReadAllLines(knownHostsFileName) : new string[] { };
+            string knownHost = knownHosts.FirstOrDefault(line => line.StartsWith(host + " "));
+            if (knownHost != null)
+            {
+                return knownHost == host + " " + fingerPrint;
+            }
+            File.AppendAllLines(knownHostsFileName, new[] { host + " " + fingerPrint });
+            return true;
         }
     }
     public class SftpUrlAndLogin
