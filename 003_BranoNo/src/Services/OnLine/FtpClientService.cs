@@ -43,10 +43,14 @@ namespace BranoNo.Services.OnLine
                     result.Append("\n");
                     line = reader.ReadLine();
                 }
+                if (result.Length == 0)
+                {
+                    return new string[] { };
+                }
                 result.Remove(result.ToString().LastIndexOf('\n'), 1);
                 return result.ToString().Split('\n');
             }
-            catch (System.Exception)
+            finally
             {
                 if (reader != null)
                 {
@@ -56,7 +60,6 @@ namespace BranoNo.Services.OnLine
                 {
                     response.Close();
                 }
-                throw;
             }
         }
 
@@ -130,9 +133,9 @@ namespace BranoNo.Services.OnLine
                 reqFTP.Timeout = Parametry.FtpSynchTimeout;
                 reqFTP.KeepAlive = false;
                 reqFTP.UsePassive = true;
-                FtpWebResponse response = (FtpWebResponse)reqFTP.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-                FileStream writeStream = new FileStream(fileFullNameDestination, FileMode.Create);
+                using FtpWebResponse response = (FtpWebResponse)reqFTP.GetResponse();
+                using Stream responseStream = response.GetResponseStream();
+                using FileStream writeStream = new FileStream(fileFullNameDestination, FileMode.Create);
                 int Length = 2048;
                 Byte[] buffer = new Byte[Length];
                 int bytesRead = responseStream.Read(buffer, 0, Length);
