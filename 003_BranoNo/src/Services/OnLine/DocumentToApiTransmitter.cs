@@ -180,21 +180,22 @@ namespace BranoNo.Services.OnLine
             OperationStatusObject.OperationType = ApiOperationEnum.SendDocumentsToApi;
             OperationStatusObject.OperationStatus = StatusEnum.Processing;
             OperationStatusObject.ProcessingStatus = StatusEnum.Processing;
-            var inventoryDocumentList = await ReadDocumentsFromDbAsync();
-
-            /// If no unexported document has been found in the database - return
-            if (inventoryDocumentList.Count == 0)
-            {
-                OperationStatusObject.OperationStatus = StatusEnum.ReadyForNewCommand;
-                OperationStatusObject.ProcessingStatus = StatusEnum.NoDocumentsToPost;
-                OnUpdaterStatusChanged(OperationStatusObject);
-                return StatusEnum.Failed; // Document send failed - no documents to export
-            }
-
-            OnUpdaterStatusChanged(OperationStatusObject);
-            using HttpClient httpClient = new HttpClient();
             try
             {
+                var inventoryDocumentList = await ReadDocumentsFromDbAsync();
+
+                /// If no unexported document has been found in the database - return
+                if (inventoryDocumentList.Count == 0)
+                {
+                    OperationStatusObject.OperationStatus = StatusEnum.ReadyForNewCommand;
+                    OperationStatusObject.ProcessingStatus = StatusEnum.NoDocumentsToPost;
+                    OnUpdaterStatusChanged(OperationStatusObject);
+                    ResetOperationStatusObject();
+                    return StatusEnum.Failed; // Document send failed - no documents to export
+                }
+
+                OnUpdaterStatusChanged(OperationStatusObject);
+                using HttpClient httpClient = new HttpClient();
                 httpClient.BaseAddress = new Uri(InventoryDocumentsPath);
                 // The client's own 5-second timeout applies separately from the 20-second wait in
                 // TrySendRequestAsync.
@@ -314,9 +315,8 @@ namespace BranoNo.Services.OnLine
         }
 
         /// <summary>
-        /// Throws when the device identifier or the SQLite helper is missing. The exception escapes
-        /// TrySendDocumentsToApiAsync because it is raised before the try block, while the status
-        /// object is already marked Processing.
+        /// Throws when the device identifier or the SQLite helper is missing. TrySendDocumentsToApiAsync
+        /// reports the exception as a failed send and resets the status object.
         /// </summary>
         private static List<InventoryDocument> ReadDocumentsFromDb()
         {
@@ -491,6 +491,7 @@ namespace BranoNo.Services.OnLine
                 OnUpdaterStatusChanged(OperationStatusObject);
                 ResetOperationStatusObject();
             }
+            ResetOperationStatusObject();
             return invDocs;
         }
 
