@@ -16,7 +16,7 @@ namespace BranoNo.Tests.Jobs
         WebApplication server;
         string url;
 
-        void Serve(int products)
+        void Serve(int products, Action<WebApplication> before = null)
         {
             File.WriteAllLines($"{data}/products.csv", new[] { "Barcode;Name;PricePurchase;PriceSell;QtyStock;Index;Unit;Divisor;Grammage" }
                 .Concat(Enumerable.Range(0, products).Select(i => $"59{i:D11};Produkt {i};{i % 50},10;{i % 50 + 1},99;{i % 7};IDX{i};szt;1;100 g")));
@@ -24,6 +24,7 @@ namespace BranoNo.Tests.Jobs
             File.WriteAllText($"{data}/settings/info_weight_formats", "2800000000000;2;W");
             File.WriteAllText($"{data}/settings/info_device_name", "SKLEP_1");
             server = JRetailApi.Server.Create(new[] { "--urls", "http://127.0.0.1:0", "--Logging:LogLevel:Default=Warning", data });
+            before?.Invoke(server);
             server.StartAsync().Wait();
             url = server.Urls.First();
         }
@@ -113,6 +114,41 @@ namespace BranoNo.Tests.Jobs
 
             Assert.Contains("Pobieranie produktów przerwane", Until("Pobieranie produktów przerwane"));
             Assert.InRange(Products(), 1, 4999);
+        }
+
+        // A cancel that comes while the last page is stored ends with that run: the next download runs in full.
+        [Fact]
+        public void CancelDuringTheLastPageLeavesTheNextDownload()
+        {
+            Serve(1000);
+            App.Fresh();
+            Configure(url);
+            Assert.Contains("Oczekiwanie na wynik", App.Do("tap btn_synchro", "tap btnStockUpdate", "tap btn_CancelRequest", "screen"));
+            Assert.Contains("Pobieranie produktów zakończone", Until("Liczba produktów:"));
+
+            App.Do("tap btnStockUpdate");
+            Assert.Contains("Pobieranie produktów zakończone", Until("Liczba produktów:"));
+        }
+
+        // Products removed on the server during a download: the page after the last one comes back empty, and the download ends.
+        [Fact]
+        public void ProductsRemovedOnTheServerDuringADownloadEndIt()
+        {
+            Serve(2500, app => app.Use(async (context, next) =>
+            {
+                if (context.Request.Query["page"] == "2")
+                {
+                    File.WriteAllLines($"{data}/products.csv", File.ReadAllLines($"{data}/products.csv").Take(1001));
+                    await new HttpClient().PostAsync(url + "/import", null);
+                }
+                await next();
+            }));
+            App.Fresh();
+            Configure(url);
+            App.Do("tap btn_synchro", "tap btnStockUpdate");
+
+            Assert.Contains("Pobieranie produktów zakończone\\nLiczba produktów: 1000", Until("Liczba produktów:"));
+            Assert.Equal(1000L, Products());
         }
 
         [Fact]

@@ -67,8 +67,8 @@ namespace BranoNo.Services.OnLine
         private static SQLiteHelper _currentDbHelper;
         private static bool _productUpdateIsRunning;
         /// <summary>
-        /// Cleared again inside the download loop once the request has been seen, so a request
-        /// applies to one run only.
+        /// Cleared again inside the download loop once the request has been seen, and at the end
+        /// of every run, so a request applies to one run only.
         /// </summary>
         private static bool _cancelProductDownload;
 
@@ -349,8 +349,8 @@ namespace BranoNo.Services.OnLine
 
                         // On the first page the remaining count is the total minus this page.
                         // Later pages subtract their own count. For example, a total of 2500 with
-                        // 1000 per page leaves 1500, then 500, then 0. An empty page after the
-                        // first leaves the count unchanged, which keeps the loop going.
+                        // 1000 per page leaves 1500, then 500, then 0. An empty page leaves the
+                        // count unchanged and ends the loop below, as the server has no more.
                         leftToDownload = (cycleCounter != 1) ? leftToDownload -= resultNext.Items.Count : leftToDownload = resultNext.Length - resultNext.Items.Count;
                         // Counts both new and replaced rows as inserted.
                         totalInsertedRecords += resultOk + resultFault;
@@ -360,6 +360,10 @@ namespace BranoNo.Services.OnLine
                         eventMessageObject.InsertedToDbAmount = totalInsertedRecords;
                         OnDownloadStatusChanged(eventMessageObject);
 
+                        if (resultNext.Items.Count == 0)
+                        {
+                            break;
+                        }
                         ++cycleCounter;
                     } while (leftToDownload > 0);
 
@@ -390,8 +394,10 @@ namespace BranoNo.Services.OnLine
                 }
                 finally
                 {
-                    // Always runs, so a failed or cancelled run still frees the guard. The shared
-                    // object is replaced, so holders of the old one keep the final state.
+                    // Always runs, so a failed or cancelled run still frees the guard and drops a
+                    // cancel request that came too late. The shared object is replaced, so holders
+                    // of the old one keep the final state.
+                    SetRequestCancelProductDownload(false);
                     ProductUpdateIsRunning = false;
                     ResetEventMessageObject();
                 }
@@ -474,6 +480,7 @@ namespace BranoNo.Services.OnLine
             }
             finally
             {
+                SetRequestCancelProductDownload(false);
                 ProductUpdateIsRunning = false;
                 ResetEventMessageObject();
             }
