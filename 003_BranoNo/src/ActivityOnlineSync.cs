@@ -63,6 +63,17 @@ namespace BranoNo
         }
 
         /// <summary>
+        /// The updaters' events are static, so the handlers attached in OnCreate are removed here.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            LocalDbOnlineUpdater.DownloadStatusChanged -= StockDownloadedEventHandler;
+            LocalDbOnlineUpdater.SettingsUpdateStatusChanged -= SettingsDownloadEventHandler;
+            DocumentToApiTransmitter.DocumentUpdaterStatusChanged -= DocumentsOperationIndicator;
+            base.OnDestroy();
+        }
+
+        /// <summary>
         /// Back is blocked while buttons are disabled, so the user cannot leave in the middle of a
         /// server import or an accelerated download.
         /// </summary>
@@ -119,7 +130,7 @@ namespace BranoNo
         void AttachEventHandlers()
         {
             // These are static events on the updaters, so handlers keep this activity referenced
-            // after it closes; nothing here unsubscribes them.
+            // until OnDestroy unsubscribes them.
             LocalDbOnlineUpdater.DownloadStatusChanged += StockDownloadedEventHandler;
             LocalDbOnlineUpdater.SettingsUpdateStatusChanged += SettingsDownloadEventHandler;
             DocumentToApiTransmitter.DocumentUpdaterStatusChanged += DocumentsOperationIndicator;
