@@ -157,7 +157,7 @@ namespace JWeightBarcode
             {
                 throw new Exception("Code is null in " + weighterCodeDefinition.CodeFormat);
             }
-            if (string.IsNullOrEmpty(weighterCodeDefinition.WeightOrPrice.Value))
+            if (string.IsNullOrEmpty(weighterCodeDefinition.WeightOrPrice?.Value))
             {
                 throw new Exception("Weight or Price is null in " + weighterCodeDefinition.CodeFormat);
             }
