@@ -39,6 +39,12 @@ namespace BranoNo
             this.UpdateOut();
         }
 
+        protected override void OnRestart()
+        {
+            base.OnRestart();
+            this.UpdateIn();
+        }
+
         protected override void OnCreate(Bundle bundle)
         {
             this.UpdateIn();

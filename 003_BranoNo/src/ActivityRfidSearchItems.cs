@@ -119,8 +119,6 @@ namespace BranoNo
                 ShowKeyboard(txtSearch);
             };
 
-            txtTransmitPowerIndex.TextChanged += TxtTransmitPowerIndex_TextChanged;
-
             localMessage = new Utilities.Message(this);
 
             btnBack.Click += delegate
@@ -243,6 +241,7 @@ namespace BranoNo
             lv = FindViewById<ListView>(Resource.Id.lv);
             txtSearch = FindViewById<EditText>(Resource.Id.txtSearch);
             txtTransmitPowerIndex = FindViewById<EditText>(Resource.Id.txtTransmitPowerIndex);
+            txtTransmitPowerIndex.TextChanged += TxtTransmitPowerIndex_TextChanged;
             // On other devices the field is filled here, which already triggers TextChanged and
             // applies the power.
             if (RfidProvider.RfidDeviceType != RfidReader.RfidDeviceTypes.RFD8500)
@@ -309,9 +308,9 @@ namespace BranoNo
         private void Close(Android.App.Result result)
         {
             UpdateOut();
-            Dispose();
             SetResult(result);
             Finish();
+            Dispose();
         }
 
         private async void RunSkanerAsync()
@@ -978,6 +977,7 @@ namespace BranoNo
         {
             try
             {
+                RfidProvider?.Dispose();
                 RfidProvider = new RfidReader.ZebraRfidProvider();
                 RfidProvider.Connect();
             }
@@ -1025,14 +1025,18 @@ namespace BranoNo
 
         /// <summary>
         /// Disposing the activity also disconnects and disposes the shared static provider. The
-        /// next instance reconnects it in RfidInit.
+        /// next instance reconnects it in RfidInit. The finalizer leaves the provider alone, since
+        /// by then it may belong to a newer instance.
         /// </summary>
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
-            UpdateOut();
-            RfidProvider.Disconnect();
-            RfidProvider.Dispose();
+            if (disposing)
+            {
+                UpdateOut();
+                RfidProvider.Disconnect();
+                RfidProvider.Dispose();
+            }
         }
     }
 }

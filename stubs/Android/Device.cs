@@ -90,6 +90,7 @@ namespace AndroidStandIn
                     "scan" => Set(() => scans.Enqueue(rest)),
                     "pick" => Set(() => picks.Enqueue(rest)),
                     "camera" => Set(() => CameraCancels = rest == "cancel"),
+                    "home" => Set(() => Activities.External(() => 0).Wait()),
                     "bt" => Set(() => File.AppendAllText(PrinterFile(rest), "")) + "printer " + rest + " paired; what it is sent is in " + PrinterFile(rest),
                     _ when handler != null => handler(rest),
                     _ => UiThread.Invoke(() => OnUi(verb, rest)),

@@ -89,6 +89,26 @@ namespace BranoNo.Tests.Jobs
         }
 
         [Fact]
+        public void LocateGoesOnAfterTheAppWasAway()
+        {
+            Setup();
+            App.Do("tap btn_rfidInwentory");
+            Read($"{Milk1} E2001");
+            App.Do("longitem lv 0", "home", "rfid press");
+
+            Assert.Contains("txtRfidRss EditText \"83\"", App.Do($"rfid tag {Milk1} - -40", "screen", "rfid release"));
+        }
+
+        [Fact]
+        public void TheStoredPowerIsSetOnTheReaderWhenTheScreenOpens()
+        {
+            Setup();
+            App.Do("tap btn_rfidInwentory", "type txtTransmitPowerIndex 150", "tap btnBack", "tap btn_rfidInwentory");
+
+            Assert.Equal(150, ActivityRfidSearchItems.RfidProvider.GetTransmitPowerIndex());
+        }
+
+        [Fact]
         public void EpcPrefixFilterAndRepeatedTagCountedOnce()
         {
             Setup();
