@@ -199,10 +199,10 @@ namespace BranoNo
         {
             var processeReadStatus = local_ImportExportFromFile.importResult.importService.GetReadProcessStatus();
 
-            // System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread. The
-            // three values are the counters from the import service's read status, separated by
-            // slashes.
-            progressDialog.SetMessage($"{processeReadStatus.Item1} / {processeReadStatus.Item2} / {processeReadStatus.Item3}");
+            // System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread, so the
+            // message is set on the UI thread. The three values are the counters from the import
+            // service's read status, separated by slashes.
+            RunOnUiThread(() => progressDialog.SetMessage($"{processeReadStatus.Item1} / {processeReadStatus.Item2} / {processeReadStatus.Item3}"));
 
         }
 
@@ -364,6 +364,7 @@ namespace BranoNo
                 // This is null if the exception came before the first ProcessRead showed a dialog.
                 if (progressDialog != null)
                     progressDialog.Dismiss();
+                progressDialog_timer?.Stop();
 
                 if (isDialogModeForCysatixFtp == false)
                 {
@@ -373,7 +374,7 @@ namespace BranoNo
                 {
                     // On failure no stamp is stored, but the FTP flag is still cleared when the
                     // dialog is confirmed, so the next FTP sync is not blocked.
-                    localMessage.ShowMessageWithMoreAndAction(msgImport + msgInsert + msgSFTPorFTPtimeStemp, msgImportErrors + msgInsertErrors,
+                    localMessage.ShowMessageWithMoreAndAction(ex.Message + Environment.NewLine + msgImport + msgInsert + msgSFTPorFTPtimeStemp, msgImportErrors + msgInsertErrors,
                                                                 new EventHandler<Android.Content.DialogClickEventArgs>( // metoda anonimiwa dla CYSATIX FTP
                                                                 async (sender, args) =>
                                                                 {
@@ -474,6 +475,7 @@ namespace BranoNo
             {
                 if (progressDialog != null)
                     progressDialog.Dismiss();
+                progressDialog_timer?.Stop();
 
                 localMessage.ShowMessageWithMore(msgImportDemo + ex.Message + Environment.NewLine + msgInsert + msgImport, msgImportErrors + msgInsertErrors, true);
             }

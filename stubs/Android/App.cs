@@ -128,7 +128,12 @@ namespace Android.App
             new SortedDictionary<int, (string, EventHandler<DialogClickEventArgs>)>();
         protected AlertDialog(Context context) : base(context) { }
         public void SetTitle(string t) { title = t; }
-        public void SetMessage(string m) { message = m; }
+        // As on Android, a shown dialog's views may be touched only on the UI thread.
+        public void SetMessage(string m)
+        {
+            if (!UiThread.OnThread && Dialogs.IsOpen(this)) throw new InvalidOperationException("Only the original thread that created a view hierarchy can touch its views.");
+            message = m;
+        }
         internal override void Print(System.Text.StringBuilder sb) => Screen.PrintDialog(this, sb);
         internal void Press(int which)
         {

@@ -269,6 +269,7 @@ namespace AndroidStandIn
         static readonly List<Dialog> open = new List<Dialog>();
         internal static void Show(Dialog d) { lock (open) { d.owner ??= Activities.Top; open.Remove(d); open.Add(d); } }
         internal static void Close(Dialog d) { lock (open) open.Remove(d); }
+        internal static bool IsOpen(Dialog d) { lock (open) return open.Contains(d); }
         internal static void Drop(Activity a) { lock (open) open.RemoveAll(d => d.owner == a); }
         internal static void Clear() { lock (open) open.Clear(); }
         internal static Dialog Current { get { lock (open) return open.LastOrDefault(d => d.owner == Activities.Top); } }

@@ -122,6 +122,39 @@ namespace BranoNo.Tests.Jobs
         }
 
         [Fact]
+        public void ALongReadShowsItsProgress()
+        {
+            App.Fresh();
+            File.WriteAllLines($"{App.Download}/big.csv", Enumerable.Range(0, 400000).Select(i => $"59{i:D11};Produkt {i};1,00;2,50;3;I{i};szt;1;1 kg")
+                .Prepend("Kod;Nazwa;Zakup;Sprzedaz;Stan;Indeks;Jm;Dzielnik;Gramatura"));
+            App.Do("tap btn_synchro_file", $"pick {App.Download}/big.csv", "tap btnImpProdFromCSV");
+            string screen = "";
+            for (int i = 0; i < 100 && !screen.Contains(" / 0 / 400000") && !screen.Contains("Błędy"); i++, Thread.Sleep(100))
+                screen = App.Screen();
+            App.Do("wait");
+
+            Assert.Contains(" / 0 / 400000", screen);
+        }
+
+        // An automatic import from FTP, started as the label screen starts it, whose file is gone.
+        [Fact]
+        public void AFailedFtpImportNamesTheCause()
+        {
+            App.Fresh();
+            BranoNo.Configuration.Parametry.FtpProductsFileName = "produkty.csv";
+            UiThread.Invoke(() =>
+            {
+                var intent = new Intent(Application.Context, typeof(ActivityFileSync));
+                intent.PutExtra("CmdFtpPublicStamp", "produkty.csv 2024-05-01");
+                intent.PutExtra("CmdFtpFileName", "produkty.csv");
+                Application.Context.StartActivity(intent);
+                return 0;
+            });
+
+            Assert.Contains("(err080)", App.Do("wait", "screen"));
+        }
+
+        [Fact]
         public void TheCsvLayoutScreenEditsTheLayoutTheImportUses()
         {
             App.Fresh();
