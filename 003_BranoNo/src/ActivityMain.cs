@@ -111,7 +111,7 @@ namespace BranoNo
                     alert.SetCancelable(false)
                         .SetPositiveButton(Resource.String.app_text_OK_button, delegate
                     {
-                        if (userdata.Text == "3214")
+                        if (userdata.Text == Parametry.Par0_haslo_kierownika)
                         {   // tak to kierownik
                             Parametry.Par0_kierownik = true;
                             komunikat = "";
@@ -340,6 +340,12 @@ namespace BranoNo
         {
             base.OnPause();
             activityFirstRun = false;
+        }
+
+        protected override void OnDestroy()
+        {
+            LocalDbOnlineUpdater.DownloadStatusChanged -= LocalDbOnlineUpdaterDownloadStatusChanged;
+            base.OnDestroy();
         }
 
         public override void OnBackPressed()

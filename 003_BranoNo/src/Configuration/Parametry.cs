@@ -379,6 +379,7 @@ namespace BranoNo.Configuration
         public static bool Par0_demo1_zdjecia = true;
         public static int Par0_demo1_zdjecia_ilosc_odczytow = 0;
         public static bool Par0_kierownik = false;
+        public static string Par0_haslo_kierownika = "3214";
         public static string Par0_JMI_wersja_programu = "";
         public static string Par0_serial = "";
         public static string Par0_key = "";
@@ -627,10 +628,9 @@ namespace BranoNo.Configuration
                                 Par0_key = str;
                                 break;
                             case 4:
-                                // On "0" only the default is cleared and the sort flag set at the
-                                // start is left alone. On any other value the sort flag is copied
-                                // from the default. A value other than "0" or "1" leaves the
-                                // default unchanged.
+                                // "0" clears the default and "1" sets it. A value other than "0" or
+                                // "1" leaves the default unchanged. The sort flag is then copied
+                                // from the default.
                                 if (str == "0")
                                 {
                                     Par07_sortujpoodczycie_default = false;
@@ -639,9 +639,9 @@ namespace BranoNo.Configuration
                                 {
                                     if (str == "1")
                                         Par07_sortujpoodczycie_default = true;
-
-                                    Parametry.SortingDocPosLastScanOnTopInExportApiOrFile = Par07_sortujpoodczycie_default;
                                 }
+
+                                Parametry.SortingDocPosLastScanOnTopInExportApiOrFile = Par07_sortujpoodczycie_default;
                                 break;
                             case 5:
                                 if (str == "0")
@@ -824,11 +824,14 @@ namespace BranoNo.Configuration
                             case 47:
                                 Parametry.Par514_ExpiryDayAlert_GS128 = string.IsNullOrEmpty(str) ? 0 : Convert.ToInt32(str);
                                 break;
+                            case 48:
+                                Parametry.Par0_haslo_kierownika = str;
+                                break;
 
                         }
                     }
 
-                    // iLine counts every line read, including lines past 47 that match no case, so
+                    // iLine counts every line read, including lines past 48 that match no case, so
                     // the message can report more lines than there are settings.
                     resultComunicat = $"Odczytano ( {iLine} ) parametrów";
                 }
@@ -1029,6 +1032,7 @@ namespace BranoNo.Configuration
                     writer.WriteLine($"{Parametry.Par513_LabelSaleInUse}");
                     writer.WriteLine(Parametry.Par514_Analyze_GS128_In_Veryfication ? "1" : "0");
                     writer.WriteLine($"{Parametry.Par514_ExpiryDayAlert_GS128}");
+                    writer.WriteLine(Parametry.Par0_haslo_kierownika);
                 }
 
                 resultComunicat = "Zapisano parametry";
