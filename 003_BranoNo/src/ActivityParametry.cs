@@ -1202,8 +1202,9 @@ namespace BranoNo
 
                 var request = new HttpRequestMessage(HttpMethod.Get, my_website);
                 HttpResponseMessage response = await webClient.SendAsync(request);
+                response.EnsureSuccessStatusCode();
 
-                string result = await response.Content.ReadAsStringAsync(); // pobieram zawartość wersja.txt z serwera
+                string result = (await response.Content.ReadAsStringAsync()).Trim(); // pobieram zawartość wersja.txt z serwera
                 
                 if (result.ToString() == BranoNo.Configuration.Parametry.Par0_JMI_wersja_programu)
                     {

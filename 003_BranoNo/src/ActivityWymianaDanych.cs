@@ -174,12 +174,18 @@ namespace BranoNo
             if (btnPrzerwij.Enabled == true)
             {
                 t.Stop();
-                KopiujZDwonload();
-                Finish();
+                if (KopiujZDwonload())
+                    Finish();
             }
         }
 
-        void KopiujZDwonload()
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            t.Stop();
+        }
+
+        bool KopiujZDwonload()
         {
             string msg = "";
             string msg_wynik = "";
@@ -273,11 +279,12 @@ namespace BranoNo
                 alert.SetMessage(msg);
                 alert.SetCancelable(false);
                 alert.SetPositiveButton(this.GetString(Resource.String.save_butt_ok), (sender, args) => {
-                    return;
+                    Finish();
                 });
                 Dialog dialog = alert.Create();
                 dialog.Show();
             }
+            return msg == "";
         }
 
         void KopiujDoDwonload()

@@ -48,7 +48,7 @@ namespace BranoNo.Utilities
 			{
 				// The neutral button opens the detail text in a second dialog. Text beyond 49,999
 				// characters is cut off.
-				if (komunikat2.Length < 50000) this.ShowMessage(komunikat2 ?? "", true);
+				if ((komunikat2 ?? "").Length < 50000) this.ShowMessage(komunikat2 ?? "", true);
 				else this.ShowMessage(komunikat2.Substring(0, 49999) ?? "", true);
 			});
 			Dialog z = alert.Create();
@@ -68,7 +68,7 @@ namespace BranoNo.Utilities
 			alert.SetPositiveButton(this.context.GetString(2131755461), (sender, args) => { IsShow = false; actionAfterOk.Invoke(sender, args); });
 			alert.SetNeutralButton(2131755088, (sender, args) =>
 			{
-				if (komunikat2.Length < 50000) this.ShowMessage(komunikat2 ?? "", true);
+				if ((komunikat2 ?? "").Length < 50000) this.ShowMessage(komunikat2 ?? "", true);
 				else this.ShowMessage(komunikat2.Substring(0, 49999) ?? "", true);
 			});
 			Dialog z = alert.Create();
