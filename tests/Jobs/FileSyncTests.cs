@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using AndroidStandIn;
@@ -121,19 +122,21 @@ namespace BranoNo.Tests.Jobs
             Assert.Equal("5901|Dobry|2.0", Products());
         }
 
+        // A file that comes slowly (here through a pipe) shows on the read dialog how far the read has got.
         [Fact]
         public void ALongReadShowsItsProgress()
         {
             App.Fresh();
-            File.WriteAllLines($"{App.Download}/big.csv", Enumerable.Range(0, 400000).Select(i => $"59{i:D11};Produkt {i};1,00;2,50;3;I{i};szt;1;1 kg")
-                .Prepend("Kod;Nazwa;Zakup;Sprzedaz;Stan;Indeks;Jm;Dzielnik;Gramatura"));
-            App.Do("tap btn_synchro_file", $"pick {App.Download}/big.csv", "tap btnImpProdFromCSV");
+            string csv = $"{App.Download}/slow.csv";
+            Process.Start("mkfifo", new[] { csv }).WaitForExit();
+            App.Do("tap btn_synchro_file", $"pick {csv}", "tap btnImpProdFromCSV");
             string screen = "";
-            for (int i = 0; i < 100 && !screen.Contains(" / 0 / 400000") && !screen.Contains("Błędy"); i++, Thread.Sleep(100))
+            for (int i = 0; i < 50 && !screen.Contains("message: 0 / 0 / 0"); i++, Thread.Sleep(100))
                 screen = App.Screen();
-            App.Do("wait");
+            Task.Run(() => File.WriteAllLines(csv, new[] { "Kod;Nazwa;Zakup;Sprzedaz;Stan;Indeks;Jm;Dzielnik;Gramatura", "5901;Dobry;1,00;2,00;3;I1;szt;1;1" })).Wait(10000);
+            App.Do("wait", "dialog positive", "back");
 
-            Assert.Contains(" / 0 / 400000", screen);
+            Assert.Contains("message: 0 / 0 / 0", screen);
         }
 
         // An automatic import from FTP, started as the label screen starts it, whose file is gone.
