@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using AndroidStandIn;
@@ -119,6 +120,41 @@ namespace BranoNo.Tests.Jobs
             Assert.Contains("Błędy: 1", summary);
             Assert.Contains("Line: 5902;Zly;abc", summary);
             Assert.Equal("5901|Dobry|2.0", Products());
+        }
+
+        // A file that comes slowly (here through a pipe) shows on the read dialog how far the read has got.
+        [Fact]
+        public void ALongReadShowsItsProgress()
+        {
+            App.Fresh();
+            string csv = $"{App.Download}/slow.csv";
+            Process.Start("mkfifo", new[] { csv }).WaitForExit();
+            App.Do("tap btn_synchro_file", $"pick {csv}", "tap btnImpProdFromCSV");
+            string screen = "";
+            for (int i = 0; i < 50 && !screen.Contains("message: 0 / 0 / 0"); i++, Thread.Sleep(100))
+                screen = App.Screen();
+            Task.Run(() => File.WriteAllLines(csv, new[] { "Kod;Nazwa;Zakup;Sprzedaz;Stan;Indeks;Jm;Dzielnik;Gramatura", "5901;Dobry;1,00;2,00;3;I1;szt;1;1" })).Wait(10000);
+            App.Do("wait", "dialog positive", "back");
+
+            Assert.Contains("message: 0 / 0 / 0", screen);
+        }
+
+        // An automatic import from FTP, started as the label screen starts it, whose file is gone.
+        [Fact]
+        public void AFailedFtpImportNamesTheCause()
+        {
+            App.Fresh();
+            BranoNo.Configuration.Parametry.FtpProductsFileName = "produkty.csv";
+            UiThread.Invoke(() =>
+            {
+                var intent = new Intent(Application.Context, typeof(ActivityFileSync));
+                intent.PutExtra("CmdFtpPublicStamp", "produkty.csv 2024-05-01");
+                intent.PutExtra("CmdFtpFileName", "produkty.csv");
+                Application.Context.StartActivity(intent);
+                return 0;
+            });
+
+            Assert.Contains("(err080)", App.Do("wait", "screen"));
         }
 
         [Fact]
