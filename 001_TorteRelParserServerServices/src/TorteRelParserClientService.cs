@@ -37,7 +37,7 @@ namespace TorteRel.Parser.Client.Services
                     using (ICryptoTransform cTransform = tripleDESCryptoServiceProvider.CreateDecryptor())
                     {
                         byte[] toDecryptArray = Convert.FromBase64String(cipher);
-                        return UTF8Encoding.UTF8.GetString(cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length));
+                        return Encoding.UTF8.GetString(cTransform.TransformFinalBlock(toDecryptArray, 0, toDecryptArray.Length));
                     }
                 }
             }

@@ -27,31 +27,24 @@ namespace TorteRel.Parser.Server.Services
         /// <summary>
         /// Encrypt a string.
         /// </summary>
-        /// <param name="cipher">String to be encrypted</param>
+        /// <param name="plainText">String to be encrypted</param>
         /// <returns>Encrypted string</returns>
-        public string Encrypt(string cipher)
+        public string Encrypt(string plainText)
         {
-            try
+            using (MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider())
             {
-                using (MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider())
+                using (TripleDESCryptoServiceProvider tripleDESCryptoServiceProvider = new TripleDESCryptoServiceProvider())
                 {
-                    using (TripleDESCryptoServiceProvider tripleDESCryptoServiceProvider = new TripleDESCryptoServiceProvider())
-                    {
-                        tripleDESCryptoServiceProvider.Key =  md5.ComputeHash(Encoding.UTF8.GetBytes(_hash));
-                        tripleDESCryptoServiceProvider.Mode = CipherMode.ECB;
-                        tripleDESCryptoServiceProvider.Padding = PaddingMode.PKCS7;
+                    tripleDESCryptoServiceProvider.Key =  md5.ComputeHash(Encoding.UTF8.GetBytes(_hash));
+                    tripleDESCryptoServiceProvider.Mode = CipherMode.ECB;
+                    tripleDESCryptoServiceProvider.Padding = PaddingMode.PKCS7;
 
-                        using (ICryptoTransform cTransform = tripleDESCryptoServiceProvider.CreateEncryptor())
-                        {
-                            byte[] toEncryptArray = UTF8Encoding.UTF8.GetBytes(cipher);
-                            return Convert.ToBase64String(cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length));
-                        }
+                    using (ICryptoTransform cTransform = tripleDESCryptoServiceProvider.CreateEncryptor())
+                    {
+                        byte[] toEncryptArray = Encoding.UTF8.GetBytes(plainText);
+                        return Convert.ToBase64String(cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length));
                     }
                 }
-            }
-            catch (Exception)
-            {
-                throw;
             }
         }
         #endregion    
