@@ -2,7 +2,7 @@ using System;
 
 namespace JCsvParseFieldNo.Models
 {
-    public class IgnoreIfNotExistAttribute : System.Attribute
+    public class IgnoreIfNotExistAttribute : Attribute
     {
         public bool IgnoreIfNotExist;
         /// <summary>

@@ -1,5 +1,4 @@
 using JCsvParseFieldNo.Models;
-using JCsvParseFieldNo.Services;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,7 +20,7 @@ public class ListFromFile<T>
     public bool IsHeaderLine;
     // List of the field index to search.
     // The index of the field is relative to the complete line our array.
-    public List<JCsvParseFieldNo.Models.FieldInFile> FieldsList;
+    public List<FieldInFile> FieldsList;
     // List of items who will contain the file lines
     public List<string> LineList;
 
@@ -34,7 +33,7 @@ public class ListFromFile<T>
     public string CommaCharOK;
     public string CommaCharNOOK;
 
-    public ListFromFile(List<JCsvParseFieldNo.Models.FieldInFile> fieldsList, string fileName, string charSplit)
+    public ListFromFile(List<FieldInFile> fieldsList, string fileName, string charSplit)
     {
         CheckCommaChar();
         FileName = fileName;
@@ -70,7 +69,7 @@ public class ListFromFile<T>
     /// Returns default(T) for an empty line or any failure; a failure also adds one entry to
     /// Errors.
     /// </summary>
-    private T LineToObject<T>(string line)
+    private T LineToObject(string line)
     {
         T item = (T)Activator.CreateInstance(typeof(T));
         string value = string.Empty;
@@ -134,7 +133,7 @@ public class ListFromFile<T>
                                 if (item_type == typeof(Decimal) || item_type == typeof(float) || item_type == typeof(double))
                                 {
                                     if (item_type == typeof(Decimal))
-                                        propertyInfo.SetValue(item, ((Decimal)(vFinal) / (Decimal)(field.Divisor)));
+                                        propertyInfo.SetValue(item, ((Decimal)(vFinal) / field.Divisor));
                                     else if (item_type == typeof(float))
                                         propertyInfo.SetValue(item, ((float)(vFinal) / field.Divisor));
                                     else if (item_type == typeof(double))
@@ -182,7 +181,7 @@ public class ListFromFile<T>
         GetLineList();
         foreach (string line in LineList)
         {
-            T item = LineToObject<T>(line);
+            T item = LineToObject(line);
             if (item != null)
             {
                 list_result.Add(item);
@@ -197,7 +196,7 @@ public class ListFromFile<T>
     private void GetLineList()
     {
         // Reads the whole file into memory at once.
-        LineList = File.ReadAllLines(FileName).ToList<string>();
+        LineList = File.ReadAllLines(FileName).ToList();
         if (this.IsHeaderLine)
             if (LineList?.Count > 0)
                 LineList.RemoveAt(0);
