@@ -1,6 +1,4 @@
-using MelviNex.Models;
 using System.Collections.Generic;
-using MelviNex.Interface;
 
 namespace MelviNex.Interface
 {

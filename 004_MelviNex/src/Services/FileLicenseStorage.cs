@@ -23,9 +23,9 @@ namespace MelviNex.Services
 
         public bool SaveLicenseForCustomerAndProject(string inputlicense)
         {
-            string licenseForCcustomerAndProject = null;
+            string licenseForCustomerAndProject = null;
             int numbering = 0;
-            List<string> licensesForCcustomerAndProject = null;
+            List<string> licensesForCustomerAndProject = null;
             LicenseParser licenseParser = new LicenseParser();
             string licenseDirectory = ConfigDirectory._LicenseDirectory;
             string path = "";
@@ -36,8 +36,8 @@ namespace MelviNex.Services
                     _licenseFolderName = createLicenseFolder(licenseDirectory);
                     LicenseObject licenseInfo = licenseParser.CheckLicense(inputlicense);
                     path = createPathFolder(licenseDirectory, _licenseFolderName);
-                    licensesForCcustomerAndProject = getLicensesPathFiles(path, licenseInfo.CustomerName, licenseInfo.ProjectName);
-                    if (licensesForCcustomerAndProject == null || licensesForCcustomerAndProject.Count() == 0)
+                    licensesForCustomerAndProject = getLicensesPathFiles(path, licenseInfo.CustomerName, licenseInfo.ProjectName);
+                    if (licensesForCustomerAndProject == null || licensesForCustomerAndProject.Count() == 0)
                     {
                         numbering = 1;
                         path = createPathFile(licenseDirectory, _licenseFolderName,
@@ -47,15 +47,15 @@ namespace MelviNex.Services
                     }
                     else
                     {
-                        foreach (string licensePathFile in licensesForCcustomerAndProject)
+                        foreach (string licensePathFile in licensesForCustomerAndProject)
                         {
                             if (File.Exists(licensePathFile))
                             {
-                                licenseForCcustomerAndProject = getLicenseForCustomerAndProject(licensePathFile);
-                                if (!(string.IsNullOrEmpty(licenseForCcustomerAndProject)))
+                                licenseForCustomerAndProject = getLicenseForCustomerAndProject(licensePathFile);
+                                if (!(string.IsNullOrEmpty(licenseForCustomerAndProject)))
                                 {
                                     LicenseObject licenseInfoFromFile =
-                                        licenseParser.CheckLicense(licenseForCcustomerAndProject);
+                                        licenseParser.CheckLicense(licenseForCustomerAndProject);
                                     if (licenseInfo.DeviceId == licenseInfoFromFile.DeviceId
                                         && licenseInfoFromFile.ModuleCode == licenseInfo.ModuleCode)
                                     {
@@ -66,7 +66,7 @@ namespace MelviNex.Services
                             }
                         }
 
-                        numbering = licensesForCcustomerAndProject.Count() + 1;
+                        numbering = licensesForCustomerAndProject.Count() + 1;
                         path = createPathFile(licenseDirectory, _licenseFolderName,
                                               concatLicenseFileName(numbering.ToString(), licenseInfo.CustomerName,
                                                   licenseInfo.ProjectName));
@@ -86,7 +86,7 @@ namespace MelviNex.Services
 
         public bool SaveLicense(string inputlicense)
         {
-            string licenseFromFile = null;
+            string licenseFilePath = null;
             LicenseParser licenseParser = new LicenseParser();
             string licenseDirectory = ConfigDirectory._LicenseDirectory;
             string path = "";
@@ -97,18 +97,18 @@ namespace MelviNex.Services
                     _licenseFolderName = createLicenseFolder(licenseDirectory);
                     LicenseObject licenseInfo = licenseParser.CheckLicense(inputlicense);
                     path = createPathFolder(licenseDirectory, _licenseFolderName);
-                    licenseFromFile = getLicensesPathFiles(path).FirstOrDefault();
+                    licenseFilePath = getLicensesPathFiles(path).FirstOrDefault();
 
                     path = createPathFile(licenseDirectory, _licenseFolderName, _licenseFileName);
-                    if (string.IsNullOrEmpty(licenseFromFile))
+                    if (string.IsNullOrEmpty(licenseFilePath))
                     {
                         saveLicenseIntoFile(inputlicense, path);
                     }
                     else
                     {
-                        if (File.Exists(licenseFromFile))
+                        if (File.Exists(licenseFilePath))
                         {
-                            foreach (string licenseFileToCheck in getLicensesList(licenseFromFile))
+                            foreach (string licenseFileToCheck in getLicensesList(licenseFilePath))
                             {
                                 if (!(string.IsNullOrEmpty(licenseFileToCheck)))
                                 {
@@ -142,7 +142,7 @@ namespace MelviNex.Services
 
         public List<string> RetrieveLicenses(string customerName, string projectName)
         {
-            List<string> licensesForCcustomerAndProject = new List<string>();
+            List<string> licensesForCustomerAndProject = new List<string>();
             List<string> licensesPathFiles = null;
             try
             {
@@ -159,7 +159,7 @@ namespace MelviNex.Services
                             string customerProjectTmp = getLicenseForCustomerAndProject(licensePathFile);
                             if (!(String.IsNullOrEmpty(customerProjectTmp)))
                             {
-                                licensesForCcustomerAndProject.Add(customerProjectTmp);
+                                licensesForCustomerAndProject.Add(customerProjectTmp);
                             }
 
                         }
@@ -172,24 +172,24 @@ namespace MelviNex.Services
                 throw;
             }
 
-            return licensesForCcustomerAndProject;
+            return licensesForCustomerAndProject;
         }
 
         public List<string> RetrieveAllLicenses()
         {
-            List<string> licensesForCcustomerAndProject =
+            List<string> allLicenses =
                 new List<string>();
-            string licenseFromFile = null;
+            string licenseFilePath = null;
             try
             {
                 string licenseDirectory = ConfigDirectory._LicenseDirectory;
                 _licenseFolderName = createLicenseFolder(licenseDirectory);
                 licenseDirectory = createPathFolder(licenseDirectory, _licenseFolderName);
-                licenseFromFile = getLicensesPathFiles(licenseDirectory).FirstOrDefault();
+                licenseFilePath = getLicensesPathFiles(licenseDirectory).FirstOrDefault();
 
-                if (File.Exists(licenseFromFile))
+                if (File.Exists(licenseFilePath))
                 {
-                    licensesForCcustomerAndProject = getLicensesList(licenseFromFile);
+                    allLicenses = getLicensesList(licenseFilePath);
                 }
             }
             catch (Exception)
@@ -197,7 +197,7 @@ namespace MelviNex.Services
                 throw;
             }
 
-            return licensesForCcustomerAndProject;
+            return allLicenses;
         }
 
         private void saveLicenseIntoFileRowAfterRow(string license, string path)

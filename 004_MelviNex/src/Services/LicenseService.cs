@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Security.Cryptography;
 using MelviNex.Interface;
 using MelviNex.Models;
 using RestSharp;
