@@ -201,7 +201,7 @@ namespace JWeightBarcode
 
             // Convert.ToInt32 throws OverflowException beyond the int range, before the length
             // check below.
-            var totalWeightOrPriceInteger = Convert.ToInt32(totalWeightOrPrice) / 1;
+            var totalWeightOrPriceInteger = Convert.ToInt32(totalWeightOrPrice);
 
             // A negative value counts its minus sign toward the length.
             if (totalWeightOrPriceInteger.ToString().Length > wcd.WeightOrPrice.Length)

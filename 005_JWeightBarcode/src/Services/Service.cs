@@ -111,13 +111,13 @@ namespace JWeightBarcode.Services
 
             int check = a == 0 ? 0 : 10 - a % 10;
 
-            int value1 = check != 10 ? WeightingFactor5MinusConvert[check] : WeightingFactor5MinusConvert[0];
+            int checkDigit = check != 10 ? WeightingFactor5MinusConvert[check] : WeightingFactor5MinusConvert[0];
 
             ret.Log = new Log()
             {
                 LogType = LogType.SUCCESS,
             };
-            ret.Item = value1;
+            ret.Item = checkDigit;
             return ret;
 
         }
@@ -131,7 +131,7 @@ namespace JWeightBarcode.Services
 
             string b = value.ToString("D" + 4);
 
-            int value1 = ((WeightingFactor2Minus[Convert.ToInt32(b[0].ToString())] +
+            int checkDigit = ((WeightingFactor2Minus[Convert.ToInt32(b[0].ToString())] +
                         WeightingFactor2Minus[Convert.ToInt32(b[1].ToString())] +
                         WeightingFactor3[Convert.ToInt32(b[2].ToString())] +
                         WeightingFactor5Minus[Convert.ToInt32(b[3].ToString())]) * 3) % 10;
@@ -139,7 +139,7 @@ namespace JWeightBarcode.Services
             {
                 LogType = LogType.SUCCESS,
             };
-            ret.Item = value1;
+            ret.Item = checkDigit;
 
             return ret;
         }
