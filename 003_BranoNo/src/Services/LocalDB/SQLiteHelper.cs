@@ -299,7 +299,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
 
         // ########################################################################################
 
-        public void Update()  // pozosta�o�� do uaktualnienia bazy jre w starszych wersjach Mobile Invo
+        public void Update()  // pozostałość do uaktualnienia bazy jre w starszych wersjach Mobile Invo
         {
             try
             {
@@ -326,7 +326,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
         }
 
-        public void UpdateToVersion_54()  // pozosta�o�� do uaktualnienia bazy jre w starszych wersjach Mobile Invo
+        public void UpdateToVersion_54()  // pozostałość do uaktualnienia bazy jre w starszych wersjach Mobile Invo
         {
             try
             {
@@ -380,7 +380,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
         }
 
-        public void UpdateToVersion_510()  // pozosta�o�� do uaktualnienia bazy jre w starszych wersjach Mobile Invo
+        public void UpdateToVersion_510()  // pozostałość do uaktualnienia bazy jre w starszych wersjach Mobile Invo
         {
             try
             {
@@ -501,7 +501,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
         }
 
-        public void UpdateToVersion_5139()  // pozosta�o�� do uaktualnienia bazy jre w starszych wersjach Mobile Invo
+        public void UpdateToVersion_5139()  // pozostałość do uaktualnienia bazy jre w starszych wersjach Mobile Invo
         {
             try
             {
@@ -530,7 +530,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
         }
 
-        public void UpdateToVersion_51331()  // pozosta�o�� do uaktualnienia bazy jre w starszych wersjach Mobile Invo
+        public void UpdateToVersion_51331()  // pozostałość do uaktualnienia bazy jre w starszych wersjach Mobile Invo
         {
             try
             {
@@ -664,7 +664,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             return _izm_str;
         }
 
-        // ############################ Czyta pojedyncz� warto�� z SQLite ######################
+        // ############################ Czyta pojedynczą wartość z SQLite ######################
         public string GetSQLiteUniversal(string tmp_sql)
         {
             string _oResult = "?";
