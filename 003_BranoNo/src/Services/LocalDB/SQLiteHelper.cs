@@ -376,7 +376,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
             catch (Exception ex)
             {
-                string _eror = ex.Message;
+                string _error = ex.Message;
             }
         }
 
@@ -415,7 +415,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
             catch (Exception ex)
             {
-                string _eror = ex.Message;
+                string _error = ex.Message;
             }
         }
 
@@ -448,7 +448,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
             catch (Exception ex)
             {
-                string _eror = ex.Message;
+                string _error = ex.Message;
             }
         }
 
@@ -622,7 +622,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
 
         public int GetDocsToExportCount()
         {
-            int _izm_str = 0;
+            int _izm_count = 0;
 
             SQLiteDatabase db = this.ReadableDatabase;
 
@@ -633,13 +633,13 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             {
                 if (cursor.MoveToFirst())
                 {
-                    _izm_str = cursor.GetInt(0);
+                    _izm_count = cursor.GetInt(0);
                 }
 
                 cursor.Close();
             }
 
-            return _izm_str;
+            return _izm_count;
         }
 
         public string GetTowaryCount()
@@ -922,7 +922,7 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
             string _tmp_Index = "";
 
             float? _tmp_CenaPCMin = null;
-            float? _tmp_PricePurchasePlus = null;
+            float? _tmp_CenaPC = null;
             float? _tmp_KaucjaWartosc = null;
 
             while (cursor.MoveToNext())
@@ -957,7 +957,7 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
 
                 if (!cursor.IsNull(2))
                 {
-                    _tmp_PricePurchasePlus = cursor.GetFloat(2);
+                    _tmp_CenaPC = cursor.GetFloat(2);
                 }
 
                 if (!cursor.IsNull(13))
@@ -969,7 +969,7 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
                 {
                     KodKreskowy = _tmp_barcode,
                     Nazwa = _tmp_name,
-                    CenaPC = _tmp_PricePurchasePlus,
+                    CenaPC = _tmp_CenaPC,
                     CenaPC2 = cursor.GetFloat(3),
                     IloscPC = cursor.GetFloat(4),
                     Indeks = _tmp_Index,
@@ -1176,9 +1176,9 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
             string _tmp_CenaZaJednostke = "";
             string _tmp_Jednostka = "";
 
-            float? _tmp_PricePurchasePlus = null;
-            float? _tmp_PricePurchasePlus2 = null;
-            float? _tmp_PricePurchasePlus3 = null;
+            float? _tmp_CenaPC = null;
+            float? _tmp_CenaPC2 = null;
+            float? _tmp_IloscPC = null;
 
             while (cursor.MoveToNext())
             {
@@ -1237,17 +1237,17 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
 
                 if (!cursor.IsNull(2))
                 {
-                    _tmp_PricePurchasePlus = cursor.GetFloat(2);
+                    _tmp_CenaPC = cursor.GetFloat(2);
                 }
 
                 if (!cursor.IsNull(3))
                 {
-                    _tmp_PricePurchasePlus2 = cursor.GetFloat(3);
+                    _tmp_CenaPC2 = cursor.GetFloat(3);
                 }
 
                 if (!cursor.IsNull(4))
                 {
-                    _tmp_PricePurchasePlus3 = cursor.GetFloat(4);
+                    _tmp_IloscPC = cursor.GetFloat(4);
                 }
 
                 if (!cursor.IsNull(9))
@@ -1264,9 +1264,9 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
                 {
                     KodKreskowy = _tmp_barcode,
                     Nazwa = _tmp_name,
-                    CenaPC = _tmp_PricePurchasePlus,
-                    CenaPC2 = _tmp_PricePurchasePlus2,
-                    IloscPC = _tmp_PricePurchasePlus3,
+                    CenaPC = _tmp_CenaPC,
+                    CenaPC2 = _tmp_CenaPC2,
+                    IloscPC = _tmp_IloscPC,
                     Indeks = _tmp_Index,
                     CenaZaJednostke = _tmp_CenaZaJednostke,
                     Jednostka = _tmp_Jednostka,
@@ -2305,12 +2305,12 @@ or ? =''
             {
                 // With OnlyKnown, an empty selection throws before any transaction is opened, so
                 // nothing is written.
-                var _positionsRecintsFromBase = tags.Where(o => o.IsInBase);
-                if (_positionsRecintsFromBase == null || _positionsRecintsFromBase.Count() == 0)
+                var _positionsInBase = tags.Where(o => o.IsInBase);
+                if (_positionsInBase == null || _positionsInBase.Count() == 0)
                 {
                     throw new Exception(_ctx.GetString(Resource.String.b_brakRekordowDoZapisania));
                 }
-                _lista = _positionsRecintsFromBase.ToList();
+                _lista = _positionsInBase.ToList();
             }
 
             // SumzParser is the number of tags considered after filtering, not the number of rows
@@ -2414,12 +2414,12 @@ or ? =''
             }
             if (enumRttd == Parametry.EnumRfidTagsToDoc.OnlyKnown)
             {
-                var _positionsRecintsFromBase = tags.Where(o => o.IsInBase);
-                if (_positionsRecintsFromBase == null || _positionsRecintsFromBase.Count() == 0)
+                var _positionsInBase = tags.Where(o => o.IsInBase);
+                if (_positionsInBase == null || _positionsInBase.Count() == 0)
                 {
                     throw new Exception(_ctx.GetString(Resource.String.b_brakRekordowDoZapisania));
                 }
-                _lista = _positionsRecintsFromBase.ToList();
+                _lista = _positionsInBase.ToList();
             }
 
             SumzParser = _lista?.Count ?? 0;
@@ -2476,7 +2476,7 @@ or ? =''
 
                     var _dtNeedPosition = this.getTable2PosByDocIdAndKodKreskowy(docId, _codeInBaseOrEpc);
                     var _dtNeedRowInPosExt = this.getTable2ExtendPosByDocIdAndEpc(docId, prod.Epc);
-                    var _dtNeedRowInPosList = _document.Positions.FindAll(avt => avt.BarCode == _codeInBaseOrEpc);
+                    var _dtNeedRowInPosList = _document.Positions.FindAll(pos => pos.BarCode == _codeInBaseOrEpc);
 
                     // A tag whose EPC is already in Table2Extend for this document is skipped
                     // entirely. Re-reading the same tag therefore never adds to the count.
@@ -2501,14 +2501,14 @@ or ? =''
                         }
                         else if ((_dtNeedPosition == null || _dtNeedPosition.Count == 0) && _dtNeedRowInPosList.Count == 1)
                         {
-                            var _tempPosition = _document.Positions.FirstOrDefault(avu => avu.BarCode == _codeInBaseOrEpc);
+                            var _tempPosition = _document.Positions.FirstOrDefault(pos => pos.BarCode == _codeInBaseOrEpc);
                             _tempPosition.Amount = _tempPosition.Amount + _counterZ; // Ilość wstępna w dokumencie
                         }
                         else
                         {
                             _dtNeedPosition.MoveToFirst();
                             float _iloscAmount = _dtNeedPosition.GetFloat(_dtNeedPosition.GetColumnIndex("Ilosc"));
-                            var _tempPositionInList = _positionsToUpdate.FirstOrDefault(avv => avv.BarCode == _codeInBaseOrEpc);
+                            var _tempPositionInList = _positionsToUpdate.FirstOrDefault(pos => pos.BarCode == _codeInBaseOrEpc);
                             if (_tempPositionInList != null)
                             {
                                 _tempPositionInList.Amount = _tempPositionInList.Amount + _counterZ; // Ilość wstępna w dokumencie
