@@ -665,12 +665,11 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
         }
 
         // ############################ Czyta pojedynczą wartość z SQLite ######################
-        public string GetSQLiteUniversal(string tmp_sql)
+        public string GetSQLiteUniversal(string sql)
         {
             string _oResult = "?";
             SQLiteDatabase db = this.ReadableDatabase;
 
-            string sql = tmp_sql;
             ICursor cursor = db.RawQuery(sql, null);
             if (cursor != null)
             {
@@ -2043,7 +2042,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[2], (float)prod.PricePurchase.Value);
+                    _value1.Put(Kolumny[2], prod.PricePurchase.Value);
                 }
 
                 if (!prod.PriceSell.HasValue)
@@ -2052,7 +2051,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[3], (float)prod.PriceSell.Value);
+                    _value1.Put(Kolumny[3], prod.PriceSell.Value);
                 }
 
                 if (!prod.QtyStock.HasValue)
@@ -2061,7 +2060,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[4], (float)prod.QtyStock.Value);
+                    _value1.Put(Kolumny[4], prod.QtyStock.Value);
                 }
 
                 if (prod.Index == null)
@@ -2106,7 +2105,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[9], (float)prod.Divisor.Value);
+                    _value1.Put(Kolumny[9], prod.Divisor.Value);
                 }
 
                 if (!prod.PriceMin.HasValue)
@@ -2115,7 +2114,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[10], (float)prod.PriceMin.Value);
+                    _value1.Put(Kolumny[10], prod.PriceMin.Value);
                 }
 
                 if (prod.Par1 == null)
@@ -2142,7 +2141,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[13], (float)prod.Deposit.Value);
+                    _value1.Put(Kolumny[13], prod.Deposit.Value);
                 }
 
                 try
