@@ -312,7 +312,7 @@ namespace BranoNo.Services.LocalDB
                 if (importResult.positionsRead != null && importResult.positionsRead.Count > 0)
                 {
                     SQLiteHelper dbLocal = new SQLiteHelper(_Context);
-                    importResult.positionsInsert = await Task.Run(() => dbLocal.CopyProductListFormFileToLocal(importResult.positionsRead, progressDialog, addHeadMessage, true));
+                    importResult.positionsInsert = await Task.Run(() => dbLocal.CopyProductListFromFileToLocal(importResult.positionsRead, progressDialog, addHeadMessage, true));
                 }
                 else {
                     throw new Exception(_Context.GetString(Resource.String.exception_err_parProducts079));

@@ -1969,7 +1969,7 @@ or ? =''
         // ########################################################################################
         // ## zapisuje załadowany plik do tabeli Product, tworzy tzw. małą bazę Product ##
         [Obsolete]
-        public Tuple<int, int, int, List<string>> CopyProductListFormFileToLocal(List<ProductOrDocPosition> lista, global::Android.App.ProgressDialog progressDialog, string addHeadMessage, bool indexToBarcodeIfBarcodeIsNull = true)
+        public Tuple<int, int, int, List<string>> CopyProductListFromFileToLocal(List<ProductOrDocPosition> lista, global::Android.App.ProgressDialog progressDialog, string addHeadMessage, bool indexToBarcodeIfBarcodeIsNull = true)
         {
             int CounterPlus = 0;
             int CounterUnplus = 0;
