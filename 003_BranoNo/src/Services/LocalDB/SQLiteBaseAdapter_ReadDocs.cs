@@ -91,14 +91,14 @@ namespace BranoNo.Services.LocalDB
             bool doeksportu = readdocsinfoListArrayList[position].DocDoEksportu;
             // The send status may be null; null fails the comparison with 1 and falls through to
             // the neutral icon.
-            int? souregnumber = readdocsinfoListArrayList[position].DocSendStatus;
+            int? sendStatus = readdocsinfoListArrayList[position].DocSendStatus;
 
             // Marked for export takes priority over the send status.
             if (doeksportu == true)
             {
                 holder.eksportinfo.SetImageResource(Resource.Drawable.icon39);
             }
-            else if (souregnumber == 1)
+            else if (sendStatus == 1)
             {
                 holder.eksportinfo.SetImageResource(Resource.Drawable.Jezyk_Symbol_3);
             }
