@@ -17,7 +17,7 @@ namespace BranoNo.Services.LocalDB
     [Activity(Label = "RfidSearchProductsListAdapter")]
     public class RfidSearchProductsListAdapter : BaseAdapter<BranoNo.DataStructures.RfidSearchProductsTable>
     {
-        IList<BranoNo.DataStructures.RfidSearchProductsTable> readdocsinfoListArrayList;
+        IList<BranoNo.DataStructures.RfidSearchProductsTable> tagsListArrayList;
         bool tagIdentityEPC;
 
         private LayoutInflater mInflater;
@@ -28,13 +28,13 @@ namespace BranoNo.Services.LocalDB
             activity = context;
             tagIdentityEPC = BranoNo.Configuration.Parametry.Par513_RfidIdentyficationEPC;
             // The caller's list is kept as given; GetAllData returns that same list.
-            readdocsinfoListArrayList = results;
+            tagsListArrayList = results;
             mInflater = (LayoutInflater)activity.GetSystemService(Context.LayoutInflaterService);
         }
 
         public override int Count
         {
-            get { return readdocsinfoListArrayList.Count; }
+            get { return tagsListArrayList.Count; }
         }
 
         public override long GetItemId(int position)
@@ -47,7 +47,7 @@ namespace BranoNo.Services.LocalDB
         {
             get
             {
-                return readdocsinfoListArrayList[position];
+                return tagsListArrayList[position];
             }
         }
 
@@ -90,7 +90,7 @@ namespace BranoNo.Services.LocalDB
             }
             // Elements must not be null: IsAlreadyRegistered and IsInBase are read without a null
             // check.
-            if (readdocsinfoListArrayList[position].IsAlreadyRegistered)
+            if (tagsListArrayList[position].IsAlreadyRegistered)
             {
                 holder.tag_alreadyRegistered.Visibility = ViewStates.Visible;
                 holder.tag_alreadyRegisteredCaption.Visibility = ViewStates.Visible;
@@ -101,12 +101,12 @@ namespace BranoNo.Services.LocalDB
                 holder.tag_alreadyRegisteredCaption.Visibility = ViewStates.Gone;
             }
             convertView.Tag = holder;
-            holder.name.Text = readdocsinfoListArrayList[position]?.Name?.ToString();
-            holder.epc.Text = readdocsinfoListArrayList[position]?.Epc?.ToString();
-            holder.tid.Text = readdocsinfoListArrayList[position]?.Tid?.ToString();
-            holder.rssi.Text = readdocsinfoListArrayList[position]?.Rssi?.ToString();
-            holder.epc_decode.Text = readdocsinfoListArrayList[position]?.EpcDecode?.ToString();
-            if (!readdocsinfoListArrayList[position].IsInBase)
+            holder.name.Text = tagsListArrayList[position]?.Name;
+            holder.epc.Text = tagsListArrayList[position]?.Epc;
+            holder.tid.Text = tagsListArrayList[position]?.Tid;
+            holder.rssi.Text = tagsListArrayList[position]?.Rssi?.ToString();
+            holder.epc_decode.Text = tagsListArrayList[position]?.EpcDecode;
+            if (!tagsListArrayList[position].IsInBase)
             {
                 holder.name.SetTextColor(red);
             }
@@ -120,7 +120,7 @@ namespace BranoNo.Services.LocalDB
 
         public IList<BranoNo.DataStructures.RfidSearchProductsTable> GetAllData()
         {
-            return readdocsinfoListArrayList;
+            return tagsListArrayList;
         }
 
         /// <summary>
