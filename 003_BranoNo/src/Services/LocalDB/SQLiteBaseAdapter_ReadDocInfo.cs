@@ -4,7 +4,6 @@ using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using BranoNo.DataStructures;
-using BranoNo.Services.LocalDB;
 using Android.App;
 using Android.Content;
 using BranoNo.Configuration;

@@ -7,7 +7,6 @@ using Android.Widget;
 using Android.App;
 using Android.OS;
 using Android.Graphics;
-using ZXing.Mobile;
 using JRetailCommon.Models.Documents;
 
 namespace BranoNo.Services.LocalDB

@@ -10,7 +10,6 @@ using JRetailCommon.Abstractions.DbAbstraction;
 using JRetailCommon.Models.Documents;
 using JRetailCommon.Models.Enums;
 using JRetailCommon.Models.StockItems;
-using Plugin.Permissions;
 using System;
 using System.Collections.Generic;
 using System.IO;
