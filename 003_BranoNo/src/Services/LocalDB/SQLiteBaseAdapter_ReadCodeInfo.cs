@@ -40,7 +40,7 @@ namespace BranoNo.Services.LocalDB
         /* =============================================================================================== */
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            bool showgramatura = false;
+            bool showExtendedInfo = false;
             ContactsViewHolder holder = null;
             if (convertView == null)
             {
@@ -51,7 +51,7 @@ namespace BranoNo.Services.LocalDB
                 }
                 else if (Parametry.Par0_widok_rozszerzonych_informacji_o_kodzie)
                 {
-                    showgramatura = true;
+                    showExtendedInfo = true;
                     // The extended layout adds catalogue price, shop price and deposit-quantity
                     // fields. Only rows built from it look these views up, so they stay null
                     // otherwise; a reused row takes the flag from its holder below.
@@ -63,7 +63,7 @@ namespace BranoNo.Services.LocalDB
                 holder.txtIndeks = convertView.FindViewById<TextView>(Resource.Id.tv_indeks);
                 holder.txtJednostka = convertView.FindViewById<TextView>(Resource.Id.tv_jednostka);
                 holder.txtIndeksOpis = convertView.FindViewById<TextView>(Resource.Id.tv_indeks_opis);
-                if (showgramatura)
+                if (showExtendedInfo)
                 {
                     holder.txtCenaZ = convertView.FindViewById<TextView>(Resource.Id.tv_cena_katalogowa);
                     holder.txtCenaS = convertView.FindViewById<TextView>(Resource.Id.tv_cena_sklepowa);
@@ -79,7 +79,7 @@ namespace BranoNo.Services.LocalDB
             else
             {
                 holder = convertView.Tag as ContactsViewHolder;
-                showgramatura = holder.txtCenaZ != null;
+                showExtendedInfo = holder.txtCenaZ != null;
             }
             holder.txtKodKreskowy.Text = readcodeinfoListArrayList[position].KodKreskowy.ToString();
             holder.txtNazwa.Text = readcodeinfoListArrayList[position].Nazwa;
@@ -102,7 +102,7 @@ namespace BranoNo.Services.LocalDB
             {
                 holder.txtIndeks.Text = readcodeinfoListArrayList[position].Indeks.ToString();
             }
-            if (showgramatura)
+            if (showExtendedInfo)
             {
                 // The "N" format uses the current culture. For example, 1234.5 gives "1,234.50"
                 // under en-US.
@@ -117,7 +117,7 @@ namespace BranoNo.Services.LocalDB
                 holder.txtIloscSpisanaGrupa.Text = readcodeinfoListArrayList[position].IloscSpisanaGrupa.ToString();
                 // Kolor decides whether an expected quantity exists; 0 shows "-".
                 int zadana = readcodeinfoListArrayList[position].Kolor;
-                if (showgramatura)
+                if (showExtendedInfo)
                 {
                     // Non-managers see "?" where a purchase price or stock value exists and an
                     // empty field where it does not. This shows that data is present without
@@ -158,7 +158,7 @@ namespace BranoNo.Services.LocalDB
                 holder.txtIloscSpisana.Text = "";
                 holder.txtIloscSpisanaGrupa.Text = "";
                 holder.txtIloscZadana.Text = "";
-                if (showgramatura)
+                if (showExtendedInfo)
                 {
                     holder.txtCenaZ.Text = "";
                     holder.txtCenaS.Text = "";
