@@ -1870,12 +1870,12 @@ or ? =''
             ContentValues _value1 = new ContentValues();
 
             int lc = 0;
-            bool TransactionType = false;
+            bool TransactionStarted = false;
 
-            if (!TransactionType)
+            if (!TransactionStarted)
             {
                 _dbLocal.BeginTransaction();
-                TransactionType = true;
+                TransactionStarted = true;
             }
 
             SumzParser = _cursor.Count;
@@ -1931,7 +1931,7 @@ or ? =''
                 }
             }
 
-            if (TransactionType)
+            if (TransactionStarted)
             {
                 _dbLocal.SetTransactionSuccessful();
                 _dbLocal.EndTransaction();
@@ -2000,12 +2000,12 @@ or ? =''
             ContentValues _value1 = new ContentValues();
 
             int lc = 0;
-            bool TransactionType = false;
+            bool TransactionStarted = false;
 
-            if (!TransactionType)
+            if (!TransactionStarted)
             {
                 db.BeginTransaction();
-                TransactionType = true;
+                TransactionStarted = true;
             }
 
             SumzParser = lista?.Count ?? 0;
@@ -2174,7 +2174,7 @@ or ? =''
                 }
             }
 
-            if (TransactionType)
+            if (TransactionStarted)
             {
                 // przypieczętowanie zapisu do bazy, efektywny exec
                 db.SetTransactionSuccessful();
