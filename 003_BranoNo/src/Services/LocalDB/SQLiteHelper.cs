@@ -10,7 +10,6 @@ using JRetailCommon.Abstractions.DbAbstraction;
 using JRetailCommon.Models.Documents;
 using JRetailCommon.Models.Enums;
 using JRetailCommon.Models.StockItems;
-using Plugin.Permissions;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -299,7 +298,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
 
         // ########################################################################################
 
-        public void Update()  // pozosta�o�� do uaktualnienia bazy jre w starszych wersjach Mobile Invo
+        public void Update()  // pozostałość do uaktualnienia bazy jre w starszych wersjach Mobile Invo
         {
             try
             {
@@ -326,7 +325,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
         }
 
-        public void UpdateToVersion_54()  // pozosta�o�� do uaktualnienia bazy jre w starszych wersjach Mobile Invo
+        public void UpdateToVersion_54()  // pozostałość do uaktualnienia bazy jre w starszych wersjach Mobile Invo
         {
             try
             {
@@ -376,11 +375,11 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
             catch (Exception ex)
             {
-                string _eror = ex.Message;
+                string _error = ex.Message;
             }
         }
 
-        public void UpdateToVersion_510()  // pozosta�o�� do uaktualnienia bazy jre w starszych wersjach Mobile Invo
+        public void UpdateToVersion_510()  // pozostałość do uaktualnienia bazy jre w starszych wersjach Mobile Invo
         {
             try
             {
@@ -415,7 +414,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
             catch (Exception ex)
             {
-                string _eror = ex.Message;
+                string _error = ex.Message;
             }
         }
 
@@ -448,7 +447,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
             catch (Exception ex)
             {
-                string _eror = ex.Message;
+                string _error = ex.Message;
             }
         }
 
@@ -501,7 +500,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
         }
 
-        public void UpdateToVersion_5139()  // pozosta�o�� do uaktualnienia bazy jre w starszych wersjach Mobile Invo
+        public void UpdateToVersion_5139()  // pozostałość do uaktualnienia bazy jre w starszych wersjach Mobile Invo
         {
             try
             {
@@ -530,7 +529,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             }
         }
 
-        public void UpdateToVersion_51331()  // pozosta�o�� do uaktualnienia bazy jre w starszych wersjach Mobile Invo
+        public void UpdateToVersion_51331()  // pozostałość do uaktualnienia bazy jre w starszych wersjach Mobile Invo
         {
             try
             {
@@ -622,7 +621,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
 
         public int GetDocsToExportCount()
         {
-            int _izm_str = 0;
+            int _izm_count = 0;
 
             SQLiteDatabase db = this.ReadableDatabase;
 
@@ -633,13 +632,13 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             {
                 if (cursor.MoveToFirst())
                 {
-                    _izm_str = cursor.GetInt(0);
+                    _izm_count = cursor.GetInt(0);
                 }
 
                 cursor.Close();
             }
 
-            return _izm_str;
+            return _izm_count;
         }
 
         public string GetTowaryCount()
@@ -664,13 +663,12 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
             return _izm_str;
         }
 
-        // ############################ Czyta pojedyncz� warto�� z SQLite ######################
-        public string GetSQLiteUniversal(string tmp_sql)
+        // ############################ Czyta pojedynczą wartość z SQLite ######################
+        public string GetSQLiteUniversal(string sql)
         {
             string _oResult = "?";
             SQLiteDatabase db = this.ReadableDatabase;
 
-            string sql = tmp_sql;
             ICursor cursor = db.RawQuery(sql, null);
             if (cursor != null)
             {
@@ -922,7 +920,7 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
             string _tmp_Index = "";
 
             float? _tmp_CenaPCMin = null;
-            float? _tmp_PricePurchasePlus = null;
+            float? _tmp_CenaPC = null;
             float? _tmp_KaucjaWartosc = null;
 
             while (cursor.MoveToNext())
@@ -957,7 +955,7 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
 
                 if (!cursor.IsNull(2))
                 {
-                    _tmp_PricePurchasePlus = cursor.GetFloat(2);
+                    _tmp_CenaPC = cursor.GetFloat(2);
                 }
 
                 if (!cursor.IsNull(13))
@@ -969,7 +967,7 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
                 {
                     KodKreskowy = _tmp_barcode,
                     Nazwa = _tmp_name,
-                    CenaPC = _tmp_PricePurchasePlus,
+                    CenaPC = _tmp_CenaPC,
                     CenaPC2 = cursor.GetFloat(3),
                     IloscPC = cursor.GetFloat(4),
                     Indeks = _tmp_Index,
@@ -1176,9 +1174,9 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
             string _tmp_CenaZaJednostke = "";
             string _tmp_Jednostka = "";
 
-            float? _tmp_PricePurchasePlus = null;
-            float? _tmp_PricePurchasePlus2 = null;
-            float? _tmp_PricePurchasePlus3 = null;
+            float? _tmp_CenaPC = null;
+            float? _tmp_CenaPC2 = null;
+            float? _tmp_IloscPC = null;
 
             while (cursor.MoveToNext())
             {
@@ -1237,17 +1235,17 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
 
                 if (!cursor.IsNull(2))
                 {
-                    _tmp_PricePurchasePlus = cursor.GetFloat(2);
+                    _tmp_CenaPC = cursor.GetFloat(2);
                 }
 
                 if (!cursor.IsNull(3))
                 {
-                    _tmp_PricePurchasePlus2 = cursor.GetFloat(3);
+                    _tmp_CenaPC2 = cursor.GetFloat(3);
                 }
 
                 if (!cursor.IsNull(4))
                 {
-                    _tmp_PricePurchasePlus3 = cursor.GetFloat(4);
+                    _tmp_IloscPC = cursor.GetFloat(4);
                 }
 
                 if (!cursor.IsNull(9))
@@ -1264,9 +1262,9 @@ doc_id.ToString() + @" and ( KodKreskowy1 like ? or Nazwa like ? )" + _filter + 
                 {
                     KodKreskowy = _tmp_barcode,
                     Nazwa = _tmp_name,
-                    CenaPC = _tmp_PricePurchasePlus,
-                    CenaPC2 = _tmp_PricePurchasePlus2,
-                    IloscPC = _tmp_PricePurchasePlus3,
+                    CenaPC = _tmp_CenaPC,
+                    CenaPC2 = _tmp_CenaPC2,
+                    IloscPC = _tmp_IloscPC,
                     Indeks = _tmp_Index,
                     CenaZaJednostke = _tmp_CenaZaJednostke,
                     Jednostka = _tmp_Jednostka,
@@ -1872,12 +1870,12 @@ or ? =''
             ContentValues _value1 = new ContentValues();
 
             int lc = 0;
-            bool TransactionType = false;
+            bool TransactionStarted = false;
 
-            if (!TransactionType)
+            if (!TransactionStarted)
             {
                 _dbLocal.BeginTransaction();
-                TransactionType = true;
+                TransactionStarted = true;
             }
 
             SumzParser = _cursor.Count;
@@ -1933,7 +1931,7 @@ or ? =''
                 }
             }
 
-            if (TransactionType)
+            if (TransactionStarted)
             {
                 _dbLocal.SetTransactionSuccessful();
                 _dbLocal.EndTransaction();
@@ -1970,7 +1968,7 @@ or ? =''
         // ########################################################################################
         // ## zapisuje załadowany plik do tabeli Product, tworzy tzw. małą bazę Product ##
         [Obsolete]
-        public Tuple<int, int, int, List<string>> CopyProductListFormFileToLocal(List<ProductOrDocPosition> lista, global::Android.App.ProgressDialog progressDialog, string addHeadMessage, bool indexToBarcodeIfBarcodeIsNull = true)
+        public Tuple<int, int, int, List<string>> CopyProductListFromFileToLocal(List<ProductOrDocPosition> lista, global::Android.App.ProgressDialog progressDialog, string addHeadMessage, bool indexToBarcodeIfBarcodeIsNull = true)
         {
             int CounterPlus = 0;
             int CounterUnplus = 0;
@@ -2002,12 +2000,12 @@ or ? =''
             ContentValues _value1 = new ContentValues();
 
             int lc = 0;
-            bool TransactionType = false;
+            bool TransactionStarted = false;
 
-            if (!TransactionType)
+            if (!TransactionStarted)
             {
                 db.BeginTransaction();
-                TransactionType = true;
+                TransactionStarted = true;
             }
 
             SumzParser = lista?.Count ?? 0;
@@ -2043,7 +2041,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[2], (float)prod.PricePurchase.Value);
+                    _value1.Put(Kolumny[2], prod.PricePurchase.Value);
                 }
 
                 if (!prod.PriceSell.HasValue)
@@ -2052,7 +2050,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[3], (float)prod.PriceSell.Value);
+                    _value1.Put(Kolumny[3], prod.PriceSell.Value);
                 }
 
                 if (!prod.QtyStock.HasValue)
@@ -2061,7 +2059,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[4], (float)prod.QtyStock.Value);
+                    _value1.Put(Kolumny[4], prod.QtyStock.Value);
                 }
 
                 if (prod.Index == null)
@@ -2106,7 +2104,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[9], (float)prod.Divisor.Value);
+                    _value1.Put(Kolumny[9], prod.Divisor.Value);
                 }
 
                 if (!prod.PriceMin.HasValue)
@@ -2115,7 +2113,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[10], (float)prod.PriceMin.Value);
+                    _value1.Put(Kolumny[10], prod.PriceMin.Value);
                 }
 
                 if (prod.Par1 == null)
@@ -2142,7 +2140,7 @@ or ? =''
                 }
                 else
                 {
-                    _value1.Put(Kolumny[13], (float)prod.Deposit.Value);
+                    _value1.Put(Kolumny[13], prod.Deposit.Value);
                 }
 
                 try
@@ -2176,7 +2174,7 @@ or ? =''
                 }
             }
 
-            if (TransactionType)
+            if (TransactionStarted)
             {
                 // przypieczętowanie zapisu do bazy, efektywny exec
                 db.SetTransactionSuccessful();
@@ -2305,12 +2303,12 @@ or ? =''
             {
                 // With OnlyKnown, an empty selection throws before any transaction is opened, so
                 // nothing is written.
-                var _positionsRecintsFromBase = tags.Where(o => o.IsInBase);
-                if (_positionsRecintsFromBase == null || _positionsRecintsFromBase.Count() == 0)
+                var _positionsInBase = tags.Where(o => o.IsInBase);
+                if (_positionsInBase == null || _positionsInBase.Count() == 0)
                 {
                     throw new Exception(_ctx.GetString(Resource.String.b_brakRekordowDoZapisania));
                 }
-                _lista = _positionsRecintsFromBase.ToList();
+                _lista = _positionsInBase.ToList();
             }
 
             // SumzParser is the number of tags considered after filtering, not the number of rows
@@ -2414,12 +2412,12 @@ or ? =''
             }
             if (enumRttd == Parametry.EnumRfidTagsToDoc.OnlyKnown)
             {
-                var _positionsRecintsFromBase = tags.Where(o => o.IsInBase);
-                if (_positionsRecintsFromBase == null || _positionsRecintsFromBase.Count() == 0)
+                var _positionsInBase = tags.Where(o => o.IsInBase);
+                if (_positionsInBase == null || _positionsInBase.Count() == 0)
                 {
                     throw new Exception(_ctx.GetString(Resource.String.b_brakRekordowDoZapisania));
                 }
-                _lista = _positionsRecintsFromBase.ToList();
+                _lista = _positionsInBase.ToList();
             }
 
             SumzParser = _lista?.Count ?? 0;
@@ -2476,7 +2474,7 @@ or ? =''
 
                     var _dtNeedPosition = this.getTable2PosByDocIdAndKodKreskowy(docId, _codeInBaseOrEpc);
                     var _dtNeedRowInPosExt = this.getTable2ExtendPosByDocIdAndEpc(docId, prod.Epc);
-                    var _dtNeedRowInPosList = _document.Positions.FindAll(avt => avt.BarCode == _codeInBaseOrEpc);
+                    var _dtNeedRowInPosList = _document.Positions.FindAll(pos => pos.BarCode == _codeInBaseOrEpc);
 
                     // A tag whose EPC is already in Table2Extend for this document is skipped
                     // entirely. Re-reading the same tag therefore never adds to the count.
@@ -2501,14 +2499,14 @@ or ? =''
                         }
                         else if ((_dtNeedPosition == null || _dtNeedPosition.Count == 0) && _dtNeedRowInPosList.Count == 1)
                         {
-                            var _tempPosition = _document.Positions.FirstOrDefault(avu => avu.BarCode == _codeInBaseOrEpc);
+                            var _tempPosition = _document.Positions.FirstOrDefault(pos => pos.BarCode == _codeInBaseOrEpc);
                             _tempPosition.Amount = _tempPosition.Amount + _counterZ; // Ilość wstępna w dokumencie
                         }
                         else
                         {
                             _dtNeedPosition.MoveToFirst();
                             float _iloscAmount = _dtNeedPosition.GetFloat(_dtNeedPosition.GetColumnIndex("Ilosc"));
-                            var _tempPositionInList = _positionsToUpdate.FirstOrDefault(avv => avv.BarCode == _codeInBaseOrEpc);
+                            var _tempPositionInList = _positionsToUpdate.FirstOrDefault(pos => pos.BarCode == _codeInBaseOrEpc);
                             if (_tempPositionInList != null)
                             {
                                 _tempPositionInList.Amount = _tempPositionInList.Amount + _counterZ; // Ilość wstępna w dokumencie
