@@ -549,7 +549,7 @@ namespace BranoNo
             try
             {
                 Parametry.CreateOrGetDirectoryForFileExchange();
-                Parametry.CopyDefaultProdukctsToImport(Assets);
+                Parametry.CopyDefaultProductsToImport(Assets);
                 Parametry.CopyDefaultForAdi(Assets);
             }
             catch (Exception ex)

@@ -165,8 +165,8 @@ namespace BranoNo.Configuration
         /// </summary>
         public static string CreateOrGetDirectoryForFileExchange()
         {
-            string dwnload = System.IO.Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, Android.OS.Environment.DirectoryDownloads);
-            string impExpPath = System.IO.Path.Combine(dwnload, Parametry.ImpExpFolderInDownload);
+            string downloadDirectory = System.IO.Path.Combine(Android.OS.Environment.ExternalStorageDirectory.AbsolutePath, Android.OS.Environment.DirectoryDownloads);
+            string impExpPath = System.IO.Path.Combine(downloadDirectory, Parametry.ImpExpFolderInDownload);
             if (!Directory.Exists(impExpPath))
             {
                 Directory.CreateDirectory(impExpPath);
@@ -179,20 +179,20 @@ namespace BranoNo.Configuration
         /// Always replaces the sample product file, so any edits the user made to the copy in
         /// downloads are lost on each call.
         /// </summary>
-        public static void CopyDefaultProdukctsToImport(Android.Content.Res.AssetManager assetManager)
+        public static void CopyDefaultProductsToImport(Android.Content.Res.AssetManager assetManager)
         {
-            string defaultTestProdcutsFilenameResource = "Jretail-produkty-test.csv";
-            string defaultTestProdcutsFilename = "Jretail-produkty-test.csv";
+            string defaultTestProductsFilenameResource = "Jretail-produkty-test.csv";
+            string defaultTestProductsFilename = "Jretail-produkty-test.csv";
 
             Android.Content.Res.AssetManager assets = assetManager;
-            string resultFilename = System.IO.Path.Combine(CreateOrGetDirectoryForFileExchange(), defaultTestProdcutsFilename);
+            string resultFilename = System.IO.Path.Combine(CreateOrGetDirectoryForFileExchange(), defaultTestProductsFilename);
 
             if (File.Exists(resultFilename))
             {
                 File.Delete(resultFilename);
             }
 
-            using (StreamReader reader = new StreamReader(assets.Open(defaultTestProdcutsFilenameResource)))
+            using (StreamReader reader = new StreamReader(assets.Open(defaultTestProductsFilenameResource)))
             {
                 string content = reader.ReadToEnd();
                 File.WriteAllText(resultFilename, content);
@@ -210,15 +210,15 @@ namespace BranoNo.Configuration
             {
                 string defaultLabelsFilenameResource = "info_label1_sale.prn";
                 string defaultWeightFilenameResource = "info_weight_formats.txt";
-                string defaultLabelsearnFilenameResource = "info_label1.prn";
+                string defaultLabelsLearnFilenameResource = "info_label1.prn";
                 // Declared but not copied here; the product sample is handled by
-                // CopyDefaultProdukctsToImport.
-                string defaultTestProdcutsFilenameResource = "Jretail-produkty-test.csv";
+                // CopyDefaultProductsToImport.
+                string defaultTestProductsFilenameResource = "Jretail-produkty-test.csv";
 
                 Android.Content.Res.AssetManager assets = assetManager;
                 string resultLabelsFilename = System.IO.Path.Combine(CreateOrGetDirectoryForFileExchange(), defaultLabelsFilenameResource);
                 string resultWeightFilename = System.IO.Path.Combine(CreateOrGetDirectoryForFileExchange(), defaultWeightFilenameResource);
-                string resultLablesLearnFilename = System.IO.Path.Combine(CreateOrGetDirectoryForFileExchange(), defaultLabelsearnFilenameResource);
+                string resultLabelsLearnFilename = System.IO.Path.Combine(CreateOrGetDirectoryForFileExchange(), defaultLabelsLearnFilenameResource);
 
                 if (!File.Exists(resultLabelsFilename))
                 {
@@ -240,12 +240,12 @@ namespace BranoNo.Configuration
                     File.WriteAllText(resultWeightFilename, content);
                 }
 
-                if (!File.Exists(resultLablesLearnFilename))
+                if (!File.Exists(resultLabelsLearnFilename))
                 {
-                    using (StreamReader reader = new StreamReader(assets.Open(defaultLabelsearnFilenameResource)))
+                    using (StreamReader reader = new StreamReader(assets.Open(defaultLabelsLearnFilenameResource)))
                     {
                         string content = reader.ReadToEnd();
-                        File.WriteAllText(resultLablesLearnFilename, content);
+                        File.WriteAllText(resultLabelsLearnFilename, content);
                     }
                 }
             }
