@@ -94,8 +94,6 @@ namespace BranoNo.Configuration
                     break;
             }
 
-            Type type = value.GetType();
-
             foreach (var item in value.List)
             {
 
@@ -108,7 +106,6 @@ namespace BranoNo.Configuration
                         // class-wide value. The stored object must already have the property's
                         // type, or SetValue throws.
                         propertyInfo.SetValue(properties, outValue);
-                        var setValue = propertyInfo.GetValue(new object());
                     }
                 }
             }
