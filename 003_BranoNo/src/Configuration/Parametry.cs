@@ -548,7 +548,7 @@ namespace BranoNo.Configuration
 
         public static string ImpExp_docName_addOrRemoweExtension = ".csv";
 
-        public static string ImpExpFolderInDownload = "Jretail";
+        public static string ImpExpFolderInDownload = ParametryGlobal.AppNameDownloadFolder;
 
         public static string ApiRootFullPath { get; set; } = "http://192.168.110.241:5000";
 
