@@ -311,7 +311,7 @@ namespace BranoNo
 
             CreateNotificationChannel();
             notificationManager1 = NotificationManagerCompat.From(this);
-            noteBuilder1 = new NotificationCompat.Builder(this, "JRetail50");
+            noteBuilder1 = new NotificationCompat.Builder(this, Parametry.NotificationChannelId);
 
             ApiSynchronisationPrepare();
         }
@@ -424,10 +424,10 @@ namespace BranoNo
                 return;
             }
 
-            var name = "Jretail";
-            var description = "JRetail channel";
+            var name = Parametry.NotificationChannelName;
+            var description = Parametry.NotificationChannelDescription;
 
-            var channel = new NotificationChannel("JRetail50", name, NotificationImportance.Default)
+            var channel = new NotificationChannel(Parametry.NotificationChannelId, name, NotificationImportance.Default)
             {
                 Description = description
             };
