@@ -29,7 +29,6 @@ using System.IO;
 using JRetailCommon.Models.Enums;
 using static BranoNo.Services.OnLine.LocalDbOnlineUpdater;
 using static BranoNo.Services.OnLine.DocumentToApiTransmitter;
-using System.Security.Cryptography;
 using static Xamarin.Essentials.Platform;
 
 namespace BranoNo

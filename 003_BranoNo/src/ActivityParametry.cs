@@ -14,7 +14,6 @@ using MelviNex;
 using MelviNex.Interface;
 using MelviNex.Models;
 using MelviNex.Services;
-using Newtonsoft.Json;
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
 using System;

@@ -5,8 +5,6 @@ using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Com.Zebra.Rfid.Api3;
-using BranoNo;
 using BranoNo.Configuration;
 using BranoNo.Utilities;
 
