@@ -730,7 +730,7 @@ namespace BranoNo
 
             int size = 0;
             int.TryParse(apipackSize_editText.Text, out size);
-            Configuration.Parametry.AmountOfStockToDownloadAtRequest = (size >= BranoNo.Configuration.Parametry.AmountOfStockToDownloadMinimum && size <= BranoNo.Configuration.Parametry.AmountOfStockToDownloadMaximum) ? size : 5000;
+            Configuration.Parametry.AmountOfStockToDownloadAtRequest = (size >= BranoNo.Configuration.Parametry.AmountOfStockToDownloadMinimum && size <= BranoNo.Configuration.Parametry.AmountOfStockToDownloadMaximum) ? size : BranoNo.Configuration.Parametry.AmountOfStockToDownloadFallback;
 
             Configuration.Parametry.ForceInventoryDocumentExport = apiExportForce_checkbox.Checked;
             Configuration.Parametry.SortingDocPosLastScanOnTopInExportApiOrFile = apiSortingDocPosLastScanOnTopInExportApiOrFile_checkbox.Checked;
