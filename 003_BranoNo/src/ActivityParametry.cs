@@ -531,7 +531,7 @@ namespace BranoNo
             _lblLicencjaNaglowek.Text = GetString(Resource.String.strResetLicencjiText);
             apiroot_txtView.Text = GetString(Resource.String.strSynchronizacja_apiRootText);
 
-            apisync_txtView.Text = GetString(Resource.String.strSynchronizacja_UseApiStore) + "( JretailAPI )";
+            apisync_txtView.Text = GetString(Resource.String.strSynchronizacja_UseApiStore) + "( " + BranoNo.Configuration.ParametryGlobal.AppNameForApiSynch + " )";
             apisyncStock_txtView.Text = GetString(Resource.String.strSynchronizacja_syncStockText);
             apisyncStockAcceleratedDownload_txtView.Text = GetString(Resource.String.strSynchronizacja_syncStockAcceleratedDownloadText);
             apisyncImportProductsOnServer_txtView.Text = GetString(Resource.String.strParametry_syncImportProductsOnServerText);
@@ -539,7 +539,7 @@ namespace BranoNo
             apipackSize_txtView.Text = GetString(Resource.String.strSynchronizacja_syncPackSizeText);
             apiExportForce_txtView.Text = GetString(Resource.String.strSynchronizacja_syncExportForceText);
 
-            _lblUsbsync_txtView.Text = GetString(Resource.String.strUsbSync) + "( JMI-Serwer )";
+            _lblUsbsync_txtView.Text = GetString(Resource.String.strUsbSync) + "( " + BranoNo.Configuration.ParametryGlobal.AppNameForUsbSynch + " )";
             }
         #endregion
 
@@ -1223,7 +1223,7 @@ namespace BranoNo
 
                     try
                         {
-                        string apk_file_name = "Jretail".Replace(" ", "_") + "_" + result.ToString() + ".apk";
+                        string apk_file_name = BranoNo.Configuration.ParametryGlobal.AppName.Replace(" ", "_") + "_" + result.ToString() + ".apk";
                         new_file = "/storage/emulated/0/Download/" + apk_file_name; // ostateczny plik instalacyjny
                         if (System.IO.Path.GetFileName(new_file) != apk_file_name || apk_file_name.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0)
                             throw new InvalidOperationException("Invalid file name: " + apk_file_name);
@@ -1232,7 +1232,7 @@ namespace BranoNo
                         if (System.IO.File.Exists(new_file)) System.IO.File.Delete(new_file);
                         RunOnUiThread(() => { txtUpdateKomentarz.Text = GetString(Resource.String.strPobieranieWykonywane); });
 
-                        string my_apk = my_website.Replace("wersja.txt", "Jretail".Replace(" ", "_") + ".apk");
+                        string my_apk = my_website.Replace("wersja.txt", BranoNo.Configuration.ParametryGlobal.AppName.Replace(" ", "_") + ".apk");
 
                         using var stream = await webClient.GetStreamAsync(my_apk);
                         using var fs = new System.IO.FileStream(new_file, System.IO.FileMode.CreateNew);
