@@ -1205,15 +1205,15 @@ namespace BranoNo
 
                 string result = (await response.Content.ReadAsStringAsync()).Trim(); // pobieram zawartość wersja.txt z serwera
                 
-                if (result.ToString() == BranoNo.Configuration.Parametry.Par0_JMI_wersja_programu)
+                if (result == BranoNo.Configuration.Parametry.Par0_JMI_wersja_programu)
                     {
-                    localMessage.ShowMessage(GetString(Resource.String.strBrakAktualizacjiZainstalowanaAktualnaWersja) + ": " + result.ToString(), false);
+                    localMessage.ShowMessage(GetString(Resource.String.strBrakAktualizacjiZainstalowanaAktualnaWersja) + ": " + result, false);
                     return;
                     }
 
                 AlertDialog.Builder alert = new AlertDialog.Builder(this);
                 alert.SetTitle(GetString(Resource.String.strAlert));
-                alert.SetMessage(GetString(Resource.String.strAplikacjaWersja) + ": " + BranoNo.Configuration.Parametry.Par0_JMI_wersja_programu + "\r\n" + GetString(Resource.String.strDostepnaWersja) + ": " + result.ToString() + " ?");
+                alert.SetMessage(GetString(Resource.String.strAplikacjaWersja) + ": " + BranoNo.Configuration.Parametry.Par0_JMI_wersja_programu + "\r\n" + GetString(Resource.String.strDostepnaWersja) + ": " + result + " ?");
                 alert.SetCancelable(false);
 
                 alert.SetPositiveButton(GetString(Resource.String.strYes), async (sender, args) =>
@@ -1223,7 +1223,7 @@ namespace BranoNo
 
                     try
                         {
-                        string apk_file_name = BranoNo.Configuration.ParametryGlobal.AppName.Replace(" ", "_") + "_" + result.ToString() + ".apk";
+                        string apk_file_name = BranoNo.Configuration.ParametryGlobal.AppName.Replace(" ", "_") + "_" + result + ".apk";
                         new_file = "/storage/emulated/0/Download/" + apk_file_name; // ostateczny plik instalacyjny
                         if (System.IO.Path.GetFileName(new_file) != apk_file_name || apk_file_name.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0)
                             throw new InvalidOperationException("Invalid file name: " + apk_file_name);
