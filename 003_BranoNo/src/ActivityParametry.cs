@@ -1325,7 +1325,6 @@ namespace BranoNo
         /// </summary>
         private async void ReadFtpParametersFromQrCode(object sender, EventArgs e)
             {
-            string licence_from_qr = string.Empty;
             try
                 {
 #pragma warning disable 
