@@ -296,16 +296,16 @@ namespace BranoNo
         private string ShowDataStatistics()
             {
             SQLiteHelper sqlite_helper = new SQLiteHelper(this);
-            string Pt = sqlite_helper.GetTowaryCount();
-            string Ptd = sqlite_helper.GetDocCount();
-            string Pul= sqlite_helper.GetLastProductsUpdateTimeStemp();
-            string Pwbf= sqlite_helper.GetWeightBarcodeFormats();
+            string productCount = sqlite_helper.GetTowaryCount();
+            string docCount = sqlite_helper.GetDocCount();
+            string lastProductsUpdate= sqlite_helper.GetLastProductsUpdateTimeStemp();
+            string weightBarcodeFormats= sqlite_helper.GetWeightBarcodeFormats();
 
             string result =
-                GetString(Resource.String.strLiczbaTowarow) + ": " + Pt + " " + System.Environment.NewLine +
-                GetString(Resource.String.strLiczbaDokumentow) + ": " + Ptd + System.Environment.NewLine +
-                GetString(Resource.String.strProduktyBazaDanychWersja) + ":" + System.Environment.NewLine + Pul + System.Environment.NewLine +
-                GetString(Resource.String.strProduktyWagiFormaty) + ":" + System.Environment.NewLine + Pwbf;
+                GetString(Resource.String.strLiczbaTowarow) + ": " + productCount + " " + System.Environment.NewLine +
+                GetString(Resource.String.strLiczbaDokumentow) + ": " + docCount + System.Environment.NewLine +
+                GetString(Resource.String.strProduktyBazaDanychWersja) + ":" + System.Environment.NewLine + lastProductsUpdate + System.Environment.NewLine +
+                GetString(Resource.String.strProduktyWagiFormaty) + ":" + System.Environment.NewLine + weightBarcodeFormats;
 
             return result;
             }
