@@ -1296,7 +1296,7 @@ namespace BranoNo
             {
             var extra = new Java.IO.File(filepath);
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.N)
                 {
                 Android.Net.Uri photoURI = FileProvider.GetUriForFile(ApplicationContext,
                                                        BranoNo.Configuration.ParametryGlobal.UpdateProvider,
