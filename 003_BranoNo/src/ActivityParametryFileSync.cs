@@ -179,14 +179,14 @@ namespace BranoNo
             {
                 // The role of each box comes from substrings of its resource id name, so renaming
                 // ids in the layout changes which filter, hint and property it gets.
-                var ss = item.Resources.GetResourceName(item.Id);
-                if (ss.Contains("SeparationChar"))
+                var resName = item.Resources.GetResourceName(item.Id);
+                if (resName.Contains("SeparationChar"))
                 {
                     item.Hint = "; , TAB";
                 }
 
                 // Divisors are held to 1..1000, so a value of zero cannot be entered.
-                if (ss.Contains("divisor_"))
+                if (resName.Contains("divisor_"))
                 {
                     item.SetFilters(new IInputFilter[] {
                         new MinMaxIntegerFilter(1, 1000),
@@ -195,7 +195,7 @@ namespace BranoNo
                 }
 
                 // Column numbers are held to 0..30.
-                if (ss.Contains("fieldNo_"))
+                if (resName.Contains("fieldNo_"))
                 {
                     item.SetFilters(new IInputFilter[] {
                         new MinMaxIntegerFilter(0, 30),
