@@ -236,7 +236,7 @@ namespace BranoNo
                     if (!string.IsNullOrEmpty(eT.Text))
                     {
                         EditText_last_focus_empty = null;
-                        var changedValue = GetOrSetValueFromConfigToEditText(eT, true);
+                        GetOrSetValueFromConfigToEditText(eT, true);
                         SaveParameters();
                     }
                     else
@@ -281,8 +281,7 @@ namespace BranoNo
                 {
                     if (setMode)
                     {
-                        Type strType = field.PropertyType;
-                        object changedValue = Convert.ChangeType(eT.Text, strType);
+                        object changedValue = Convert.ChangeType(eT.Text, field.PropertyType);
                         field.SetValue(importProdCSVConfigProperties, changedValue);
                     }
 
@@ -296,8 +295,6 @@ namespace BranoNo
 
         private void LoadParametersOnActivity()
         {
-            PropertyInfo[] importProdCSVConfigProperties = typeof(Parametry.ImpProdCSV).GetProperties();
-
             foreach (var item in editTexts)
             {
                 // Setting Text raises AfterTextChanged; the text already matches the config, so
