@@ -259,7 +259,7 @@ namespace BranoNo
             PropertyInfo[] importProdCSVConfigProperties = typeof(Parametry.ImpProdCSV).GetProperties();
             var resName = eT.Resources.GetResourceName(eT.Id);
 
-            object boundedValue = null;
+            object boundValue = null;
 
             foreach (var field in importProdCSVConfigProperties)
             {
@@ -269,7 +269,7 @@ namespace BranoNo
                 bool boundToPropertyWithDivisor = resName.Contains(field.Name ?? "") && field.Name.Contains("divisor_");
 
                 // A column-number box binds only to a property whose name follows "fieldNo_" in
-                // the resource name, for example "ean" for et_inMode_fieldNo_ean.
+                // the resource name, for example "Barcode" for et_inMode_fieldNo_Barcode.
                 bool boundToPropertyWithFieldNo = !resName.Contains("divisor_") && resName.Contains("fieldNo_" + field.Name);
 
                 // Any other box binds by plain substring match, so a property name that is also
@@ -285,12 +285,12 @@ namespace BranoNo
                         field.SetValue(importProdCSVConfigProperties, changedValue);
                     }
 
-                    boundedValue = field.GetValue(new object());
+                    boundValue = field.GetValue(new object());
                     // The first match wins; later properties are never looked at.
                     break;
                 }
             }
-            return boundedValue;
+            return boundValue;
         }
 
         private void LoadParametersOnActivity()
