@@ -197,12 +197,12 @@ namespace BranoNo
         [Obsolete]
         protected void t_Elapsed2(object sender, ElapsedEventArgs e)
         {
-            var processeReadStatus = local_ImportExportFromFile.importResult.importService.GetReadProcessStatus();
+            var processReadStatus = local_ImportExportFromFile.importResult.importService.GetReadProcessStatus();
 
             // System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread, so the
             // message is set on the UI thread. The three values are the counters from the import
             // service's read status, separated by slashes.
-            RunOnUiThread(() => progressDialog.SetMessage($"{processeReadStatus.Item1} / {processeReadStatus.Item2} / {processeReadStatus.Item3}"));
+            RunOnUiThread(() => progressDialog.SetMessage($"{processReadStatus.Item1} / {processReadStatus.Item2} / {processReadStatus.Item3}"));
 
         }
 
@@ -261,16 +261,16 @@ namespace BranoNo
         [Obsolete]
         public async void ImportProductsFromFile(bool isSaleByPridatro = false, bool isSalePridatroByFtp = false, String ftpProductsPublicStamp = null, String ftpProductsFileName =null )
         {
-            String msgSFTPorFTPtimeStemp = string.Empty;
+            String msgSFTPorFTPtimeStamp = string.Empty;
             if (!string.IsNullOrEmpty(ftpProductsPublicStamp))
             {
                 // Removes the configured FTP file name from the stamp before it is shown. Line 248
                 // then removes the FTP directory, so only the remaining stamp text appears after
                 // the info label.
-                msgSFTPorFTPtimeStemp = msgSFTPorFTPtimeStemp + Environment.NewLine + Environment.NewLine + GetString(Resource.String.ImportFtpStampInfo) + " " + ftpProductsPublicStamp.Replace(Parametry.FtpProductsFileName, "");
+                msgSFTPorFTPtimeStamp = msgSFTPorFTPtimeStamp + Environment.NewLine + Environment.NewLine + GetString(Resource.String.ImportFtpStampInfo) + " " + ftpProductsPublicStamp.Replace(Parametry.FtpProductsFileName, "");
                 if (!string.IsNullOrEmpty(Parametry.FtpDirectory))
                 {
-                    msgSFTPorFTPtimeStemp = msgSFTPorFTPtimeStemp.Replace(Parametry.FtpDirectory, "");
+                    msgSFTPorFTPtimeStamp = msgSFTPorFTPtimeStamp.Replace(Parametry.FtpDirectory, "");
                 }
             }
 
@@ -349,7 +349,7 @@ namespace BranoNo
                 {
                     // metoda anonimiwa dla CYSATIX FTP
                     SetAfterUpdateFromFtp_PublicStamp(ftpProductsPublicStamp);
-                    localMessage.ShowMessageWithMoreAndAction(msgImport + msgInsert + msgSFTPorFTPtimeStemp, msgImportErrors + msgInsertErrors,
+                    localMessage.ShowMessageWithMoreAndAction(msgImport + msgInsert + msgSFTPorFTPtimeStamp, msgImportErrors + msgInsertErrors,
                                                               new EventHandler<Android.Content.DialogClickEventArgs>(
                                                                 async (sender,args) => 
                                                                 {
@@ -374,7 +374,7 @@ namespace BranoNo
                 {
                     // On failure no stamp is stored, but the FTP flag is still cleared when the
                     // dialog is confirmed, so the next FTP sync is not blocked.
-                    localMessage.ShowMessageWithMoreAndAction(ex.Message + Environment.NewLine + msgImport + msgInsert + msgSFTPorFTPtimeStemp, msgImportErrors + msgInsertErrors,
+                    localMessage.ShowMessageWithMoreAndAction(ex.Message + Environment.NewLine + msgImport + msgInsert + msgSFTPorFTPtimeStamp, msgImportErrors + msgInsertErrors,
                                                                 new EventHandler<Android.Content.DialogClickEventArgs>( // metoda anonimiwa dla CYSATIX FTP
                                                                 async (sender, args) =>
                                                                 {
