@@ -264,9 +264,9 @@ namespace BranoNo
             String msgSFTPorFTPtimeStamp = string.Empty;
             if (!string.IsNullOrEmpty(ftpProductsPublicStamp))
             {
-                // Removes the configured FTP file name from the stamp before it is shown. Line 248
-                // then removes the FTP directory, so only the remaining stamp text appears after
-                // the info label.
+                // Removes the configured FTP file name from the stamp before it is shown. The next
+                // step then removes the FTP directory, so only the remaining stamp text appears
+                // after the info label.
                 msgSFTPorFTPtimeStamp = msgSFTPorFTPtimeStamp + Environment.NewLine + Environment.NewLine + GetString(Resource.String.ImportFtpStampInfo) + " " + ftpProductsPublicStamp.Replace(Parametry.FtpProductsFileName, "");
                 if (!string.IsNullOrEmpty(Parametry.FtpDirectory))
                 {
