@@ -300,10 +300,7 @@ namespace BranoNo
 
                 Parametry.EnumDynamicSettings e = isSaleByPridatro ? Parametry.EnumDynamicSettings.ImpProdCsvByPridatro : Parametry.EnumDynamicSettings.ImpProdCsv;
 
-                var return_importResult =  await ProcessRead(importResult, e);
-
-
-                var tmp_importResult = return_importResult;
+                var tmp_importResult = await ProcessRead(importResult, e);
 
 
                 if (Parametry.Par0_demo1_dokumenty)
@@ -329,7 +326,7 @@ namespace BranoNo
                                                         String.Join(Environment.NewLine, importResult.importService.Errors?.ToArray()) + Environment.NewLine;
 
                 // The insert always uses ImpProdCsv, even when the read used ImpProdCsvByPridatro.
-                var return_importResult2 = await ProcessInsert(importResult, Parametry.EnumDynamicSettings.ImpProdCsv);
+                await ProcessInsert(importResult, Parametry.EnumDynamicSettings.ImpProdCsv);
 
                 msgInsert = Environment.NewLine + GetString(Resource.String.ProductsFile) + " " + GetString(Resource.String.readMoreCaption) + Environment.NewLine +
                            $"{GetString(Resource.String.Lines)}: {importResult.positionsInsert.Item1}{Environment.NewLine}{GetString(Resource.String.Errors)}: {importResult.positionsInsert.Item2}";
@@ -427,9 +424,7 @@ namespace BranoNo
 
                 Services.LocalDB.ImportResult importResult = await local_ImportExportFromFile.GetFileToImportProducts();
 
-                var return_importResult = await ProcessRead(importResult, Parametry.EnumDynamicSettings.ImpDocCCCsv);
-
-                var tmp_importResult = return_importResult;
+                var tmp_importResult = await ProcessRead(importResult, Parametry.EnumDynamicSettings.ImpDocCCCsv);
 
                 if (Parametry.Par0_demo1_dokumenty)
                 {
@@ -454,7 +449,7 @@ namespace BranoNo
                 // read summary and its errors are shown.
                 if (importResult.importService.Errors.Count == 0)
                 {
-                    var return_importResult2 = await ProcessInsert(importResult, Parametry.EnumDynamicSettings.ImpDocCCCsv);
+                    await ProcessInsert(importResult, Parametry.EnumDynamicSettings.ImpDocCCCsv);
 
                     msgInsert = Environment.NewLine + GetString(Resource.String.DocumentFile) + " " + GetString(Resource.String.readMoreCaption) + Environment.NewLine +
                                                $"{GetString(Resource.String.Lines)}: {importResult.positionsInsert.Item1}{Environment.NewLine}{GetString(Resource.String.Errors)}: {importResult.positionsInsert.Item2}";
