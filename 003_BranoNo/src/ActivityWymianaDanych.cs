@@ -87,7 +87,7 @@ namespace BranoNo
                 File.Delete(file);
                 RunOnUiThread(() =>
                 {
-                    MediaScannerConnection.ScanFile(this, new string[] { file.ToString() }, null, null);
+                    MediaScannerConnection.ScanFile(this, new string[] { file }, null, null);
                 });
             }
         }
@@ -200,7 +200,7 @@ namespace BranoNo
                 {
                     System.IO.Directory.CreateDirectory(path_status_pc);
                 }
-                MediaScannerConnection.ScanFile(this, new String[] { path_status_pc.ToString() }, null, null);
+                MediaScannerConnection.ScanFile(this, new String[] { path_status_pc }, null, null);
                 
                 if (File.Exists(path_baza_wymiana) && File.Exists(path_5))
                 {
@@ -209,7 +209,7 @@ namespace BranoNo
                     File.Copy(path_baza_wymiana, path_baza_work, true);
 
                     File.Delete(path_baza_wymiana);
-                    MediaScannerConnection.ScanFile(this, new String[] { path_baza_wymiana.ToString() }, null, null);
+                    MediaScannerConnection.ScanFile(this, new String[] { path_baza_wymiana }, null, null);
 
                     if (msg_wynik != "")
                     {
@@ -229,43 +229,43 @@ namespace BranoNo
                 if (File.Exists(path_0))
                 {
                     File.Delete(path_0);
-                    MediaScannerConnection.ScanFile(this, new String[] { path_0.ToString() }, null, null);
+                    MediaScannerConnection.ScanFile(this, new String[] { path_0 }, null, null);
                 }
                 if (File.Exists(path_1))
                 {
                     File.Delete(path_1);
-                    MediaScannerConnection.ScanFile(this, new String[] { path_1.ToString() }, null, null);
+                    MediaScannerConnection.ScanFile(this, new String[] { path_1 }, null, null);
                 }
                 if (File.Exists(path_2))
                 {
                     File.Delete(path_2);
-                    MediaScannerConnection.ScanFile(this, new String[] { path_2.ToString() }, null, null);
+                    MediaScannerConnection.ScanFile(this, new String[] { path_2 }, null, null);
                 }
                 if (File.Exists(path_3))
                 {
                     File.Delete(path_3);
-                    MediaScannerConnection.ScanFile(this, new String[] { path_3.ToString() }, null, null);
+                    MediaScannerConnection.ScanFile(this, new String[] { path_3 }, null, null);
                 }
                 if (File.Exists(path_4))
                 {
                     File.Delete(path_4);
-                    MediaScannerConnection.ScanFile(this, new String[] { path_4.ToString() }, null, null);
+                    MediaScannerConnection.ScanFile(this, new String[] { path_4 }, null, null);
                 }
                 if (File.Exists(path_5))
                 {
                     File.Delete(path_5);
-                    MediaScannerConnection.ScanFile(this, new String[] { path_5.ToString() }, null, null);
+                    MediaScannerConnection.ScanFile(this, new String[] { path_5 }, null, null);
                 }
                 if (File.Exists(path_baza_wymiana))
                 {
                     File.Delete(path_baza_wymiana);
                     RunOnUiThread(() =>
                     {
-                        MediaScannerConnection.ScanFile(this, new String[] { path_baza_wymiana.ToString() }, null, null);
+                        MediaScannerConnection.ScanFile(this, new String[] { path_baza_wymiana }, null, null);
                     });
                 }
 
-                MediaScannerConnection.ScanFile(this, new String[] { path_status_pc.ToString() }, null, null);
+                MediaScannerConnection.ScanFile(this, new String[] { path_status_pc }, null, null);
             }
             catch (Exception ex)
             {
@@ -302,7 +302,7 @@ namespace BranoNo
                 {
                     System.IO.Directory.CreateDirectory(path_status_pc);
                 }
-                MediaScannerConnection.ScanFile(this, new String[] { path_status_pc.ToString() }, null, null);
+                MediaScannerConnection.ScanFile(this, new String[] { path_status_pc }, null, null);
 
                 if (File.Exists(path_baza_work))
                 {
@@ -311,12 +311,12 @@ namespace BranoNo
                     File.Copy(path_baza_work, path_baza_wymiana, true);
                     RunOnUiThread(() =>
                     {
-                        MediaScannerConnection.ScanFile(this, new String[] { path_baza_wymiana.ToString() }, null, null);
+                        MediaScannerConnection.ScanFile(this, new String[] { path_baza_wymiana }, null, null);
                     });                    
                     File.WriteAllText(path_baza_status, this.GetString(Resource.String.activity_wymiana_danych_txt_StatusDlaPC));
                     RunOnUiThread(() =>
                     {
-                        MediaScannerConnection.ScanFile(this, new String[] { path_baza_status.ToString() }, null, null);
+                        MediaScannerConnection.ScanFile(this, new String[] { path_baza_status }, null, null);
                     });
                 }
                 else
