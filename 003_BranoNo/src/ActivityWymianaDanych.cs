@@ -39,7 +39,7 @@ namespace BranoNo
 
             Timer1Create(1000);
             LoadParameters();
-            KopiujDoDwonload();
+            KopiujDoDownload();
         }
         private void SetUpActivityElements()
         {
@@ -174,7 +174,7 @@ namespace BranoNo
             if (btnPrzerwij.Enabled == true)
             {
                 t.Stop();
-                if (KopiujZDwonload())
+                if (KopiujZDownload())
                     Finish();
             }
         }
@@ -185,7 +185,7 @@ namespace BranoNo
             t.Stop();
         }
 
-        bool KopiujZDwonload()
+        bool KopiujZDownload()
         {
             string msg = "";
             string msg_wynik = "";
@@ -287,7 +287,7 @@ namespace BranoNo
             return msg == "";
         }
 
-        void KopiujDoDwonload()
+        void KopiujDoDownload()
         {
             string msg = "";
             string msg_wynik = "";
