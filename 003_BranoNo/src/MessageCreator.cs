@@ -14,9 +14,9 @@ namespace BranoNo
             return context.GetString(Resource.String.BranoNoMessageFieldIsRequiered) + " " + fieldName.ToLower() + " " + context.GetString(Resource.String.BranoNoMessageFieldIsRequieredPostfix);
         }
 
-        public static string ObjectIsCreated(string objectName, Android.Content.Context context, bool sucess = true)
+        public static string ObjectIsCreated(string objectName, Android.Content.Context context, bool success = true)
         {
-            if (sucess)
+            if (success)
                 return objectName + " " + context.GetString(Resource.String.BranoNoTasksMessageObjectCreated);
             else
                 return objectName + " " + context.GetString(Resource.String.BranoNoTasksMessageObjectNotCreated);
@@ -26,9 +26,9 @@ namespace BranoNo
         /// On success the field name follows the message and is lower-cased; on failure it leads
         /// unchanged and the message text is lower-cased.
         /// </summary>
-        public static string Save(string fieldName, Android.Content.Context context, bool sucess = true)
+        public static string Save(string fieldName, Android.Content.Context context, bool success = true)
         {
-            if (sucess)
+            if (success)
                 return context.GetString(Resource.String.BranoNoTasksMessageaboutsaving) + " " + fieldName.ToLower();
             else
                 return fieldName + " " + context.GetString(Resource.String.BranoNoTasksMessageaboutNosaving).ToLower();
