@@ -760,8 +760,8 @@ namespace BranoNo
         private void SaveParameters()
             {
             SetParametersFromActivity();
-            string sErr = BranoNo.Configuration.Parametry.SaveParameters();
-            Toast.MakeText(this, sErr, ToastLength.Short).Show();
+            string saveMessage = BranoNo.Configuration.Parametry.SaveParameters();
+            Toast.MakeText(this, saveMessage, ToastLength.Short).Show();
             }
 
         /// <summary>
