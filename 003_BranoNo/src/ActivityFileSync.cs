@@ -197,12 +197,12 @@ namespace BranoNo
         [Obsolete]
         protected void t_Elapsed2(object sender, ElapsedEventArgs e)
         {
-            var processeReadStatus = local_ImportExportFromFile.importResult.importService.GetReadProcessStatus();
+            var processReadStatus = local_ImportExportFromFile.importResult.importService.GetReadProcessStatus();
 
             // System.Timers.Timer raises Elapsed on a thread-pool thread, not the UI thread, so the
             // message is set on the UI thread. The three values are the counters from the import
             // service's read status, separated by slashes.
-            RunOnUiThread(() => progressDialog.SetMessage($"{processeReadStatus.Item1} / {processeReadStatus.Item2} / {processeReadStatus.Item3}"));
+            RunOnUiThread(() => progressDialog.SetMessage($"{processReadStatus.Item1} / {processReadStatus.Item2} / {processReadStatus.Item3}"));
 
         }
 
@@ -261,16 +261,16 @@ namespace BranoNo
         [Obsolete]
         public async void ImportProductsFromFile(bool isSaleByPridatro = false, bool isSalePridatroByFtp = false, String ftpProductsPublicStamp = null, String ftpProductsFileName =null )
         {
-            String msgSFTPorFTPtimeStemp = string.Empty;
+            String msgSFTPorFTPtimeStamp = string.Empty;
             if (!string.IsNullOrEmpty(ftpProductsPublicStamp))
             {
-                // Removes the configured FTP file name from the stamp before it is shown. Line 248
-                // then removes the FTP directory, so only the remaining stamp text appears after
-                // the info label.
-                msgSFTPorFTPtimeStemp = msgSFTPorFTPtimeStemp + Environment.NewLine + Environment.NewLine + GetString(Resource.String.ImportFtpStampInfo) + " " + ftpProductsPublicStamp.Replace(Parametry.FtpProductsFileName, "");
+                // Removes the configured FTP file name from the stamp before it is shown. The next
+                // step then removes the FTP directory, so only the remaining stamp text appears
+                // after the info label.
+                msgSFTPorFTPtimeStamp = msgSFTPorFTPtimeStamp + Environment.NewLine + Environment.NewLine + GetString(Resource.String.ImportFtpStampInfo) + " " + ftpProductsPublicStamp.Replace(Parametry.FtpProductsFileName, "");
                 if (!string.IsNullOrEmpty(Parametry.FtpDirectory))
                 {
-                    msgSFTPorFTPtimeStemp = msgSFTPorFTPtimeStemp.Replace(Parametry.FtpDirectory, "");
+                    msgSFTPorFTPtimeStamp = msgSFTPorFTPtimeStamp.Replace(Parametry.FtpDirectory, "");
                 }
             }
 
@@ -300,10 +300,7 @@ namespace BranoNo
 
                 Parametry.EnumDynamicSettings e = isSaleByPridatro ? Parametry.EnumDynamicSettings.ImpProdCsvByPridatro : Parametry.EnumDynamicSettings.ImpProdCsv;
 
-                var return_importResult =  await ProcessRead(importResult, e);
-
-
-                var tmp_importResult = return_importResult;
+                var tmp_importResult = await ProcessRead(importResult, e);
 
 
                 if (Parametry.Par0_demo1_dokumenty)
@@ -329,7 +326,7 @@ namespace BranoNo
                                                         String.Join(Environment.NewLine, importResult.importService.Errors?.ToArray()) + Environment.NewLine;
 
                 // The insert always uses ImpProdCsv, even when the read used ImpProdCsvByPridatro.
-                var return_importResult2 = await ProcessInsert(importResult, Parametry.EnumDynamicSettings.ImpProdCsv);
+                await ProcessInsert(importResult, Parametry.EnumDynamicSettings.ImpProdCsv);
 
                 msgInsert = Environment.NewLine + GetString(Resource.String.ProductsFile) + " " + GetString(Resource.String.readMoreCaption) + Environment.NewLine +
                            $"{GetString(Resource.String.Lines)}: {importResult.positionsInsert.Item1}{Environment.NewLine}{GetString(Resource.String.Errors)}: {importResult.positionsInsert.Item2}";
@@ -349,7 +346,7 @@ namespace BranoNo
                 {
                     // metoda anonimiwa dla CYSATIX FTP
                     SetAfterUpdateFromFtp_PublicStamp(ftpProductsPublicStamp);
-                    localMessage.ShowMessageWithMoreAndAction(msgImport + msgInsert + msgSFTPorFTPtimeStemp, msgImportErrors + msgInsertErrors,
+                    localMessage.ShowMessageWithMoreAndAction(msgImport + msgInsert + msgSFTPorFTPtimeStamp, msgImportErrors + msgInsertErrors,
                                                               new EventHandler<Android.Content.DialogClickEventArgs>(
                                                                 async (sender,args) => 
                                                                 {
@@ -374,7 +371,7 @@ namespace BranoNo
                 {
                     // On failure no stamp is stored, but the FTP flag is still cleared when the
                     // dialog is confirmed, so the next FTP sync is not blocked.
-                    localMessage.ShowMessageWithMoreAndAction(ex.Message + Environment.NewLine + msgImport + msgInsert + msgSFTPorFTPtimeStemp, msgImportErrors + msgInsertErrors,
+                    localMessage.ShowMessageWithMoreAndAction(ex.Message + Environment.NewLine + msgImport + msgInsert + msgSFTPorFTPtimeStamp, msgImportErrors + msgInsertErrors,
                                                                 new EventHandler<Android.Content.DialogClickEventArgs>( // metoda anonimiwa dla CYSATIX FTP
                                                                 async (sender, args) =>
                                                                 {
@@ -427,9 +424,7 @@ namespace BranoNo
 
                 Services.LocalDB.ImportResult importResult = await local_ImportExportFromFile.GetFileToImportProducts();
 
-                var return_importResult = await ProcessRead(importResult, Parametry.EnumDynamicSettings.ImpDocCCCsv);
-
-                var tmp_importResult = return_importResult;
+                var tmp_importResult = await ProcessRead(importResult, Parametry.EnumDynamicSettings.ImpDocCCCsv);
 
                 if (Parametry.Par0_demo1_dokumenty)
                 {
@@ -454,7 +449,7 @@ namespace BranoNo
                 // read summary and its errors are shown.
                 if (importResult.importService.Errors.Count == 0)
                 {
-                    var return_importResult2 = await ProcessInsert(importResult, Parametry.EnumDynamicSettings.ImpDocCCCsv);
+                    await ProcessInsert(importResult, Parametry.EnumDynamicSettings.ImpDocCCCsv);
 
                     msgInsert = Environment.NewLine + GetString(Resource.String.DocumentFile) + " " + GetString(Resource.String.readMoreCaption) + Environment.NewLine +
                                                $"{GetString(Resource.String.Lines)}: {importResult.positionsInsert.Item1}{Environment.NewLine}{GetString(Resource.String.Errors)}: {importResult.positionsInsert.Item2}";

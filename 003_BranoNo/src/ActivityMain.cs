@@ -29,7 +29,6 @@ using System.IO;
 using JRetailCommon.Models.Enums;
 using static BranoNo.Services.OnLine.LocalDbOnlineUpdater;
 using static BranoNo.Services.OnLine.DocumentToApiTransmitter;
-using System.Security.Cryptography;
 using static Xamarin.Essentials.Platform;
 
 namespace BranoNo
@@ -311,7 +310,7 @@ namespace BranoNo
 
             CreateNotificationChannel();
             notificationManager1 = NotificationManagerCompat.From(this);
-            noteBuilder1 = new NotificationCompat.Builder(this, "JRetail50");
+            noteBuilder1 = new NotificationCompat.Builder(this, Parametry.NotificationChannelId);
 
             ApiSynchronisationPrepare();
         }
@@ -424,10 +423,10 @@ namespace BranoNo
                 return;
             }
 
-            var name = "Jretail";
-            var description = "JRetail channel";
+            var name = Parametry.NotificationChannelName;
+            var description = Parametry.NotificationChannelDescription;
 
-            var channel = new NotificationChannel("JRetail50", name, NotificationImportance.Default)
+            var channel = new NotificationChannel(Parametry.NotificationChannelId, name, NotificationImportance.Default)
             {
                 Description = description
             };
@@ -549,7 +548,7 @@ namespace BranoNo
             try
             {
                 Parametry.CreateOrGetDirectoryForFileExchange();
-                Parametry.CopyDefaultProdukctsToImport(Assets);
+                Parametry.CopyDefaultProductsToImport(Assets);
                 Parametry.CopyDefaultForAdi(Assets);
             }
             catch (Exception ex)

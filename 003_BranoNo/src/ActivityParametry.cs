@@ -14,7 +14,6 @@ using MelviNex;
 using MelviNex.Interface;
 using MelviNex.Models;
 using MelviNex.Services;
-using Newtonsoft.Json;
 using Plugin.FilePicker;
 using Plugin.FilePicker.Abstractions;
 using System;
@@ -297,16 +296,16 @@ namespace BranoNo
         private string ShowDataStatistics()
             {
             SQLiteHelper sqlite_helper = new SQLiteHelper(this);
-            string Pt = sqlite_helper.GetTowaryCount();
-            string Ptd = sqlite_helper.GetDocCount();
-            string Pul= sqlite_helper.GetLastProductsUpdateTimeStemp();
-            string Pwbf= sqlite_helper.GetWeightBarcodeFormats();
+            string productCount = sqlite_helper.GetTowaryCount();
+            string docCount = sqlite_helper.GetDocCount();
+            string lastProductsUpdate= sqlite_helper.GetLastProductsUpdateTimeStemp();
+            string weightBarcodeFormats= sqlite_helper.GetWeightBarcodeFormats();
 
             string result =
-                GetString(Resource.String.strLiczbaTowarow) + ": " + Pt + " " + System.Environment.NewLine +
-                GetString(Resource.String.strLiczbaDokumentow) + ": " + Ptd + System.Environment.NewLine +
-                GetString(Resource.String.strProduktyBazaDanychWersja) + ":" + System.Environment.NewLine + Pul + System.Environment.NewLine +
-                GetString(Resource.String.strProduktyWagiFormaty) + ":" + System.Environment.NewLine + Pwbf;
+                GetString(Resource.String.strLiczbaTowarow) + ": " + productCount + " " + System.Environment.NewLine +
+                GetString(Resource.String.strLiczbaDokumentow) + ": " + docCount + System.Environment.NewLine +
+                GetString(Resource.String.strProduktyBazaDanychWersja) + ":" + System.Environment.NewLine + lastProductsUpdate + System.Environment.NewLine +
+                GetString(Resource.String.strProduktyWagiFormaty) + ":" + System.Environment.NewLine + weightBarcodeFormats;
 
             return result;
             }
@@ -532,7 +531,7 @@ namespace BranoNo
             _lblLicencjaNaglowek.Text = GetString(Resource.String.strResetLicencjiText);
             apiroot_txtView.Text = GetString(Resource.String.strSynchronizacja_apiRootText);
 
-            apisync_txtView.Text = GetString(Resource.String.strSynchronizacja_UseApiStore) + "( JretailAPI )";
+            apisync_txtView.Text = GetString(Resource.String.strSynchronizacja_UseApiStore) + "( " + BranoNo.Configuration.ParametryGlobal.AppNameForApiSynch + " )";
             apisyncStock_txtView.Text = GetString(Resource.String.strSynchronizacja_syncStockText);
             apisyncStockAcceleratedDownload_txtView.Text = GetString(Resource.String.strSynchronizacja_syncStockAcceleratedDownloadText);
             apisyncImportProductsOnServer_txtView.Text = GetString(Resource.String.strParametry_syncImportProductsOnServerText);
@@ -540,7 +539,7 @@ namespace BranoNo
             apipackSize_txtView.Text = GetString(Resource.String.strSynchronizacja_syncPackSizeText);
             apiExportForce_txtView.Text = GetString(Resource.String.strSynchronizacja_syncExportForceText);
 
-            _lblUsbsync_txtView.Text = GetString(Resource.String.strUsbSync) + "( JMI-Serwer )";
+            _lblUsbsync_txtView.Text = GetString(Resource.String.strUsbSync) + "( " + BranoNo.Configuration.ParametryGlobal.AppNameForUsbSynch + " )";
             }
         #endregion
 
@@ -731,7 +730,7 @@ namespace BranoNo
 
             int size = 0;
             int.TryParse(apipackSize_editText.Text, out size);
-            Configuration.Parametry.AmountOfStockToDownloadAtRequest = (size >= BranoNo.Configuration.Parametry.AmountOfStockToDownloadMinimum && size <= BranoNo.Configuration.Parametry.AmountOfStockToDownloadMaximum) ? size : 5000;
+            Configuration.Parametry.AmountOfStockToDownloadAtRequest = (size >= BranoNo.Configuration.Parametry.AmountOfStockToDownloadMinimum && size <= BranoNo.Configuration.Parametry.AmountOfStockToDownloadMaximum) ? size : BranoNo.Configuration.Parametry.AmountOfStockToDownloadFallback;
 
             Configuration.Parametry.ForceInventoryDocumentExport = apiExportForce_checkbox.Checked;
             Configuration.Parametry.SortingDocPosLastScanOnTopInExportApiOrFile = apiSortingDocPosLastScanOnTopInExportApiOrFile_checkbox.Checked;
@@ -761,8 +760,8 @@ namespace BranoNo
         private void SaveParameters()
             {
             SetParametersFromActivity();
-            string sErr = BranoNo.Configuration.Parametry.SaveParameters();
-            Toast.MakeText(this, sErr, ToastLength.Short).Show();
+            string saveMessage = BranoNo.Configuration.Parametry.SaveParameters();
+            Toast.MakeText(this, saveMessage, ToastLength.Short).Show();
             }
 
         /// <summary>
@@ -1206,15 +1205,15 @@ namespace BranoNo
 
                 string result = (await response.Content.ReadAsStringAsync()).Trim(); // pobieram zawartość wersja.txt z serwera
                 
-                if (result.ToString() == BranoNo.Configuration.Parametry.Par0_JMI_wersja_programu)
+                if (result == BranoNo.Configuration.Parametry.Par0_JMI_wersja_programu)
                     {
-                    localMessage.ShowMessage(GetString(Resource.String.strBrakAktualizacjiZainstalowanaAktualnaWersja) + ": " + result.ToString(), false);
+                    localMessage.ShowMessage(GetString(Resource.String.strBrakAktualizacjiZainstalowanaAktualnaWersja) + ": " + result, false);
                     return;
                     }
 
                 AlertDialog.Builder alert = new AlertDialog.Builder(this);
                 alert.SetTitle(GetString(Resource.String.strAlert));
-                alert.SetMessage(GetString(Resource.String.strAplikacjaWersja) + ": " + BranoNo.Configuration.Parametry.Par0_JMI_wersja_programu + "\r\n" + GetString(Resource.String.strDostepnaWersja) + ": " + result.ToString() + " ?");
+                alert.SetMessage(GetString(Resource.String.strAplikacjaWersja) + ": " + BranoNo.Configuration.Parametry.Par0_JMI_wersja_programu + "\r\n" + GetString(Resource.String.strDostepnaWersja) + ": " + result + " ?");
                 alert.SetCancelable(false);
 
                 alert.SetPositiveButton(GetString(Resource.String.strYes), async (sender, args) =>
@@ -1224,7 +1223,7 @@ namespace BranoNo
 
                     try
                         {
-                        string apk_file_name = "Jretail".Replace(" ", "_") + "_" + result.ToString() + ".apk";
+                        string apk_file_name = BranoNo.Configuration.ParametryGlobal.AppName.Replace(" ", "_") + "_" + result + ".apk";
                         new_file = "/storage/emulated/0/Download/" + apk_file_name; // ostateczny plik instalacyjny
                         if (System.IO.Path.GetFileName(new_file) != apk_file_name || apk_file_name.IndexOfAny(System.IO.Path.GetInvalidFileNameChars()) >= 0)
                             throw new InvalidOperationException("Invalid file name: " + apk_file_name);
@@ -1233,7 +1232,7 @@ namespace BranoNo
                         if (System.IO.File.Exists(new_file)) System.IO.File.Delete(new_file);
                         RunOnUiThread(() => { txtUpdateKomentarz.Text = GetString(Resource.String.strPobieranieWykonywane); });
 
-                        string my_apk = my_website.Replace("wersja.txt", "Jretail".Replace(" ", "_") + ".apk");
+                        string my_apk = my_website.Replace("wersja.txt", BranoNo.Configuration.ParametryGlobal.AppName.Replace(" ", "_") + ".apk");
 
                         using var stream = await webClient.GetStreamAsync(my_apk);
                         using var fs = new System.IO.FileStream(new_file, System.IO.FileMode.CreateNew);
@@ -1297,7 +1296,7 @@ namespace BranoNo
             {
             var extra = new Java.IO.File(filepath);
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 24)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.N)
                 {
                 Android.Net.Uri photoURI = FileProvider.GetUriForFile(ApplicationContext,
                                                        BranoNo.Configuration.ParametryGlobal.UpdateProvider,
@@ -1326,7 +1325,6 @@ namespace BranoNo
         /// </summary>
         private async void ReadFtpParametersFromQrCode(object sender, EventArgs e)
             {
-            string licence_from_qr = string.Empty;
             try
                 {
 #pragma warning disable 

@@ -179,14 +179,14 @@ namespace BranoNo
             {
                 // The role of each box comes from substrings of its resource id name, so renaming
                 // ids in the layout changes which filter, hint and property it gets.
-                var ss = item.Resources.GetResourceName(item.Id);
-                if (ss.Contains("SeparationChar"))
+                var resName = item.Resources.GetResourceName(item.Id);
+                if (resName.Contains("SeparationChar"))
                 {
                     item.Hint = "; , TAB";
                 }
 
                 // Divisors are held to 1..1000, so a value of zero cannot be entered.
-                if (ss.Contains("divisor_"))
+                if (resName.Contains("divisor_"))
                 {
                     item.SetFilters(new IInputFilter[] {
                         new MinMaxIntegerFilter(1, 1000),
@@ -195,7 +195,7 @@ namespace BranoNo
                 }
 
                 // Column numbers are held to 0..30.
-                if (ss.Contains("fieldNo_"))
+                if (resName.Contains("fieldNo_"))
                 {
                     item.SetFilters(new IInputFilter[] {
                         new MinMaxIntegerFilter(0, 30),
@@ -236,7 +236,7 @@ namespace BranoNo
                     if (!string.IsNullOrEmpty(eT.Text))
                     {
                         EditText_last_focus_empty = null;
-                        var changedValue = GetOrSetValueFromConfigToEditText(eT, true);
+                        GetOrSetValueFromConfigToEditText(eT, true);
                         SaveParameters();
                     }
                     else
@@ -259,7 +259,7 @@ namespace BranoNo
             PropertyInfo[] importProdCSVConfigProperties = typeof(Parametry.ImpProdCSV).GetProperties();
             var resName = eT.Resources.GetResourceName(eT.Id);
 
-            object boundedValue = null;
+            object boundValue = null;
 
             foreach (var field in importProdCSVConfigProperties)
             {
@@ -269,7 +269,7 @@ namespace BranoNo
                 bool boundToPropertyWithDivisor = resName.Contains(field.Name ?? "") && field.Name.Contains("divisor_");
 
                 // A column-number box binds only to a property whose name follows "fieldNo_" in
-                // the resource name, for example "ean" for et_inMode_fieldNo_ean.
+                // the resource name, for example "Barcode" for et_inMode_fieldNo_Barcode.
                 bool boundToPropertyWithFieldNo = !resName.Contains("divisor_") && resName.Contains("fieldNo_" + field.Name);
 
                 // Any other box binds by plain substring match, so a property name that is also
@@ -281,23 +281,20 @@ namespace BranoNo
                 {
                     if (setMode)
                     {
-                        Type strType = field.PropertyType;
-                        object changedValue = Convert.ChangeType(eT.Text, strType);
+                        object changedValue = Convert.ChangeType(eT.Text, field.PropertyType);
                         field.SetValue(importProdCSVConfigProperties, changedValue);
                     }
 
-                    boundedValue = field.GetValue(new object());
+                    boundValue = field.GetValue(new object());
                     // The first match wins; later properties are never looked at.
                     break;
                 }
             }
-            return boundedValue;
+            return boundValue;
         }
 
         private void LoadParametersOnActivity()
         {
-            PropertyInfo[] importProdCSVConfigProperties = typeof(Parametry.ImpProdCSV).GetProperties();
-
             foreach (var item in editTexts)
             {
                 // Setting Text raises AfterTextChanged; the text already matches the config, so
