@@ -58,7 +58,7 @@ namespace BranoNo.Services
 			}
 			else
 			{
-				zwrotGS1.Info = this._Context.GetString(2131755449) ?? "";
+				zwrotGS1.Info = this._Context.GetString(Resource.String.gs1_no_gtin) ?? "";
 				return zwrotGS1;
 			}
 			string TextSearch17 = "17";
@@ -75,13 +75,13 @@ namespace BranoNo.Services
 					if (System.DateTime.Today > dateValue.date)
 					{
 						zwrotGS1.InfoColor = 3;
-						zwrotGS1.Info = this._Context.GetString(2131755453) ?? "";
+						zwrotGS1.Info = this._Context.GetString(Resource.String.gs1_date_exceeded) ?? "";
 						zwrotGS1.DateExceeded = true;
 					}
 					else if (System.DateTime.Today >= dateValue.date.AddDays(Parametry.Par514_ExpiryDayAlert_GS128 * -1))
 					{
 						zwrotGS1.InfoColor = 2;
-						zwrotGS1.Info = this._Context.GetString(2131755454) ?? "";
+						zwrotGS1.Info = this._Context.GetString(Resource.String.gs1_date_near) ?? "";
 					}
 					else
 					{
@@ -98,7 +98,7 @@ namespace BranoNo.Services
 			if (posCheck17 <= 0)
 			{
 				zwrotGS1.InfoColor = 3;
-				zwrotGS1.Info = this._Context.GetString(2131755452) ?? "";
+				zwrotGS1.Info = this._Context.GetString(Resource.String.gs1_no_date) ?? "";
 				return zwrotGS1;
 			}
 			string TextSearch10 = "10";
