@@ -104,19 +104,19 @@ namespace BranoNo.Services
 			string TextSearch10 = "10";
 			// The batch search starts after the date.
 			posIndex = posCheck17 + 6;
-			List<string> LastIndexesOfText10 = new List<string>();
+			List<string> TextsAfterText10 = new List<string>();
 			while ((posIndex = barcode.IndexOf(TextSearch10, posIndex)) != -1)
 			{
 				if (posIndex >= 0)
 				{
 					// Each candidate takes the rest of the barcode. The first one wins: "…10AB10C"
 					// gives batch "AB10C".
-					LastIndexesOfText10.Add(barcode.Substring(posIndex + 2, barcode.Length - (posIndex + 2)));
+					TextsAfterText10.Add(barcode.Substring(posIndex + 2, barcode.Length - (posIndex + 2)));
 				}
 				posIndex = posIndex + TextSearch10.Length;
 			}
 			// Null when no "10" follows the date.
-			zwrotGS1.IZ_10 = LastIndexesOfText10?.FirstOrDefault();
+			zwrotGS1.IZ_10 = TextsAfterText10?.FirstOrDefault();
 			return zwrotGS1;
 		}
 
