@@ -31,7 +31,7 @@ namespace BranoNo
         string kod_zapisany = "";
         string tmp_photo_name;
         Bitmap tmp_photo_bitmap;
-        IList<Table_Photos> listPhotosItsms = new List<Table_Photos>();
+        IList<Table_Photos> listPhotosItems = new List<Table_Photos>();
         private PopupMenu menu_docpoz = null;
         private TcpClient Par_46_client;
         private NetworkStream Par_46_stream;
@@ -63,8 +63,8 @@ namespace BranoNo
         ListView lv;
         ListView lv_docinfo;
         ListView lv_photos;
-        private IList<Table_ReadCodeInfoSimple> listItsms;
-        IList<DocTable1> listDocInfoItsms;
+        private IList<Table_ReadCodeInfoSimple> listItems;
+        IList<DocTable1> listDocInfoItems;
         bool Par_local_pokazywac_imager = false;
         bool Par_local_demo;
         private EditText txtOdczytanyKod;
@@ -272,8 +272,8 @@ namespace BranoNo
                         Table_Photos table1 = new Table_Photos();
                         table1.photo_bitmap = rotate_bitmap;
                         table1.photo_name = tmp_photo_name;
-                        listPhotosItsms.Add(table1);
-                        lv_photos.Adapter = new SQLiteBaseAdapter_ReadPhotos(this, listPhotosItsms);
+                        listPhotosItems.Add(table1);
+                        lv_photos.Adapter = new SQLiteBaseAdapter_ReadPhotos(this, listPhotosItems);
                         GC.Collect();
                         // The full-size decode is recycled only after the scaled and rotated
                         // copies exist, because those copies are built from it.
@@ -442,7 +442,7 @@ namespace BranoNo
                     if (arg1.Item.TitleFormatted.ToString() == menu_docpoz.Menu.GetItem(0).TitleFormatted.ToString())
                     {
                         RunOnUiThread(() => { menu_docpoz.Menu.Close(); });
-                        // e.Position is used directly as the index into listPhotosItsms, which the
+                        // e.Position is used directly as the index into listPhotosItems, which the
                         // adapter is built from.
                         UsuwaniePozycji(e.Position);
                     }
@@ -482,16 +482,16 @@ namespace BranoNo
         {
             Android.App.AlertDialog.Builder builder = new Android.App.AlertDialog.Builder(this);
             builder.SetTitle(GetString(Resource.String.app_name));
-            builder.SetMessage(string.Format("{0} {1}?", GetString(Resource.String.massege_usun_zdjecie), listPhotosItsms[no].photo_name));
+            builder.SetMessage(string.Format("{0} {1}?", GetString(Resource.String.massege_usun_zdjecie), listPhotosItems[no].photo_name));
             builder.SetPositiveButton(GetString(Resource.String.tak), (sender, args) =>
             {
-                MyApp._file = new Java.IO.File(MyApp._dir, listPhotosItsms[no].photo_name);
+                MyApp._file = new Java.IO.File(MyApp._dir, listPhotosItems[no].photo_name);
                 // The entry is removed from the list only when its file is still on disk. If the
                 // file is already gone, the list stays unchanged.
                 if (System.IO.File.Exists(MyApp._file.ToString()))
                 {
                     System.IO.File.Delete(MyApp._file.ToString());
-                    listPhotosItsms.RemoveAt(no);
+                    listPhotosItems.RemoveAt(no);
                     RunOnUiThread(() =>
                     {
                         //ustawia informacje, że bitmapa została usunięta
@@ -499,7 +499,7 @@ namespace BranoNo
                     });
                     // The adapter is rebuilt from the list, so remaining rows shift up to fill the
                     // deleted index.
-                    lv_photos.Adapter = new SQLiteBaseAdapter_ReadPhotos(this, listPhotosItsms);
+                    lv_photos.Adapter = new SQLiteBaseAdapter_ReadPhotos(this, listPhotosItems);
                 }
             });
             builder.SetNeutralButton(GetString(Resource.String.nie), (sender, args) =>

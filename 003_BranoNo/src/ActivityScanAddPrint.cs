@@ -77,8 +77,8 @@ namespace BranoNo
 
         ListView lv;
         ListView lv_docinfo;
-        protected IList<Table_ReadCodeInfoSimple> listItsms;
-        IList<DocTable1> listDocInfoItsms;
+        protected IList<Table_ReadCodeInfoSimple> listItems;
+        IList<DocTable1> listDocInfoItems;
         bool Par_local_pokazywac_imager, Par_local_demo, Par_local_461_printer_bluetooth, Par_local_461_printer_tcpip;
 
         EditText txtOdczytanyKod;
@@ -1514,7 +1514,7 @@ namespace BranoNo
                 // The product code is read back from the first item of the list LoadKodInfo
                 // filled, so LoadKodInfo must have run before Print. items[0] is assumed to exist.
                 SQLiteHelper dbhelper = new SQLiteHelper(this);
-                IList<Table_ReadCodeInfoSimple> items = dbhelper.GetReadCodeInfoSimple(listItsms[0].KodKreskowy, Parametry.DocId, "");
+                IList<Table_ReadCodeInfoSimple> items = dbhelper.GetReadCodeInfoSimple(listItems[0].KodKreskowy, Parametry.DocId, "");
                 // For the Dranovio distribution the template depends on product data. When both
                 // Par1 and Par2 parse as decimals, the first alternative is used. When Dzielnik is
                 // above 1, the second alternative replaces it, so the divisor rule wins if both
@@ -1760,14 +1760,14 @@ namespace BranoNo
                 {
                     try
                     {
-                        // This block reads listItsms, the list filled by the last LoadKodInfo, not
+                        // This block reads listItems, the list filled by the last LoadKodInfo, not
                         // items. Both are expected to describe the same product.
-                        string jednostka = listItsms[0].Jednostka;
+                        string jednostka = listItems[0].Jednostka;
                         if (!string.IsNullOrEmpty(jednostka) && jednostka.Contains("|"))
                         {
                             jednostka = jednostka.Split('|')[1];
                         }
-                        (var cenaZaJednoske, var mnoznik) = ObliczCeneZaJednostkeZwykleDrukowanie(listItsms[0].CenaPC2, listItsms[0].Dzielnik, productSale?.CenaPC2Nowa, jednostka, listItsms[0].CenaPCMin);
+                        (var cenaZaJednoske, var mnoznik) = ObliczCeneZaJednostkeZwykleDrukowanie(listItems[0].CenaPC2, listItems[0].Dzielnik, productSale?.CenaPC2Nowa, jednostka, listItems[0].CenaPCMin);
                         CenaZaJednostkeObliczona = cenaZaJednoske?.ToString("0.00") ?? "";
                         strPrint = strPrint.Replace("@JM@", $"{mnoznik}");
                     }
@@ -2092,11 +2092,11 @@ namespace BranoNo
 
                 // pobieranie danych
                 //----------------------
-                listDocInfoItsms = dbhelper.GetDocById(Parametry.DocId);
-                lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItsms);
+                listDocInfoItems = dbhelper.GetDocById(Parametry.DocId);
+                lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItems);
 
-                listItsms = dbhelper.GetReadCodeInfoSimple(szukany_kod_temp, Parametry.DocId, komunikat);
-                lv.Adapter = NewAdapter(listItsms);
+                listItems = dbhelper.GetReadCodeInfoSimple(szukany_kod_temp, Parametry.DocId, komunikat);
+                lv.Adapter = NewAdapter(listItems);
                 //----------------------
 
                 iloscPozNaDokumencie = 0;
@@ -2112,14 +2112,14 @@ namespace BranoNo
                     {
                         // The first row's name equal to "? " plus b_spojnik2 means the code was
                         // not found. Only a found product opens the quantity controls.
-                        jakie_kody2 = listItsms[0].Nazwa != "? " + this.GetString(Resource.String.b_spojnik2) ? 0 : 3;
+                        jakie_kody2 = listItems[0].Nazwa != "? " + this.GetString(Resource.String.b_spojnik2) ? 0 : 3;
 
                         // A valid weight or price code that has not yet had its value entered
                         // opens the input dialog first. LoadKodInfo is called again from that
                         // dialog with IsAfterInput set.
                         if (this.barcodeInUse != null && this.barcodeInUse.WeighterCodeContent != null && this.barcodeInUse.WeighterCodeContent.IsValidCode && this.barcodeInUse.IsAfterInput == false)
                         {
-                            JWeightBarcode_InputWeightOrPrice(listItsms[0]);
+                            JWeightBarcode_InputWeightOrPrice(listItems[0]);
                             return;
                         }
 

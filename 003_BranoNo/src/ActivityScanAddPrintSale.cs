@@ -49,7 +49,7 @@ namespace BranoNo
         // The new price gives the discount, or the discount (in %) gives the new price.
         protected override void Print(string par_zpl = "")
         {
-            float? cena = listItsms?.FirstOrDefault()?.CenaPC2;
+            float? cena = listItems?.FirstOrDefault()?.CenaPC2;
             int.TryParse(txtRabat.Text, out int rabat);
             float? nowa = float.TryParse(txtCenaNowa.Text.Replace(',', '.'), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float n) ? n
                 : rabat > 0 ? cena * (100 - rabat) / 100 : null;

@@ -65,8 +65,8 @@ namespace BranoNo
 
         int iloscPozNaDokumencie;
 
-        IList<Table_ReadCodeInfoSimple> listItsms;
-        IList<DocTable1> listDocInfoItsms;
+        IList<Table_ReadCodeInfoSimple> listItems;
+        IList<DocTable1> listDocInfoItems;
 
         bool Par_local_pokazywac_imager;
         bool Par_local_demo;
@@ -293,10 +293,10 @@ namespace BranoNo
 
             try
             {
-                listDocInfoItsms = db_bazadanych.GetDocById(Parametry.DocId);
-                lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItsms);
+                listDocInfoItems = db_bazadanych.GetDocById(Parametry.DocId);
+                lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItems);
 
-                listItsms = db_bazadanych.GetReadCodeInfoSimple(szukany_kod_temp, Parametry.DocId, komunikat);
+                listItems = db_bazadanych.GetReadCodeInfoSimple(szukany_kod_temp, Parametry.DocId, komunikat);
 
                 if (Parametry.Par514_Analyze_GS128_In_Veryfication)
                 {
@@ -312,7 +312,7 @@ namespace BranoNo
                         // Only a code the database did not recognise is looked up again by its
                         // GTIN. FirstOrDefault is dereferenced directly, so this assumes the
                         // lookup always returns at least one row.
-                        if (listItsms.FirstOrDefault().Nazwa == _UNKNOWN_BARCODE)
+                        if (listItems.FirstOrDefault().Nazwa == _UNKNOWN_BARCODE)
                         {
                             // The first identifier is preferred, and the second is used only when
                             // the first is empty.
@@ -325,17 +325,17 @@ namespace BranoNo
                                 _GtinCode = _GtinCode.Substring(1, 13);
 
                             //Get info by artykul kod                                
-                            listItsms = db_bazadanych.GetReadCodeInfoSimple(_GtinCode, Parametry.DocId, komunikat);
+                            listItems = db_bazadanych.GetReadCodeInfoSimple(_GtinCode, Parametry.DocId, komunikat);
 
                             //gs1_128 barcode description
-                            listItsms.FirstOrDefault().KodKreskowy = szukany_kod_temp;
+                            listItems.FirstOrDefault().KodKreskowy = szukany_kod_temp;
                         }
                     }
 
-                    lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimpleView(this, listItsms, true, usiStatus, true);
+                    lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimpleView(this, listItems, true, usiStatus, true);
                 }
                 else
-                    lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimple(this, listItsms, true);
+                    lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimple(this, listItems, true);
 
                 // After a successful load, the controls are re-enabled and focus goes back to the
                 // empty input so it is ready for the next read.
