@@ -1169,7 +1169,7 @@ namespace BranoNo
             btnMenu.Visibility = HideDisabledOrShowEnable ? ViewStates.Visible : ViewStates.Gone;
         }
 
-        private bool SetFtpCanIow()
+        private bool GetFtpCanCheckNow()
         {
             bool ftpNowCanCheck_ = false;
             // A visible print button means a product is on screen waiting for quantity or print.
@@ -1263,7 +1263,7 @@ namespace BranoNo
                 // Sync is skipped while the camera is open, a message is shown, a label is waiting
                 // to be printed, or another sync is running. This keeps a download from replacing
                 // data in the middle of a print.
-                ftpNowCanCheck = SetFtpCanIow();
+                ftpNowCanCheck = GetFtpCanCheckNow();
                 if (!ftpNowCanCheck)
                 {
                     return;
@@ -1373,7 +1373,7 @@ namespace BranoNo
             try
             {
                 bool UseSftp = ftpOrSftp_Settings_local.FtpSftpUseEnum == TorteRel.EnumFtpSftpUse.Sftp;
-                ftpNowCanCheck = SetFtpCanIow();
+                ftpNowCanCheck = GetFtpCanCheckNow();
                 if (!ftpNowCanCheck)
                 {
                     return;
@@ -1575,8 +1575,8 @@ namespace BranoNo
                         // code definition has. The amount due is unit price times weight, for
                         // example 12.50 × 0.456 = 5.70.
                         strPrint = strPrint.Replace("@MasaLubIlosc@", barcodeInUse.WeighterCodeContent.WeightOrPrice.ToString("N" + barcodeInUse.WeighterCodeContent.WeighterCodeDefintion.DecimalPointPostition));
-                        decimal nalezonoscObliczona = items[0].CenaPC2 == null ? (decimal)0 : (Convert.ToDecimal(items[0].CenaPC2) * barcodeInUse.WeighterCodeContent.WeightOrPrice);
-                        strPrint = strPrint.Replace("@Naleznosc@", nalezonoscObliczona.ToString("N2"));
+                        decimal naleznoscObliczona = items[0].CenaPC2 == null ? (decimal)0 : (Convert.ToDecimal(items[0].CenaPC2) * barcodeInUse.WeighterCodeContent.WeightOrPrice);
+                        strPrint = strPrint.Replace("@Naleznosc@", naleznoscObliczona.ToString("N2"));
                     }
                     else if (barcodeInUse.WeighterCodeContent.WeighterCodeDefintion.DataIsPrice == true)
                     {
@@ -1767,8 +1767,8 @@ namespace BranoNo
                         {
                             jednostka = jednostka.Split('|')[1];
                         }
-                        (var cenaZaJednoske, var mnoznik) = ObliczCeneZaJednostkeZwykleDrukowanie(listItems[0].CenaPC2, listItems[0].Dzielnik, productSale?.CenaPC2Nowa, jednostka, listItems[0].CenaPCMin);
-                        CenaZaJednostkeObliczona = cenaZaJednoske?.ToString("0.00") ?? "";
+                        (var cenaZaJednostke, var mnoznik) = ObliczCeneZaJednostkeZwykleDrukowanie(listItems[0].CenaPC2, listItems[0].Dzielnik, productSale?.CenaPC2Nowa, jednostka, listItems[0].CenaPCMin);
+                        CenaZaJednostkeObliczona = cenaZaJednostke?.ToString("0.00") ?? "";
                         strPrint = strPrint.Replace("@JM@", $"{mnoznik}");
                     }
                     catch { }
@@ -1931,18 +1931,18 @@ namespace BranoNo
         private async void PrintProduct_Bluetooth(string printer_name, string port, string zpl, byte[] zpl_array = null)
         {
             string tmp = "";
-            BluetoothDevice bundledevice = null;
+            BluetoothDevice bondedDevice = null;
             ParcelUuid serial_port_uuid = null;
 
             try
             {
-                var blueToothAaapter = BluetoothAdapter.DefaultAdapter;
+                var bluetoothAdapter = BluetoothAdapter.DefaultAdapter;
 
-                if (blueToothAaapter != null)
+                if (bluetoothAdapter != null)
                 {
-                    if (blueToothAaapter.IsEnabled)
+                    if (bluetoothAdapter.IsEnabled)
                     {
-                        var bondedDevices = blueToothAaapter.BondedDevices;
+                        var bondedDevices = bluetoothAdapter.BondedDevices;
 
                         if (bondedDevices.Count > 0)
                         {
@@ -1951,15 +1951,15 @@ namespace BranoNo
                             {
                                 if (device.Name == printer_name)
                                 {
-                                    bundledevice = device;
+                                    bondedDevice = device;
                                 }
                             }
 
                             // zachodzę w głąb dalszej analizy, aby ustalić SerialPortUuid.
 
-                            if (bundledevice != null)
+                            if (bondedDevice != null)
                             {
-                                var uuids = bundledevice.GetUuids();
+                                var uuids = bondedDevice.GetUuids();
                                 foreach (var uuid in uuids)
                                 {
                                     if (uuid.ToString() == "00001101-0000-1000-8000-00805f9b34fb")
@@ -1968,7 +1968,7 @@ namespace BranoNo
                                     }
                                 }
 
-                                var bluetoothSocket = bundledevice.CreateRfcommSocketToServiceRecord(serial_port_uuid.Uuid);
+                                var bluetoothSocket = bondedDevice.CreateRfcommSocketToServiceRecord(serial_port_uuid.Uuid);
                                 Task connectTask = bluetoothSocket.ConnectAsync();
                                 // WhenAny does not cancel the connect. After 3.5 s, IsConnected
                                 // alone decides whether the data is sent or the printer is
@@ -2073,7 +2073,7 @@ namespace BranoNo
                 if (!string.IsNullOrEmpty(szukany_kod_temp) && szukany_kod_temp == txtOdczytanyKod.Text)
                 {
                     //ważenie standardowe
-                    BarcodeInUse barcodeInUse = JWeightBarcode_SetBarcodeInUSe(szukany_kod_temp);
+                    BarcodeInUse barcodeInUse = JWeightBarcode_SetBarcodeInUse(szukany_kod_temp);
                     if (string.IsNullOrEmpty(barcodeInUse.Error) && barcodeInUse.WeighterCodeContent != null)
                     {
                         szukany_kod_temp = barcodeInUse.WeighterCodeContent.ReturnCode;
@@ -2294,7 +2294,7 @@ namespace BranoNo
 
                 this.inputDialogIsShow = false;
                 decimal inputValue2 = decimal.Parse(inputValue.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char));
-                BarcodeInUse barcodeInUse = this.JWeightBarcode_SetBarcodeInUSeWeight(this.barcodeInUse, inputValue2);
+                BarcodeInUse barcodeInUse = this.JWeightBarcode_SetBarcodeInUseWeight(this.barcodeInUse, inputValue2);
                 if (barcodeInUse != null && string.IsNullOrEmpty(barcodeInUse.Error))
                 {
                     string bb = this.GetString(Resource.String.app_info_odczytdanychwagowych) + ": " + System.Environment.NewLine + $"{this.GetString(Resource.String.app_info_odczytdanychwagowych_masa_cena)}: {inputValue2}{System.Environment.NewLine}" + this.GetString(Resource.String.app_info_odczytdanychwagowych_przekazany_kod) + ": " + barcodeInUse.WeighterCodeContent.SourceCode;
@@ -2320,10 +2320,10 @@ namespace BranoNo
 
 
             alert.SetTitle(this.GetString(Resource.String.app_info_etykieta_z_koduwagowego) ?? "");
-            string wollog = this.GetString(Resource.String.app_info_odczytkodu) + ": " + productInfo.KodKreskowy + "\n"
+            string dialogMessage = this.GetString(Resource.String.app_info_odczytkodu) + ": " + productInfo.KodKreskowy + "\n"
                     + productInfo.Nazwa + "\n"
                     + this.GetString(Resource.String.app_bu) + ": " + productInfo.Jednostka + "\n\n" + this.GetString(Resource.String.app_info_podajwwcenezakg);
-            alert.SetMessage(wollog);
+            alert.SetMessage(dialogMessage);
 
             alert.SetView(weightOrPriceInputView);
             EditText userdata = weightOrPriceInputView.FindViewById<EditText>(Resource.Id.txtCenaMasa);
@@ -2370,7 +2370,7 @@ namespace BranoNo
             }
         }
 
-        private BarcodeInUse JWeightBarcode_SetBarcodeInUSe(string searchCode)
+        private BarcodeInUse JWeightBarcode_SetBarcodeInUse(string searchCode)
         {
             // Weight and price barcodes are decoded only while the weight label (value 1) is
             // active. Otherwise the code is used as read.
@@ -2404,7 +2404,7 @@ namespace BranoNo
             }
         }
 
-        private BarcodeInUse JWeightBarcode_SetBarcodeInUSeWeight(BarcodeInUse _barcodeInUse, decimal inputWeightOrPrice)
+        private BarcodeInUse JWeightBarcode_SetBarcodeInUseWeight(BarcodeInUse _barcodeInUse, decimal inputWeightOrPrice)
         {
 
             try
