@@ -616,7 +616,7 @@ namespace BranoNo
             }
             catch (Exception ex)
             {
-                localMessage.ShowMessage(ex.Message.ToString(), true);
+                localMessage.ShowMessage(ex.Message, true);
             }
         }
 
@@ -640,7 +640,7 @@ namespace BranoNo
             }
             catch (Exception ex)
             {
-                Android.Widget.Toast.MakeText(this.ApplicationContext, ex.Message.ToString(), Android.Widget.ToastLength.Long).Show();
+                Android.Widget.Toast.MakeText(this.ApplicationContext, ex.Message, Android.Widget.ToastLength.Long).Show();
             }
             #endregion
 

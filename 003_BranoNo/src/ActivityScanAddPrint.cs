@@ -595,10 +595,10 @@ namespace BranoNo
 
             try
             {
-                _lblPrintModeDescription.Text = LabelInUse == 1 ? (GetString(Resource.String.app_info_etykieta_z_bufora_ean)) : $"{GetString(Resource.String.app_info_etykieta_z_bufora)} {GetEnumLabelsInLabelFormatName((int)LabelInUse)}";
+                _lblPrintModeDescription.Text = LabelInUse == 1 ? (GetString(Resource.String.app_info_etykieta_z_bufora_ean)) : $"{GetString(Resource.String.app_info_etykieta_z_bufora)} {GetEnumLabelsInLabelFormatName(LabelInUse)}";
                 // Every "1" in the base parameter name is replaced by the file number. Par55 value
                 // 1 means the weight-barcode label and uses its own parameter name.
-                var nameLabel = LabelInUse == 1 ? Parametry.Par55_base_par_label1_weight : LabelBaseName.Replace("1", $"{GetEnumLabelsInLabelFormatName((int)LabelInUse)}");
+                var nameLabel = LabelInUse == 1 ? Parametry.Par55_base_par_label1_weight : LabelBaseName.Replace("1", $"{GetEnumLabelsInLabelFormatName(LabelInUse)}");
                 label = dbhelper.GetSQLiteUniversal("select wartosc from Table1Info where Parametr_Name = '" + nameLabel.Replace("'", "''") + "'");
             }
             catch
@@ -1197,7 +1197,7 @@ namespace BranoNo
                     DateTime dateTime = DateTime.ParseExact(Parametry.FtpSynchLastCheck, Parametry.FtpSynchDateTimeFormat, CultureInfo.InvariantCulture);
                     // Besides the minute rule, the check also runs whenever the hour has changed
                     // since the last check.
-                    if (DateTime.Now.AddMinutes((int)Parametry.FtpSynchTimerCheckAfterMinutes) > dateTime || DateTime.Now.ToString("HH") != dateTime.ToString("HH"))
+                    if (DateTime.Now.AddMinutes(Parametry.FtpSynchTimerCheckAfterMinutes) > dateTime || DateTime.Now.ToString("HH") != dateTime.ToString("HH"))
                     {
                         return true;
                     }
@@ -1560,14 +1560,14 @@ namespace BranoNo
 
                 if (!isWagaZKoduPomiarowego)
                 {
-                    strPrint = strPrint.Replace("@KodKreskowy@", items[0].KodKreskowy == null ? "" : (items[0].KodKreskowy).ToString()); // kod kreskowy zawsze bezpośrednio on uzupełnienioa bazy
+                    strPrint = strPrint.Replace("@KodKreskowy@", items[0].KodKreskowy == null ? "" : items[0].KodKreskowy); // kod kreskowy zawsze bezpośrednio on uzupełnienioa bazy
                 }
                 else
                 {
-                    strPrint = strPrint.Replace("@KodKreskowy@", barcodeInUse?.WeighterCodeContent.SourceCode == null ? "" : (barcodeInUse.WeighterCodeContent.SourceCode).ToString());
+                    strPrint = strPrint.Replace("@KodKreskowy@", barcodeInUse?.WeighterCodeContent.SourceCode == null ? "" : barcodeInUse.WeighterCodeContent.SourceCode);
                     // A template may hold this fixed number in place of @KodKreskowy@. For
                     // measurement codes it is overwritten with the scanned source code as well.
-                    strPrint = strPrint.Replace("2000000000008", barcodeInUse?.WeighterCodeContent.SourceCode == null ? "" : (barcodeInUse.WeighterCodeContent.SourceCode).ToString());// 95 SII: wstawia kod pomiarowy w GTIN
+                    strPrint = strPrint.Replace("2000000000008", barcodeInUse?.WeighterCodeContent.SourceCode == null ? "" : barcodeInUse.WeighterCodeContent.SourceCode);// 95 SII: wstawia kod pomiarowy w GTIN
 
                     if (barcodeInUse?.WeighterCodeContent.WeighterCodeDefintion.DataIsPrice == false)
                     {
@@ -1667,20 +1667,20 @@ namespace BranoNo
                 if (Par_local_demo)
                 {
                     if (zakodujDate == "@Nazwa@")
-                        strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "Demo " : "Demo " + (items[0].Nazwa).ToString());
+                        strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "Demo " : "Demo " + items[0].Nazwa);
                     else
                     {
-                        var tmpValue = (items[0].Nazwa ?? "").ToString().Length > nazwa ? (items[0].Nazwa ?? "").ToString().Substring(0, nazwa) : (items[0].Nazwa ?? "").ToString();
+                        var tmpValue = (items[0].Nazwa ?? "").Length > nazwa ? (items[0].Nazwa ?? "").Substring(0, nazwa) : (items[0].Nazwa ?? "");
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "Demo " : "Demo " + tmpValue);
                     }
                 }
                 else
                 {
                     if (zakodujDate == "@Nazwa@")
-                        strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "" : (items[0].Nazwa).ToString());
+                        strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "" : items[0].Nazwa);
                     else
                     {
-                        var tmpValue = (items[0].Nazwa ?? "").ToString().Length > nazwa ? (items[0].Nazwa ?? "").ToString().Substring(0, nazwa) : (items[0].Nazwa ?? "").ToString();
+                        var tmpValue = (items[0].Nazwa ?? "").Length > nazwa ? (items[0].Nazwa ?? "").Substring(0, nazwa) : (items[0].Nazwa ?? "");
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "" : tmpValue);
                     }
                 }
@@ -1699,8 +1699,8 @@ namespace BranoNo
                 {
                     _Jednostka2 = _Jednostka2.Split('|')[1];
                 }
-                strPrint = strPrint.Replace("@Jednostka@", _Jednostka == null ? "" : (_Jednostka).ToString());
-                strPrint = strPrint.Replace("@Jednostka2@", _Jednostka2 == null ? "" : (_Jednostka2).ToString());
+                strPrint = strPrint.Replace("@Jednostka@", _Jednostka == null ? "" : _Jednostka);
+                strPrint = strPrint.Replace("@Jednostka2@", _Jednostka2 == null ? "" : _Jednostka2);
 
                 // A zero CenaPC2 prints as empty rather than 0.00, so a label never shows a zero
                 // shelf price. CenaPC and CenaPCMin have no such rule.
@@ -1747,7 +1747,7 @@ namespace BranoNo
                         }
                         else if (items[0].CenaZaJednostke != null)
                         {
-                            CenaZaJednostke = (items[0].CenaZaJednostke).ToString();
+                            CenaZaJednostke = items[0].CenaZaJednostke;
                         }
                     }
                     catch { }
@@ -1790,11 +1790,11 @@ namespace BranoNo
                 }
                 strPrint = strPrint.Replace("@CenaZaJednostkeN2@", CenaZaJednostke2);
                 //-------------------------------
-                strPrint = strPrint.Replace("@Indeks@", items[0].Indeks == null ? "" : (items[0].Indeks).ToString());
+                strPrint = strPrint.Replace("@Indeks@", items[0].Indeks == null ? "" : items[0].Indeks);
                 // An empty quantity field prints one copy.
-                strPrint = strPrint.Replace("@Ile@", txtIlosc.Text == "" ? "1" : (txtIlosc.Text).ToString());
+                strPrint = strPrint.Replace("@Ile@", txtIlosc.Text == "" ? "1" : txtIlosc.Text);
 
-                string tmpPar2 = string.IsNullOrEmpty(items[0].Par2) ? "" : (items[0].Par2).ToString();
+                string tmpPar2 = string.IsNullOrEmpty(items[0].Par2) ? "" : items[0].Par2;
                 strPrint = strPrint.Replace("@IleWOpak@", tmpPar2);
                 strPrint = strPrint.Replace("@Par2@", tmpPar2);
 
@@ -1900,7 +1900,7 @@ namespace BranoNo
             catch (Exception ex)
             {
                 // report error and continue on
-                tmp = this.GetString(Resource.String.app_drukarkaerror) + ": " + ip + " " + port + "\n" + (ex.Message).ToString();
+                tmp = this.GetString(Resource.String.app_drukarkaerror) + ": " + ip + " " + port + "\n" + ex.Message;
             }
 
             if (tmp != "")
@@ -2002,7 +2002,7 @@ namespace BranoNo
                                     }
                                     catch (Exception ex)
                                     {
-                                        tmp = this.GetString(Resource.String.app_drukarkaerror) + (ex.Message).ToString();
+                                        tmp = this.GetString(Resource.String.app_drukarkaerror) + ex.Message;
 
                                     }
 
@@ -2222,7 +2222,7 @@ namespace BranoNo
             }
             catch (Exception ex)
             {
-                msgerror = (ex.Message).ToString();
+                msgerror = ex.Message;
             }
             finally
             {
@@ -2268,7 +2268,7 @@ namespace BranoNo
             }
             catch (Exception ex)
             {
-                Android.Widget.Toast.MakeText(this.ApplicationContext, (ex.Message).ToString(), ToastLength.Long).Show();
+                Android.Widget.Toast.MakeText(this.ApplicationContext, ex.Message, ToastLength.Long).Show();
                 cameraSkanerInUse = false;
             }
         }

@@ -362,7 +362,7 @@ namespace BranoNo
             {
                 // Any database or parsing error is shown as a message, and the screen keeps its
                 // previous lists.
-                localMessage.ShowMessage(ex.Message.ToString(), true);
+                localMessage.ShowMessage(ex.Message, true);
             }
             finally
             {
@@ -408,7 +408,7 @@ namespace BranoNo
             }
             catch (Exception e)
             {
-                Toast.MakeText(ApplicationContext, e.Message.ToString(), ToastLength.Long).Show();
+                Toast.MakeText(ApplicationContext, e.Message, ToastLength.Long).Show();
             }
         }
     }
