@@ -33,7 +33,7 @@ namespace BranoNo
         ScreenOrientation = ScreenOrientation.Portrait, Theme = "@android:style/Theme.DeviceDefault.Light.NoActionBar.Fullscreen")]
     public class ActivityScanAddPrint : Activity
     {
-        private readonly string LOGTAG = typeof(ActivityDokumentScanAddUniversal).Name;
+        private readonly string LOGTAG = typeof(ActivityScanAddPrint).Name;
         private ScrollView activityScrollView;
         private IWeighterCodeDefintionService weighterCodeDefintionService;
         private static string SCAN = "com.google.zxing.client.android";
@@ -2412,7 +2412,6 @@ namespace BranoNo
                 CodeBuilder codeBuilder = new CodeBuilder(weighterCodeDefintionList);
                 IWeighterCodeContent weighterCodeContent = codeBuilder.BuildEAN13(_barcodeInUse.InputCode, inputWeightOrPrice);
                 _barcodeInUse.WeighterCodeContent = (WeighterCodeContent)weighterCodeContent;
-                _barcodeInUse.InputCode = (_barcodeInUse.InputCode);
                 // IsAfterInput stops LoadKodInfo from opening the dialog again for the same code.
                 _barcodeInUse.IsAfterInput = true;
                 _barcodeInUse.Error = null;
@@ -2427,7 +2426,7 @@ namespace BranoNo
                     + ex.Message;
                 localMessage.ShowMessage(inf);
                 _barcodeInUse.Error = ex.Message;
-                barcodeInUse = barcodeInUse = _barcodeInUse;
+                barcodeInUse = _barcodeInUse;
                 return barcodeInUse;
             }
         }

@@ -97,7 +97,7 @@ namespace BranoNo
 
             if (Par_local_demo)
             {
-                txtapp_info.Text = GetString(Resource.String.weryfikacja1) + " - " + GetString(Resource.String.weryfikacja2) + " " + Parametry.DistributionChangeDEMO(GetString(Resource.String.version_app)); ;
+                txtapp_info.Text = GetString(Resource.String.weryfikacja1) + " - " + GetString(Resource.String.weryfikacja2) + " " + Parametry.DistributionChangeDEMO(GetString(Resource.String.version_app));
 
                 localMessage.ShowMessage(Parametry.DistributionChangeDEMO(GetString(Resource.String.w1)), true);
             }
