@@ -913,11 +913,11 @@ namespace BranoNo
 
         void SprawdzPrzecinek()
         {
-            double bbb = 1.1;
+            double dTest1 = 1.1;
             // This finds the decimal separator of the current culture by formatting 1.1. In a
             // culture that writes 1,1 the result is "," and the other separator becomes ".". Typed
             // values swap the other separator for this one before parsing.
-            Par_przecinek_ok_char = bbb.ToString().Replace("1", "");
+            Par_przecinek_ok_char = dTest1.ToString().Replace("1", "");
             if (Par_przecinek_ok_char == ".")
             {
                 Par_przecinek_nook_char = ",";
@@ -1525,11 +1525,11 @@ namespace BranoNo
                     decimal parametr_2 = 0;
                     decimal parametr_1 = 0;
 
-                    string xxx2 = !string.IsNullOrEmpty(items[0].Par2) ? items[0]?.Par2.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char) : "";
-                    bool wynik2 = decimal.TryParse(xxx2, out parametr_2);
+                    string par2Text = !string.IsNullOrEmpty(items[0].Par2) ? items[0]?.Par2.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char) : "";
+                    bool wynik2 = decimal.TryParse(par2Text, out parametr_2);
 
-                    string xxx = !string.IsNullOrEmpty(items[0].Par1) ? items[0]?.Par1.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char) : "";
-                    bool wynik = decimal.TryParse(xxx, out parametr_1);
+                    string par1Text = !string.IsNullOrEmpty(items[0].Par1) ? items[0]?.Par1.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char) : "";
+                    bool wynik = decimal.TryParse(par1Text, out parametr_1);
 
                     if (wynik && wynik2)
                     {
@@ -2059,7 +2059,7 @@ namespace BranoNo
             }
         }
 
-        // Loads DocTable1 information about previoulsy selected doctble1nodeache for display in list
+        // Loads DocTable1 information about the previously selected document for display in the list
         private void LoadKodInfo(string szukany_kod_temp, string komunikat, bool p9_po_akceptacji, int p9_wartosc)
         {
             SQLiteHelper dbhelper = new SQLiteHelper(this);
@@ -2297,8 +2297,8 @@ namespace BranoNo
                 BarcodeInUse barcodeInUse = this.JWeightBarcode_SetBarcodeInUseWeight(this.barcodeInUse, inputValue2);
                 if (barcodeInUse != null && string.IsNullOrEmpty(barcodeInUse.Error))
                 {
-                    string bb = this.GetString(Resource.String.app_info_odczytdanychwagowych) + ": " + System.Environment.NewLine + $"{this.GetString(Resource.String.app_info_odczytdanychwagowych_masa_cena)}: {inputValue2}{System.Environment.NewLine}" + this.GetString(Resource.String.app_info_odczytdanychwagowych_przekazany_kod) + ": " + barcodeInUse.WeighterCodeContent.SourceCode;
-                    LoadKodInfo(this.barcodeInUse.WeighterCodeContent.ReturnCode, bb, false, -1);
+                    string komunikat = this.GetString(Resource.String.app_info_odczytdanychwagowych) + ": " + System.Environment.NewLine + $"{this.GetString(Resource.String.app_info_odczytdanychwagowych_masa_cena)}: {inputValue2}{System.Environment.NewLine}" + this.GetString(Resource.String.app_info_odczytdanychwagowych_przekazany_kod) + ": " + barcodeInUse.WeighterCodeContent.SourceCode;
+                    LoadKodInfo(this.barcodeInUse.WeighterCodeContent.ReturnCode, komunikat, false, -1);
                 }
                 else
                 {
@@ -2358,8 +2358,8 @@ namespace BranoNo
             try
             {
                 SQLiteHelper dbhelper = new SQLiteHelper(this);
-                string xx = dbhelper.GetWeightBarcodeFormats();
-                List<string> sl = xx.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None).ToList();
+                string formats = dbhelper.GetWeightBarcodeFormats();
+                List<string> sl = formats.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None).ToList();
                 weighterCodeDefintionService = new WeighterCodeDefintionService();
                 weighterCodeDefintionList = weighterCodeDefintionService.GetFromFormatCodes(sl);
                 weighterCodeIsEnabled = true;

@@ -301,13 +301,13 @@ namespace BranoNo
                 if (Parametry.Par514_Analyze_GS128_In_Veryfication)
                 {
                     string _UNKNOWN_BARCODE = "? " + GetString(Resource.String.b_spojnik2);
-                    var usiStatus = gS1128Service.GS1128BarcodeAnalyze(szukany_kod_temp);
+                    var gs1Status = gS1128Service.GS1128BarcodeAnalyze(szukany_kod_temp);
 
                     // A warning about an expired date is shown even when the item itself is found.
-                    if (usiStatus.DateExceeded)
-                        localMessage.ShowMessage(usiStatus?.Info, true);
+                    if (gs1Status.DateExceeded)
+                        localMessage.ShowMessage(gs1Status?.Info, true);
 
-                    if (!string.IsNullOrEmpty(usiStatus?.IZ_01) || !string.IsNullOrEmpty(usiStatus?.IZ_02))
+                    if (!string.IsNullOrEmpty(gs1Status?.IZ_01) || !string.IsNullOrEmpty(gs1Status?.IZ_02))
                     {
                         // Only a code the database did not recognise is looked up again by its
                         // GTIN. FirstOrDefault is dereferenced directly, so this assumes the
@@ -316,7 +316,7 @@ namespace BranoNo
                         {
                             // The first identifier is preferred, and the second is used only when
                             // the first is empty.
-                            string _GtinCode = !string.IsNullOrEmpty(usiStatus?.IZ_01) ? usiStatus?.IZ_01 : usiStatus?.IZ_02;
+                            string _GtinCode = !string.IsNullOrEmpty(gs1Status?.IZ_01) ? gs1Status?.IZ_01 : gs1Status?.IZ_02;
 
                             // A 14-digit GTIN with a leading zero is cut to the 13 digits that
                             // follow it, so "05901234123457" becomes "5901234123457" to match
@@ -332,7 +332,7 @@ namespace BranoNo
                         }
                     }
 
-                    lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimpleView(this, listItems, true, usiStatus, true);
+                    lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimpleView(this, listItems, true, gs1Status, true);
                 }
                 else
                     lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimple(this, listItems, true);
