@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.OS;
@@ -250,7 +251,7 @@ namespace BranoNo
         public void ShowKeyboard(View pView)
         {
             pView.RequestFocus();
-            var imm = Application.GetSystemService(Service.InputMethodService) as InputMethodManager;
+            var imm = Application.GetSystemService(Context.InputMethodService) as InputMethodManager;
             imm.ShowSoftInput(pView, ShowFlags.Forced);
             // The keyboard is shown and then toggled, which forces it open even where
             // ShowSoftInput alone is ignored.
@@ -259,7 +260,7 @@ namespace BranoNo
 
         public void HideKeyboard(View pView)
         {
-            var imm = Application.GetSystemService(Service.InputMethodService) as InputMethodManager;
+            var imm = Application.GetSystemService(Context.InputMethodService) as InputMethodManager;
             imm.HideSoftInputFromWindow(pView.WindowToken, 0);
         }
 
