@@ -33,30 +33,30 @@ namespace BranoNo.Services.LocalDB
             SQLiteHelper dbLocal = new SQLiteHelper(_Context);
             List<(string, string)> result = new List<(string, string)>();
 
-            string sql1 = "";
+            string label = "";
             string par = "";
             for (int i = 1; i <= _LabelCount; i++)
             {
                 try
                 {
                     par = $"info_label{i}";
-                    sql1 = dbLocal.GetSQLiteUniversal("select wartosc from Table1Info where Parametr_Name = '"+ par + "'");
+                    label = dbLocal.GetSQLiteUniversal("select wartosc from Table1Info where Parametr_Name = '"+ par + "'");
                 }
                 catch 
                 {
-                    sql1 = "?";
+                    label = "?";
                 }
                 
-                if (sql1 != "?")
+                if (label != "?")
                 {
-                    string[] tabl = sql1.Split(new char[] { '\r', '\n' });
+                    string[] tabl = label.Split(new char[] { '\r', '\n' });
                     // Splitting "a\r\nb" on both characters gives three parts, so any line break
                     // passes this test.
                     if(tabl.Length > 1)
                     {                        
                         if(tabl[0].IndexOf("--") == 0)
                         {
-                            sql1 = sql1.Replace(tabl[0] + "\r\n", "");
+                            label = label.Replace(tabl[0] + "\r\n", "");
                             // Every "--" in the header is removed, not just the leading one:
                             // "--Price--Tag" becomes "PriceTag".
                             var etykietaName = tabl[0].Replace("--","");
@@ -87,28 +87,28 @@ namespace BranoNo.Services.LocalDB
             SQLiteHelper dbLocal = new SQLiteHelper(_Context);
             List<(string, string)> result = new List<(string, string)>();
 
-            string sql1 = "";
+            string label = "";
             string par = "";
             for (int i = 1; i <= _LabelCount; i++)
             {
                 try
                 {
                     par = $"info_label{i}_sale";
-                    sql1 = dbLocal.GetSQLiteUniversal("select wartosc from Table1Info where Parametr_Name = '" + par + "'");
+                    label = dbLocal.GetSQLiteUniversal("select wartosc from Table1Info where Parametr_Name = '" + par + "'");
                 }
                 catch
                 {
-                    sql1 = "?";
+                    label = "?";
                 }
 
-                if (sql1 != "?")
+                if (label != "?")
                 {
-                    string[] tabl = sql1.Split(new char[] { '\r', '\n' });
+                    string[] tabl = label.Split(new char[] { '\r', '\n' });
                     if (tabl.Length > 1)
                     {
                         if (tabl[0].IndexOf("--") == 0)
                         {
-                            sql1 = sql1.Replace(tabl[0] + "\r\n", "");
+                            label = label.Replace(tabl[0] + "\r\n", "");
                             var etykietaName = tabl[0].Replace("--", "");
                             if (!string.IsNullOrEmpty(etykietaName) && !etykietaName.Contains("#HIDE"))
                             {
