@@ -33,7 +33,7 @@ namespace BranoNo
         ScreenOrientation = ScreenOrientation.Portrait, Theme = "@android:style/Theme.DeviceDefault.Light.NoActionBar.Fullscreen")]
     public class ActivityScanAddPrint : Activity
     {
-        private readonly string LOGTAG = typeof(ActivityDokumentScanAddUniversal).Name;
+        private readonly string LOGTAG = typeof(ActivityScanAddPrint).Name;
         private ScrollView activityScrollView;
         private IWeighterCodeDefintionService weighterCodeDefintionService;
         private static string SCAN = "com.google.zxing.client.android";
@@ -77,8 +77,8 @@ namespace BranoNo
 
         ListView lv;
         ListView lv_docinfo;
-        protected IList<Table_ReadCodeInfoSimple> listItsms;
-        IList<DocTable1> listDocInfoItsms;
+        protected IList<Table_ReadCodeInfoSimple> listItems;
+        IList<DocTable1> listDocInfoItems;
         bool Par_local_pokazywac_imager, Par_local_demo, Par_local_461_printer_bluetooth, Par_local_461_printer_tcpip;
 
         EditText txtOdczytanyKod;
@@ -595,10 +595,10 @@ namespace BranoNo
 
             try
             {
-                _lblPrintModeDescription.Text = LabelInUse == 1 ? (GetString(Resource.String.app_info_etykieta_z_bufora_ean)) : $"{GetString(Resource.String.app_info_etykieta_z_bufora)} {GetEnumLabelsInLabelFormatName((int)LabelInUse)}";
+                _lblPrintModeDescription.Text = LabelInUse == 1 ? (GetString(Resource.String.app_info_etykieta_z_bufora_ean)) : $"{GetString(Resource.String.app_info_etykieta_z_bufora)} {GetEnumLabelsInLabelFormatName(LabelInUse)}";
                 // Every "1" in the base parameter name is replaced by the file number. Par55 value
                 // 1 means the weight-barcode label and uses its own parameter name.
-                var nameLabel = LabelInUse == 1 ? Parametry.Par55_base_par_label1_weight : LabelBaseName.Replace("1", $"{GetEnumLabelsInLabelFormatName((int)LabelInUse)}");
+                var nameLabel = LabelInUse == 1 ? Parametry.Par55_base_par_label1_weight : LabelBaseName.Replace("1", $"{GetEnumLabelsInLabelFormatName(LabelInUse)}");
                 label = dbhelper.GetSQLiteUniversal("select wartosc from Table1Info where Parametr_Name = '" + nameLabel.Replace("'", "''") + "'");
             }
             catch
@@ -913,11 +913,11 @@ namespace BranoNo
 
         void SprawdzPrzecinek()
         {
-            double bbb = 1.1;
+            double dTest1 = 1.1;
             // This finds the decimal separator of the current culture by formatting 1.1. In a
             // culture that writes 1,1 the result is "," and the other separator becomes ".". Typed
             // values swap the other separator for this one before parsing.
-            Par_przecinek_ok_char = bbb.ToString().Replace("1", "");
+            Par_przecinek_ok_char = dTest1.ToString().Replace("1", "");
             if (Par_przecinek_ok_char == ".")
             {
                 Par_przecinek_nook_char = ",";
@@ -1169,7 +1169,7 @@ namespace BranoNo
             btnMenu.Visibility = HideDisabledOrShowEnable ? ViewStates.Visible : ViewStates.Gone;
         }
 
-        private bool SetFtpCanIow()
+        private bool GetFtpCanCheckNow()
         {
             bool ftpNowCanCheck_ = false;
             // A visible print button means a product is on screen waiting for quantity or print.
@@ -1197,7 +1197,7 @@ namespace BranoNo
                     DateTime dateTime = DateTime.ParseExact(Parametry.FtpSynchLastCheck, Parametry.FtpSynchDateTimeFormat, CultureInfo.InvariantCulture);
                     // Besides the minute rule, the check also runs whenever the hour has changed
                     // since the last check.
-                    if (DateTime.Now.AddMinutes((int)Parametry.FtpSynchTimerCheckAfterMinutes) > dateTime || DateTime.Now.ToString("HH") != dateTime.ToString("HH"))
+                    if (DateTime.Now.AddMinutes(Parametry.FtpSynchTimerCheckAfterMinutes) > dateTime || DateTime.Now.ToString("HH") != dateTime.ToString("HH"))
                     {
                         return true;
                     }
@@ -1263,7 +1263,7 @@ namespace BranoNo
                 // Sync is skipped while the camera is open, a message is shown, a label is waiting
                 // to be printed, or another sync is running. This keeps a download from replacing
                 // data in the middle of a print.
-                ftpNowCanCheck = SetFtpCanIow();
+                ftpNowCanCheck = GetFtpCanCheckNow();
                 if (!ftpNowCanCheck)
                 {
                     return;
@@ -1373,7 +1373,7 @@ namespace BranoNo
             try
             {
                 bool UseSftp = ftpOrSftp_Settings_local.FtpSftpUseEnum == TorteRel.EnumFtpSftpUse.Sftp;
-                ftpNowCanCheck = SetFtpCanIow();
+                ftpNowCanCheck = GetFtpCanCheckNow();
                 if (!ftpNowCanCheck)
                 {
                     return;
@@ -1514,7 +1514,7 @@ namespace BranoNo
                 // The product code is read back from the first item of the list LoadKodInfo
                 // filled, so LoadKodInfo must have run before Print. items[0] is assumed to exist.
                 SQLiteHelper dbhelper = new SQLiteHelper(this);
-                IList<Table_ReadCodeInfoSimple> items = dbhelper.GetReadCodeInfoSimple(listItsms[0].KodKreskowy, Parametry.DocId, "");
+                IList<Table_ReadCodeInfoSimple> items = dbhelper.GetReadCodeInfoSimple(listItems[0].KodKreskowy, Parametry.DocId, "");
                 // For the Dranovio distribution the template depends on product data. When both
                 // Par1 and Par2 parse as decimals, the first alternative is used. When Dzielnik is
                 // above 1, the second alternative replaces it, so the divisor rule wins if both
@@ -1525,11 +1525,11 @@ namespace BranoNo
                     decimal parametr_2 = 0;
                     decimal parametr_1 = 0;
 
-                    string xxx2 = !string.IsNullOrEmpty(items[0].Par2) ? items[0]?.Par2.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char) : "";
-                    bool wynik2 = decimal.TryParse(xxx2, out parametr_2);
+                    string par2Text = !string.IsNullOrEmpty(items[0].Par2) ? items[0]?.Par2.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char) : "";
+                    bool wynik2 = decimal.TryParse(par2Text, out parametr_2);
 
-                    string xxx = !string.IsNullOrEmpty(items[0].Par1) ? items[0]?.Par1.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char) : "";
-                    bool wynik = decimal.TryParse(xxx, out parametr_1);
+                    string par1Text = !string.IsNullOrEmpty(items[0].Par1) ? items[0]?.Par1.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char) : "";
+                    bool wynik = decimal.TryParse(par1Text, out parametr_1);
 
                     if (wynik && wynik2)
                     {
@@ -1560,14 +1560,14 @@ namespace BranoNo
 
                 if (!isWagaZKoduPomiarowego)
                 {
-                    strPrint = strPrint.Replace("@KodKreskowy@", items[0].KodKreskowy == null ? "" : (items[0].KodKreskowy).ToString()); // kod kreskowy zawsze bezpośrednio on uzupełnienioa bazy
+                    strPrint = strPrint.Replace("@KodKreskowy@", items[0].KodKreskowy == null ? "" : items[0].KodKreskowy); // kod kreskowy zawsze bezpośrednio on uzupełnienioa bazy
                 }
                 else
                 {
-                    strPrint = strPrint.Replace("@KodKreskowy@", barcodeInUse?.WeighterCodeContent.SourceCode == null ? "" : (barcodeInUse.WeighterCodeContent.SourceCode).ToString());
+                    strPrint = strPrint.Replace("@KodKreskowy@", barcodeInUse?.WeighterCodeContent.SourceCode == null ? "" : barcodeInUse.WeighterCodeContent.SourceCode);
                     // A template may hold this fixed number in place of @KodKreskowy@. For
                     // measurement codes it is overwritten with the scanned source code as well.
-                    strPrint = strPrint.Replace("2000000000008", barcodeInUse?.WeighterCodeContent.SourceCode == null ? "" : (barcodeInUse.WeighterCodeContent.SourceCode).ToString());// 95 SII: wstawia kod pomiarowy w GTIN
+                    strPrint = strPrint.Replace("2000000000008", barcodeInUse?.WeighterCodeContent.SourceCode == null ? "" : barcodeInUse.WeighterCodeContent.SourceCode);// 95 SII: wstawia kod pomiarowy w GTIN
 
                     if (barcodeInUse?.WeighterCodeContent.WeighterCodeDefintion.DataIsPrice == false)
                     {
@@ -1575,8 +1575,8 @@ namespace BranoNo
                         // code definition has. The amount due is unit price times weight, for
                         // example 12.50 × 0.456 = 5.70.
                         strPrint = strPrint.Replace("@MasaLubIlosc@", barcodeInUse.WeighterCodeContent.WeightOrPrice.ToString("N" + barcodeInUse.WeighterCodeContent.WeighterCodeDefintion.DecimalPointPostition));
-                        decimal nalezonoscObliczona = items[0].CenaPC2 == null ? (decimal)0 : (Convert.ToDecimal(items[0].CenaPC2) * barcodeInUse.WeighterCodeContent.WeightOrPrice);
-                        strPrint = strPrint.Replace("@Naleznosc@", nalezonoscObliczona.ToString("N2"));
+                        decimal naleznoscObliczona = items[0].CenaPC2 == null ? (decimal)0 : (Convert.ToDecimal(items[0].CenaPC2) * barcodeInUse.WeighterCodeContent.WeightOrPrice);
+                        strPrint = strPrint.Replace("@Naleznosc@", naleznoscObliczona.ToString("N2"));
                     }
                     else if (barcodeInUse.WeighterCodeContent.WeighterCodeDefintion.DataIsPrice == true)
                     {
@@ -1667,20 +1667,20 @@ namespace BranoNo
                 if (Par_local_demo)
                 {
                     if (zakodujDate == "@Nazwa@")
-                        strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "Demo " : "Demo " + (items[0].Nazwa).ToString());
+                        strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "Demo " : "Demo " + items[0].Nazwa);
                     else
                     {
-                        var tmpValue = (items[0].Nazwa ?? "").ToString().Length > nazwa ? (items[0].Nazwa ?? "").ToString().Substring(0, nazwa) : (items[0].Nazwa ?? "").ToString();
+                        var tmpValue = (items[0].Nazwa ?? "").Length > nazwa ? (items[0].Nazwa ?? "").Substring(0, nazwa) : (items[0].Nazwa ?? "");
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "Demo " : "Demo " + tmpValue);
                     }
                 }
                 else
                 {
                     if (zakodujDate == "@Nazwa@")
-                        strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "" : (items[0].Nazwa).ToString());
+                        strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "" : items[0].Nazwa);
                     else
                     {
-                        var tmpValue = (items[0].Nazwa ?? "").ToString().Length > nazwa ? (items[0].Nazwa ?? "").ToString().Substring(0, nazwa) : (items[0].Nazwa ?? "").ToString();
+                        var tmpValue = (items[0].Nazwa ?? "").Length > nazwa ? (items[0].Nazwa ?? "").Substring(0, nazwa) : (items[0].Nazwa ?? "");
                         strPrint = strPrint.Replace(zakodujDate, items[0].Nazwa == null ? "" : tmpValue);
                     }
                 }
@@ -1699,8 +1699,8 @@ namespace BranoNo
                 {
                     _Jednostka2 = _Jednostka2.Split('|')[1];
                 }
-                strPrint = strPrint.Replace("@Jednostka@", _Jednostka == null ? "" : (_Jednostka).ToString());
-                strPrint = strPrint.Replace("@Jednostka2@", _Jednostka2 == null ? "" : (_Jednostka2).ToString());
+                strPrint = strPrint.Replace("@Jednostka@", _Jednostka == null ? "" : _Jednostka);
+                strPrint = strPrint.Replace("@Jednostka2@", _Jednostka2 == null ? "" : _Jednostka2);
 
                 // A zero CenaPC2 prints as empty rather than 0.00, so a label never shows a zero
                 // shelf price. CenaPC and CenaPCMin have no such rule.
@@ -1747,7 +1747,7 @@ namespace BranoNo
                         }
                         else if (items[0].CenaZaJednostke != null)
                         {
-                            CenaZaJednostke = (items[0].CenaZaJednostke).ToString();
+                            CenaZaJednostke = items[0].CenaZaJednostke;
                         }
                     }
                     catch { }
@@ -1760,15 +1760,15 @@ namespace BranoNo
                 {
                     try
                     {
-                        // This block reads listItsms, the list filled by the last LoadKodInfo, not
+                        // This block reads listItems, the list filled by the last LoadKodInfo, not
                         // items. Both are expected to describe the same product.
-                        string jednostka = listItsms[0].Jednostka;
+                        string jednostka = listItems[0].Jednostka;
                         if (!string.IsNullOrEmpty(jednostka) && jednostka.Contains("|"))
                         {
                             jednostka = jednostka.Split('|')[1];
                         }
-                        (var cenaZaJednoske, var mnoznik) = ObliczCeneZaJednostkeZwykleDrukowanie(listItsms[0].CenaPC2, listItsms[0].Dzielnik, productSale?.CenaPC2Nowa, jednostka, listItsms[0].CenaPCMin);
-                        CenaZaJednostkeObliczona = cenaZaJednoske?.ToString("0.00") ?? "";
+                        (var cenaZaJednostke, var mnoznik) = ObliczCeneZaJednostkeZwykleDrukowanie(listItems[0].CenaPC2, listItems[0].Dzielnik, productSale?.CenaPC2Nowa, jednostka, listItems[0].CenaPCMin);
+                        CenaZaJednostkeObliczona = cenaZaJednostke?.ToString("0.00") ?? "";
                         strPrint = strPrint.Replace("@JM@", $"{mnoznik}");
                     }
                     catch { }
@@ -1790,11 +1790,11 @@ namespace BranoNo
                 }
                 strPrint = strPrint.Replace("@CenaZaJednostkeN2@", CenaZaJednostke2);
                 //-------------------------------
-                strPrint = strPrint.Replace("@Indeks@", items[0].Indeks == null ? "" : (items[0].Indeks).ToString());
+                strPrint = strPrint.Replace("@Indeks@", items[0].Indeks == null ? "" : items[0].Indeks);
                 // An empty quantity field prints one copy.
-                strPrint = strPrint.Replace("@Ile@", txtIlosc.Text == "" ? "1" : (txtIlosc.Text).ToString());
+                strPrint = strPrint.Replace("@Ile@", txtIlosc.Text == "" ? "1" : txtIlosc.Text);
 
-                string tmpPar2 = string.IsNullOrEmpty(items[0].Par2) ? "" : (items[0].Par2).ToString();
+                string tmpPar2 = string.IsNullOrEmpty(items[0].Par2) ? "" : items[0].Par2;
                 strPrint = strPrint.Replace("@IleWOpak@", tmpPar2);
                 strPrint = strPrint.Replace("@Par2@", tmpPar2);
 
@@ -1900,7 +1900,7 @@ namespace BranoNo
             catch (Exception ex)
             {
                 // report error and continue on
-                tmp = this.GetString(Resource.String.app_drukarkaerror) + ": " + ip + " " + port + "\n" + (ex.Message).ToString();
+                tmp = this.GetString(Resource.String.app_drukarkaerror) + ": " + ip + " " + port + "\n" + ex.Message;
             }
 
             if (tmp != "")
@@ -1931,18 +1931,18 @@ namespace BranoNo
         private async void PrintProduct_Bluetooth(string printer_name, string port, string zpl, byte[] zpl_array = null)
         {
             string tmp = "";
-            BluetoothDevice bundledevice = null;
+            BluetoothDevice bondedDevice = null;
             ParcelUuid serial_port_uuid = null;
 
             try
             {
-                var blueToothAaapter = BluetoothAdapter.DefaultAdapter;
+                var bluetoothAdapter = BluetoothAdapter.DefaultAdapter;
 
-                if (blueToothAaapter != null)
+                if (bluetoothAdapter != null)
                 {
-                    if (blueToothAaapter.IsEnabled)
+                    if (bluetoothAdapter.IsEnabled)
                     {
-                        var bondedDevices = blueToothAaapter.BondedDevices;
+                        var bondedDevices = bluetoothAdapter.BondedDevices;
 
                         if (bondedDevices.Count > 0)
                         {
@@ -1951,15 +1951,15 @@ namespace BranoNo
                             {
                                 if (device.Name == printer_name)
                                 {
-                                    bundledevice = device;
+                                    bondedDevice = device;
                                 }
                             }
 
                             // zachodzę w głąb dalszej analizy, aby ustalić SerialPortUuid.
 
-                            if (bundledevice != null)
+                            if (bondedDevice != null)
                             {
-                                var uuids = bundledevice.GetUuids();
+                                var uuids = bondedDevice.GetUuids();
                                 foreach (var uuid in uuids)
                                 {
                                     if (uuid.ToString() == "00001101-0000-1000-8000-00805f9b34fb")
@@ -1968,7 +1968,7 @@ namespace BranoNo
                                     }
                                 }
 
-                                var bluetoothSocket = bundledevice.CreateRfcommSocketToServiceRecord(serial_port_uuid.Uuid);
+                                var bluetoothSocket = bondedDevice.CreateRfcommSocketToServiceRecord(serial_port_uuid.Uuid);
                                 Task connectTask = bluetoothSocket.ConnectAsync();
                                 // WhenAny does not cancel the connect. After 3.5 s, IsConnected
                                 // alone decides whether the data is sent or the printer is
@@ -2002,7 +2002,7 @@ namespace BranoNo
                                     }
                                     catch (Exception ex)
                                     {
-                                        tmp = this.GetString(Resource.String.app_drukarkaerror) + (ex.Message).ToString();
+                                        tmp = this.GetString(Resource.String.app_drukarkaerror) + ex.Message;
 
                                     }
 
@@ -2059,7 +2059,7 @@ namespace BranoNo
             }
         }
 
-        // Loads DocTable1 information about previoulsy selected doctble1nodeache for display in list
+        // Loads DocTable1 information about the previously selected document for display in the list
         private void LoadKodInfo(string szukany_kod_temp, string komunikat, bool p9_po_akceptacji, int p9_wartosc)
         {
             SQLiteHelper dbhelper = new SQLiteHelper(this);
@@ -2073,7 +2073,7 @@ namespace BranoNo
                 if (!string.IsNullOrEmpty(szukany_kod_temp) && szukany_kod_temp == txtOdczytanyKod.Text)
                 {
                     //ważenie standardowe
-                    BarcodeInUse barcodeInUse = JWeightBarcode_SetBarcodeInUSe(szukany_kod_temp);
+                    BarcodeInUse barcodeInUse = JWeightBarcode_SetBarcodeInUse(szukany_kod_temp);
                     if (string.IsNullOrEmpty(barcodeInUse.Error) && barcodeInUse.WeighterCodeContent != null)
                     {
                         szukany_kod_temp = barcodeInUse.WeighterCodeContent.ReturnCode;
@@ -2092,11 +2092,11 @@ namespace BranoNo
 
                 // pobieranie danych
                 //----------------------
-                listDocInfoItsms = dbhelper.GetDocById(Parametry.DocId);
-                lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItsms);
+                listDocInfoItems = dbhelper.GetDocById(Parametry.DocId);
+                lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItems);
 
-                listItsms = dbhelper.GetReadCodeInfoSimple(szukany_kod_temp, Parametry.DocId, komunikat);
-                lv.Adapter = NewAdapter(listItsms);
+                listItems = dbhelper.GetReadCodeInfoSimple(szukany_kod_temp, Parametry.DocId, komunikat);
+                lv.Adapter = NewAdapter(listItems);
                 //----------------------
 
                 iloscPozNaDokumencie = 0;
@@ -2112,14 +2112,14 @@ namespace BranoNo
                     {
                         // The first row's name equal to "? " plus b_spojnik2 means the code was
                         // not found. Only a found product opens the quantity controls.
-                        jakie_kody2 = listItsms[0].Nazwa != "? " + this.GetString(Resource.String.b_spojnik2) ? 0 : 3;
+                        jakie_kody2 = listItems[0].Nazwa != "? " + this.GetString(Resource.String.b_spojnik2) ? 0 : 3;
 
                         // A valid weight or price code that has not yet had its value entered
                         // opens the input dialog first. LoadKodInfo is called again from that
                         // dialog with IsAfterInput set.
                         if (this.barcodeInUse != null && this.barcodeInUse.WeighterCodeContent != null && this.barcodeInUse.WeighterCodeContent.IsValidCode && this.barcodeInUse.IsAfterInput == false)
                         {
-                            JWeightBarcode_InputWeightOrPrice(listItsms[0]);
+                            JWeightBarcode_InputWeightOrPrice(listItems[0]);
                             return;
                         }
 
@@ -2222,7 +2222,7 @@ namespace BranoNo
             }
             catch (Exception ex)
             {
-                msgerror = (ex.Message).ToString();
+                msgerror = ex.Message;
             }
             finally
             {
@@ -2268,7 +2268,7 @@ namespace BranoNo
             }
             catch (Exception ex)
             {
-                Android.Widget.Toast.MakeText(this.ApplicationContext, (ex.Message).ToString(), ToastLength.Long).Show();
+                Android.Widget.Toast.MakeText(this.ApplicationContext, ex.Message, ToastLength.Long).Show();
                 cameraSkanerInUse = false;
             }
         }
@@ -2294,11 +2294,11 @@ namespace BranoNo
 
                 this.inputDialogIsShow = false;
                 decimal inputValue2 = decimal.Parse(inputValue.Replace(Par_przecinek_nook_char, Par_przecinek_ok_char));
-                BarcodeInUse barcodeInUse = this.JWeightBarcode_SetBarcodeInUSeWeight(this.barcodeInUse, inputValue2);
+                BarcodeInUse barcodeInUse = this.JWeightBarcode_SetBarcodeInUseWeight(this.barcodeInUse, inputValue2);
                 if (barcodeInUse != null && string.IsNullOrEmpty(barcodeInUse.Error))
                 {
-                    string bb = this.GetString(Resource.String.app_info_odczytdanychwagowych) + ": " + System.Environment.NewLine + $"{this.GetString(Resource.String.app_info_odczytdanychwagowych_masa_cena)}: {inputValue2}{System.Environment.NewLine}" + this.GetString(Resource.String.app_info_odczytdanychwagowych_przekazany_kod) + ": " + barcodeInUse.WeighterCodeContent.SourceCode;
-                    LoadKodInfo(this.barcodeInUse.WeighterCodeContent.ReturnCode, bb, false, -1);
+                    string komunikat = this.GetString(Resource.String.app_info_odczytdanychwagowych) + ": " + System.Environment.NewLine + $"{this.GetString(Resource.String.app_info_odczytdanychwagowych_masa_cena)}: {inputValue2}{System.Environment.NewLine}" + this.GetString(Resource.String.app_info_odczytdanychwagowych_przekazany_kod) + ": " + barcodeInUse.WeighterCodeContent.SourceCode;
+                    LoadKodInfo(this.barcodeInUse.WeighterCodeContent.ReturnCode, komunikat, false, -1);
                 }
                 else
                 {
@@ -2320,10 +2320,10 @@ namespace BranoNo
 
 
             alert.SetTitle(this.GetString(Resource.String.app_info_etykieta_z_koduwagowego) ?? "");
-            string wollog = this.GetString(Resource.String.app_info_odczytkodu) + ": " + productInfo.KodKreskowy + "\n"
+            string dialogMessage = this.GetString(Resource.String.app_info_odczytkodu) + ": " + productInfo.KodKreskowy + "\n"
                     + productInfo.Nazwa + "\n"
                     + this.GetString(Resource.String.app_bu) + ": " + productInfo.Jednostka + "\n\n" + this.GetString(Resource.String.app_info_podajwwcenezakg);
-            alert.SetMessage(wollog);
+            alert.SetMessage(dialogMessage);
 
             alert.SetView(weightOrPriceInputView);
             EditText userdata = weightOrPriceInputView.FindViewById<EditText>(Resource.Id.txtCenaMasa);
@@ -2358,8 +2358,8 @@ namespace BranoNo
             try
             {
                 SQLiteHelper dbhelper = new SQLiteHelper(this);
-                string xx = dbhelper.GetWeightBarcodeFormats();
-                List<string> sl = xx.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None).ToList();
+                string formats = dbhelper.GetWeightBarcodeFormats();
+                List<string> sl = formats.Split(new[] { "\r\n", "\n" }, StringSplitOptions.None).ToList();
                 weighterCodeDefintionService = new WeighterCodeDefintionService();
                 weighterCodeDefintionList = weighterCodeDefintionService.GetFromFormatCodes(sl);
                 weighterCodeIsEnabled = true;
@@ -2370,7 +2370,7 @@ namespace BranoNo
             }
         }
 
-        private BarcodeInUse JWeightBarcode_SetBarcodeInUSe(string searchCode)
+        private BarcodeInUse JWeightBarcode_SetBarcodeInUse(string searchCode)
         {
             // Weight and price barcodes are decoded only while the weight label (value 1) is
             // active. Otherwise the code is used as read.
@@ -2404,7 +2404,7 @@ namespace BranoNo
             }
         }
 
-        private BarcodeInUse JWeightBarcode_SetBarcodeInUSeWeight(BarcodeInUse _barcodeInUse, decimal inputWeightOrPrice)
+        private BarcodeInUse JWeightBarcode_SetBarcodeInUseWeight(BarcodeInUse _barcodeInUse, decimal inputWeightOrPrice)
         {
 
             try
@@ -2412,7 +2412,6 @@ namespace BranoNo
                 CodeBuilder codeBuilder = new CodeBuilder(weighterCodeDefintionList);
                 IWeighterCodeContent weighterCodeContent = codeBuilder.BuildEAN13(_barcodeInUse.InputCode, inputWeightOrPrice);
                 _barcodeInUse.WeighterCodeContent = (WeighterCodeContent)weighterCodeContent;
-                _barcodeInUse.InputCode = (_barcodeInUse.InputCode);
                 // IsAfterInput stops LoadKodInfo from opening the dialog again for the same code.
                 _barcodeInUse.IsAfterInput = true;
                 _barcodeInUse.Error = null;
@@ -2427,7 +2426,7 @@ namespace BranoNo
                     + ex.Message;
                 localMessage.ShowMessage(inf);
                 _barcodeInUse.Error = ex.Message;
-                barcodeInUse = barcodeInUse = _barcodeInUse;
+                barcodeInUse = _barcodeInUse;
                 return barcodeInUse;
             }
         }

@@ -1,4 +1,5 @@
 using Android.App;
+using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.OS;
@@ -65,8 +66,8 @@ namespace BranoNo
 
         int iloscPozNaDokumencie;
 
-        IList<Table_ReadCodeInfoSimple> listItsms;
-        IList<DocTable1> listDocInfoItsms;
+        IList<Table_ReadCodeInfoSimple> listItems;
+        IList<DocTable1> listDocInfoItems;
 
         bool Par_local_pokazywac_imager;
         bool Par_local_demo;
@@ -97,7 +98,7 @@ namespace BranoNo
 
             if (Par_local_demo)
             {
-                txtapp_info.Text = GetString(Resource.String.weryfikacja1) + " - " + GetString(Resource.String.weryfikacja2) + " " + Parametry.DistributionChangeDEMO(GetString(Resource.String.version_app)); ;
+                txtapp_info.Text = GetString(Resource.String.weryfikacja1) + " - " + GetString(Resource.String.weryfikacja2) + " " + Parametry.DistributionChangeDEMO(GetString(Resource.String.version_app));
 
                 localMessage.ShowMessage(Parametry.DistributionChangeDEMO(GetString(Resource.String.w1)), true);
             }
@@ -250,7 +251,7 @@ namespace BranoNo
         public void ShowKeyboard(View pView)
         {
             pView.RequestFocus();
-            var imm = Application.GetSystemService(Service.InputMethodService) as InputMethodManager;
+            var imm = Application.GetSystemService(Context.InputMethodService) as InputMethodManager;
             imm.ShowSoftInput(pView, ShowFlags.Forced);
             // The keyboard is shown and then toggled, which forces it open even where
             // ShowSoftInput alone is ignored.
@@ -259,7 +260,7 @@ namespace BranoNo
 
         public void HideKeyboard(View pView)
         {
-            var imm = Application.GetSystemService(Service.InputMethodService) as InputMethodManager;
+            var imm = Application.GetSystemService(Context.InputMethodService) as InputMethodManager;
             imm.HideSoftInputFromWindow(pView.WindowToken, 0);
         }
 
@@ -293,30 +294,30 @@ namespace BranoNo
 
             try
             {
-                listDocInfoItsms = db_bazadanych.GetDocById(Parametry.DocId);
-                lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItsms);
+                listDocInfoItems = db_bazadanych.GetDocById(Parametry.DocId);
+                lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItems);
 
-                listItsms = db_bazadanych.GetReadCodeInfoSimple(szukany_kod_temp, Parametry.DocId, komunikat);
+                listItems = db_bazadanych.GetReadCodeInfoSimple(szukany_kod_temp, Parametry.DocId, komunikat);
 
                 if (Parametry.Par514_Analyze_GS128_In_Veryfication)
                 {
                     string _UNKNOWN_BARCODE = "? " + GetString(Resource.String.b_spojnik2);
-                    var usiStatus = gS1128Service.GS1128BarcodeAnalyze(szukany_kod_temp);
+                    var gs1Status = gS1128Service.GS1128BarcodeAnalyze(szukany_kod_temp);
 
                     // A warning about an expired date is shown even when the item itself is found.
-                    if (usiStatus.DateExceeded)
-                        localMessage.ShowMessage(usiStatus?.Info, true);
+                    if (gs1Status.DateExceeded)
+                        localMessage.ShowMessage(gs1Status?.Info, true);
 
-                    if (!string.IsNullOrEmpty(usiStatus?.IZ_01) || !string.IsNullOrEmpty(usiStatus?.IZ_02))
+                    if (!string.IsNullOrEmpty(gs1Status?.IZ_01) || !string.IsNullOrEmpty(gs1Status?.IZ_02))
                     {
                         // Only a code the database did not recognise is looked up again by its
                         // GTIN. FirstOrDefault is dereferenced directly, so this assumes the
                         // lookup always returns at least one row.
-                        if (listItsms.FirstOrDefault().Nazwa == _UNKNOWN_BARCODE)
+                        if (listItems.FirstOrDefault().Nazwa == _UNKNOWN_BARCODE)
                         {
                             // The first identifier is preferred, and the second is used only when
                             // the first is empty.
-                            string _GtinCode = !string.IsNullOrEmpty(usiStatus?.IZ_01) ? usiStatus?.IZ_01 : usiStatus?.IZ_02;
+                            string _GtinCode = !string.IsNullOrEmpty(gs1Status?.IZ_01) ? gs1Status?.IZ_01 : gs1Status?.IZ_02;
 
                             // A 14-digit GTIN with a leading zero is cut to the 13 digits that
                             // follow it, so "05901234123457" becomes "5901234123457" to match
@@ -325,17 +326,17 @@ namespace BranoNo
                                 _GtinCode = _GtinCode.Substring(1, 13);
 
                             //Get info by artykul kod                                
-                            listItsms = db_bazadanych.GetReadCodeInfoSimple(_GtinCode, Parametry.DocId, komunikat);
+                            listItems = db_bazadanych.GetReadCodeInfoSimple(_GtinCode, Parametry.DocId, komunikat);
 
                             //gs1_128 barcode description
-                            listItsms.FirstOrDefault().KodKreskowy = szukany_kod_temp;
+                            listItems.FirstOrDefault().KodKreskowy = szukany_kod_temp;
                         }
                     }
 
-                    lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimpleView(this, listItsms, true, usiStatus, true);
+                    lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimpleView(this, listItems, true, gs1Status, true);
                 }
                 else
-                    lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimple(this, listItsms, true);
+                    lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfoSimple(this, listItems, true);
 
                 // After a successful load, the controls are re-enabled and focus goes back to the
                 // empty input so it is ready for the next read.
@@ -362,7 +363,7 @@ namespace BranoNo
             {
                 // Any database or parsing error is shown as a message, and the screen keeps its
                 // previous lists.
-                localMessage.ShowMessage(ex.Message.ToString(), true);
+                localMessage.ShowMessage(ex.Message, true);
             }
             finally
             {
@@ -408,7 +409,7 @@ namespace BranoNo
             }
             catch (Exception e)
             {
-                Toast.MakeText(ApplicationContext, e.Message.ToString(), ToastLength.Long).Show();
+                Toast.MakeText(ApplicationContext, e.Message, ToastLength.Long).Show();
             }
         }
     }

@@ -58,7 +58,7 @@ namespace BranoNo.Services
 			}
 			else
 			{
-				zwrotGS1.Info = this._Context.GetString(2131755449) ?? "";
+				zwrotGS1.Info = this._Context.GetString(Resource.String.gs1_no_gtin) ?? "";
 				return zwrotGS1;
 			}
 			string TextSearch17 = "17";
@@ -75,13 +75,13 @@ namespace BranoNo.Services
 					if (System.DateTime.Today > dateValue.date)
 					{
 						zwrotGS1.InfoColor = 3;
-						zwrotGS1.Info = this._Context.GetString(2131755453) ?? "";
+						zwrotGS1.Info = this._Context.GetString(Resource.String.gs1_date_exceeded) ?? "";
 						zwrotGS1.DateExceeded = true;
 					}
 					else if (System.DateTime.Today >= dateValue.date.AddDays(Parametry.Par514_ExpiryDayAlert_GS128 * -1))
 					{
 						zwrotGS1.InfoColor = 2;
-						zwrotGS1.Info = this._Context.GetString(2131755454) ?? "";
+						zwrotGS1.Info = this._Context.GetString(Resource.String.gs1_date_near) ?? "";
 					}
 					else
 					{
@@ -98,25 +98,25 @@ namespace BranoNo.Services
 			if (posCheck17 <= 0)
 			{
 				zwrotGS1.InfoColor = 3;
-				zwrotGS1.Info = this._Context.GetString(2131755452) ?? "";
+				zwrotGS1.Info = this._Context.GetString(Resource.String.gs1_no_date) ?? "";
 				return zwrotGS1;
 			}
 			string TextSearch10 = "10";
 			// The batch search starts after the date.
 			posIndex = posCheck17 + 6;
-			List<string> LastIndexesOfText10 = new List<string>();
+			List<string> TextsAfterText10 = new List<string>();
 			while ((posIndex = barcode.IndexOf(TextSearch10, posIndex)) != -1)
 			{
 				if (posIndex >= 0)
 				{
 					// Each candidate takes the rest of the barcode. The first one wins: "…10AB10C"
 					// gives batch "AB10C".
-					LastIndexesOfText10.Add(barcode.Substring(posIndex + 2, barcode.Length - (posIndex + 2)));
+					TextsAfterText10.Add(barcode.Substring(posIndex + 2, barcode.Length - (posIndex + 2)));
 				}
 				posIndex = posIndex + TextSearch10.Length;
 			}
 			// Null when no "10" follows the date.
-			zwrotGS1.IZ_10 = LastIndexesOfText10?.FirstOrDefault();
+			zwrotGS1.IZ_10 = TextsAfterText10?.FirstOrDefault();
 			return zwrotGS1;
 		}
 
