@@ -17,10 +17,10 @@ namespace BranoNo.Utilities
 			//w globalu tworzę sound_pool
 			soundPoolGlobal = new SoundPool(4, Android.Media.Stream.Music, 0);
 			smGlobal = new int[4];
-			smGlobal[0] = soundPoolGlobal.Load(context, 2131689475, 1);
-			smGlobal[1] = soundPoolGlobal.Load(context, 2131689473, 1);
-			smGlobal[2] = soundPoolGlobal.Load(context, 2131689474, 1);
-			smGlobal[3] = soundPoolGlobal.Load(context, 2131689472, 1);
+			smGlobal[0] = soundPoolGlobal.Load(context, Resource.Raw.beep0, 1);
+			smGlobal[1] = soundPoolGlobal.Load(context, Resource.Raw.beep1, 1);
+			smGlobal[2] = soundPoolGlobal.Load(context, Resource.Raw.beep2, 1);
+			smGlobal[3] = soundPoolGlobal.Load(context, Resource.Raw.beep3, 1);
 		}
 	}
 }
