@@ -29,8 +29,8 @@ namespace BranoNo
     public class ActivityProductSearch : Activity
     {
         List<InventoryDocument> list;
-        IList<InventoryDocument> listItsms = new List<InventoryDocument>();
-        IList<DocTable1> listItsms_Old;
+        IList<InventoryDocument> listItems = new List<InventoryDocument>();
+        IList<DocTable1> listItems_Old;
         IList<Table_ReadCodeInfoSimple> listProducts;
 
         private Button btnSearch, btnHome;
@@ -219,7 +219,7 @@ namespace BranoNo
             }
             catch (Exception ex)
             {
-                Toast.MakeText(this.ApplicationContext, ex.Message.ToString(), ToastLength.Long).Show();
+                Toast.MakeText(this.ApplicationContext, ex.Message, ToastLength.Long).Show();
             }
         }
 
@@ -246,7 +246,7 @@ namespace BranoNo
         public void HideKeyboard(Android.Views.View pView)
         {
             InputMethodManager imm = Application.GetSystemService(Android.Content.Context.InputMethodService) as InputMethodManager;
-            imm.HideSoftInputFromWindow(pView.WindowToken, 0);
+            imm.HideSoftInputFromWindow(pView.WindowToken, HideSoftInputFlags.None);
         }
 
         private void ShowFilter()
