@@ -81,7 +81,7 @@ namespace BranoNo
         public void HideKeyboard(View pView)
         {
             InputMethodManager inputManager = Application.GetSystemService(Android.Content.Context.InputMethodService) as InputMethodManager;
-            inputManager.HideSoftInputFromWindow(pView.WindowToken, 0);
+            inputManager.HideSoftInputFromWindow(pView.WindowToken, HideSoftInputFlags.None);
         }
 
         //RFID
@@ -103,7 +103,7 @@ namespace BranoNo
                 }
                 catch (Exception ex)
                 {
-                    this.RunOnUiThread(() => Toast.MakeText(this.ApplicationContext, $"({rfidTriggerEventQty}) {ex.Message.ToString()}", ToastLength.Long).Show());
+                    this.RunOnUiThread(() => Toast.MakeText(this.ApplicationContext, $"({rfidTriggerEventQty}) {ex.Message}", ToastLength.Long).Show());
                 }
             }
         }
@@ -124,7 +124,7 @@ namespace BranoNo
                 }
                 catch (Exception ex)
                 {
-                    this.RunOnUiThread(() => Toast.MakeText(this.ApplicationContext, ex.Message.ToString(), ToastLength.Long).Show());
+                    this.RunOnUiThread(() => Toast.MakeText(this.ApplicationContext, ex.Message, ToastLength.Long).Show());
                 }
             }
         }
