@@ -44,7 +44,7 @@ namespace BranoNo
         private string txt_NoItemInBase = string.Empty;
         private ListView lv;
         private TextView _lblHeader, _lr_docsType;
-        IList<DocTable1> listItsms;
+        IList<DocTable1> listDocs;
         IList<RfidSearchProductsTable> listItemsAdapter;
         IList<RfidSearchProductsTable> listItems;
         PopupMenu menu;
@@ -166,7 +166,7 @@ namespace BranoNo
 
         void HandleExceptions(object sender, System.UnhandledExceptionEventArgs e)
         {
-            Android.Widget.Toast.MakeText(this.ApplicationContext, $"TEST", ToastLength.Long).Show();
+            Android.Widget.Toast.MakeText(this.ApplicationContext, "TEST", ToastLength.Long).Show();
         }
 
         void HandleAndroidException(object sender, Android.Runtime.RaiseThrowableEventArgs e)
@@ -223,7 +223,7 @@ namespace BranoNo
             {
                 RunOnUiThread(() =>
                 {
-                    Android.Widget.Toast.MakeText(this.ApplicationContext, $"SetTransmitPowerIndex {ex.Message.ToString()}", ToastLength.Long).Show();
+                    Android.Widget.Toast.MakeText(this.ApplicationContext, $"SetTransmitPowerIndex {ex.Message}", ToastLength.Long).Show();
                 });
 
             };
@@ -333,7 +333,7 @@ namespace BranoNo
             }
             catch (Exception ex)
             {
-                Android.Widget.Toast.MakeText(this.ApplicationContext, $"{ex.Message.ToString()}", ToastLength.Long).Show();
+                Android.Widget.Toast.MakeText(this.ApplicationContext, ex.Message, ToastLength.Long).Show();
             }
 
         }
@@ -353,7 +353,7 @@ namespace BranoNo
             }
             catch (Exception ex)
             {
-                Android.Widget.Toast.MakeText(this.ApplicationContext, $"{ex.Message.ToString()}", ToastLength.Long).Show();
+                Android.Widget.Toast.MakeText(this.ApplicationContext, ex.Message, ToastLength.Long).Show();
             }
         }
 
@@ -383,7 +383,7 @@ namespace BranoNo
             }
             catch (Exception ex)
             {
-                Android.Widget.Toast.MakeText(this.ApplicationContext, $"{ex.Message.ToString()}", ToastLength.Long).Show();
+                Android.Widget.Toast.MakeText(this.ApplicationContext, ex.Message, ToastLength.Long).Show();
             }
         }
 
@@ -473,7 +473,7 @@ namespace BranoNo
 
         bool GetIsTagOnDocPositionsByTagID(string tagId)
         {
-            bool result = false; ;
+            bool result = false;
             if (dbVals == null)
             {
                 dbVals = new SQLiteHelper(this);
@@ -505,10 +505,10 @@ namespace BranoNo
 
             try
             {
-                int str1 = epc_decodesvalues[0].IndexOf("=");
-                int str2 = epc_decodesvalues[0].Length - 1;
+                int equalsIndex = epc_decodesvalues[0].IndexOf("=");
+                int lastIndex = epc_decodesvalues[0].Length - 1;
 
-                tagId = epc_decodesvalues[0].Substring(str1 + 1, epc_decodesvalues[0].Length - str1 - 1);
+                tagId = epc_decodesvalues[0].Substring(equalsIndex + 1, epc_decodesvalues[0].Length - equalsIndex - 1);
                 IList<Table_ReadCodeInfoSimple> readCodeInfoSimple = dbVals.GetReadCodeInfoSimple(tagId, 0, "");
                 bool result = readCodeInfoSimple[0].Nazwa != txt_NoItemInBase ? true : false;
                 // If the code is not found, the lookup is retried once with its first character
@@ -537,7 +537,7 @@ namespace BranoNo
 
         bool GetIsTagOnDocPositionsByTagEpcDecode(string epc_decodes)
         {
-            bool result = false; ;
+            bool result = false;
             if (dbVals == null)
             {
                 dbVals = new SQLiteHelper(this);
@@ -671,7 +671,7 @@ namespace BranoNo
                 }
                 catch (Exception ex)
                 {
-                    err_txt = ex.Message.ToString();
+                    err_txt = ex.Message;
                 }
 
             }
@@ -712,7 +712,7 @@ namespace BranoNo
             try
             {
 
-                this.lv.Adapter = new SQLiteBaseAdapter_ReadDocs(this, listItsms);
+                this.lv.Adapter = new SQLiteBaseAdapter_ReadDocs(this, listDocs);
 
                 Parametry.Par02_grupuj = false; //zapamiętaj
 
@@ -736,7 +736,7 @@ namespace BranoNo
             {
                 RunOnUiThread(() =>
                 {
-                    Android.Widget.Toast.MakeText(this.ApplicationContext, $"{ex.Message.ToString()}", ToastLength.Long).Show();
+                    Android.Widget.Toast.MakeText(this.ApplicationContext, ex.Message, ToastLength.Long).Show();
                 });
 
             }
@@ -830,7 +830,7 @@ namespace BranoNo
                 {
                     RunOnUiThread(() =>
                     {
-                        Android.Widget.Toast.MakeText(this.ApplicationContext, $"({rfidTriggerEventQty}) HHTriggerEvent {ex.Message.ToString()}", ToastLength.Long).Show();
+                        Android.Widget.Toast.MakeText(this.ApplicationContext, $"({rfidTriggerEventQty}) HHTriggerEvent {ex.Message}", ToastLength.Long).Show();
                     });
                 }
             }
@@ -944,7 +944,7 @@ namespace BranoNo
                 {
                     RunOnUiThread(() =>
                     {
-                        Android.Widget.Toast.MakeText(this.ApplicationContext, "TagReadEvent " + ex.Message.ToString(), ToastLength.Long).Show();
+                        Android.Widget.Toast.MakeText(this.ApplicationContext, "TagReadEvent " + ex.Message, ToastLength.Long).Show();
                     });
                 }
             }
@@ -985,7 +985,7 @@ namespace BranoNo
             {
                 RunOnUiThread(() =>
                 {
-                    Android.Widget.Toast.MakeText(this.ApplicationContext, $"RfidInit {ex.Message.ToString()}", ToastLength.Long).Show();
+                    Android.Widget.Toast.MakeText(this.ApplicationContext, $"RfidInit {ex.Message}", ToastLength.Long).Show();
                 });
             }
         }
