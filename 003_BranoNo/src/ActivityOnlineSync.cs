@@ -97,7 +97,7 @@ namespace BranoNo
             btnDownloadInvDoc = FindViewById<Button>(Resource.Id.btn_documentImport);
             
             lbl_document_sync_textView = FindViewById<TextView>(Resource.Id.lbl_document_sync_textView);
-            lbl_document_sync_View = (View)FindViewById<View>(Resource.Id.lbl_document_sync_View);
+            lbl_document_sync_View = FindViewById<View>(Resource.Id.lbl_document_sync_View);
             // Document buttons follow the Par510 hide flags; the section label and divider are
             // hidden only when both buttons are hidden.
             btnDownloadInvDoc.Visibility = BranoNo.Configuration.Parametry.Par510_HideAPIDocsGet ? ViewStates.Gone : ViewStates.Visible;
