@@ -277,9 +277,9 @@ namespace BranoNo.Services.OnLine
 
             // Builds a language tag from the current language symbol. For "en" this gives "en-US",
             // and for "pl" it gives "pl-PL", with the symbol repeated in upper case.
-            var thread = (Parametry.currentLanguageSymbol.ToLower() == "en") ? $"{Parametry.currentLanguageSymbol.ToLower()}" + "-US" : $"{Parametry.currentLanguageSymbol.ToLower()}" + "-" + $"{Parametry.currentLanguageSymbol.ToUpper()}";
+            var languageTag = (Parametry.currentLanguageSymbol.ToLower() == "en") ? Parametry.currentLanguageSymbol.ToLower() + "-US" : Parametry.currentLanguageSymbol.ToLower() + "-" + Parametry.currentLanguageSymbol.ToUpper();
 
-            request.Headers.Add("Accept-Language", thread);
+            request.Headers.Add("Accept-Language", languageTag);
 
             return request;
         }
@@ -351,7 +351,7 @@ namespace BranoNo.Services.OnLine
                         // Later pages subtract their own count. For example, a total of 2500 with
                         // 1000 per page leaves 1500, then 500, then 0. An empty page leaves the
                         // count unchanged and ends the loop below, as the server has no more.
-                        leftToDownload = (cycleCounter != 1) ? leftToDownload -= resultNext.Items.Count : leftToDownload = resultNext.Length - resultNext.Items.Count;
+                        leftToDownload = (cycleCounter != 1) ? leftToDownload - resultNext.Items.Count : resultNext.Length - resultNext.Items.Count;
                         // Counts both new and replaced rows as inserted.
                         totalInsertedRecords += resultOk + resultFault;
 
@@ -435,7 +435,7 @@ namespace BranoNo.Services.OnLine
 
                 // Skips the download when the server's info_last_product value equals the locally
                 // stored timestamp. This check also repoints SettingsPath.
-                bool theSame = await TryCheckIsTimeStempProductUpdateServerAndLocalSame();
+                bool theSame = await TryCheckIsTimeStampProductUpdateServerAndLocalSame();
                 if (theSame)
                 {
                     eventMessageObject.OperationStatus = StatusEnum.STOCK_ITEMS_DB_ACTUAL;
@@ -448,7 +448,7 @@ namespace BranoNo.Services.OnLine
                     // Downloads the database file to device storage and then copies its products
                     // into the local table. The bool result is not checked, because failures
                     // surface as exceptions.
-                    bool isGetedBase = await TryGetBaseFromServer();
+                    bool isBaseDownloaded = await TryGetBaseFromServer();
 
                     (insertOk, insertFault, insertError) = await TryCopyProductFromDownloadedToLocal(viewStatus, addHeadMessage);
                     totalInsertedRecords += insertOk + insertFault;
@@ -631,16 +631,16 @@ namespace BranoNo.Services.OnLine
             var result = await Task.Run<HttpResponseMessage>(() =>
             {
                 var tokenSource = new CancellationTokenSource();
-                var thread = client.SendAsync(request, tokenSource.Token);
+                var task = client.SendAsync(request, tokenSource.Token);
                 // The timeout defaults to 20 seconds, shorter than the 30-second client timeout,
                 // so this check normally fires first.
-                if (Task.WaitAny(new Task[] { thread }, timeout) < 0)
+                if (Task.WaitAny(new Task[] { task }, timeout) < 0)
                 {
                     // if not return before - timeout
                     tokenSource.Cancel();
                     throw new SocketException((int)StatusEnum.SOCKET_ERROR);
                 }
-                return thread.GetAwaiter().GetResult();
+                return task.GetAwaiter().GetResult();
             })
             .ConfigureAwait(false);
 
@@ -656,8 +656,8 @@ namespace BranoNo.Services.OnLine
         /// <returns></returns>
         private static async Task<Tuple<int, int, int>> TryInsertProductsToLocalDataBase(IEnumerable<StockItem> products)
         {
-            var rezult = await Task.Run(() => TryProcessProductsInsertToLocalDataBase(products));
-            return rezult;
+            var result = await Task.Run(() => TryProcessProductsInsertToLocalDataBase(products));
+            return result;
         }
 
         /// <summary>
@@ -730,9 +730,9 @@ namespace BranoNo.Services.OnLine
         /// Compare time stamp of product update on server with the local one
         /// </summary>
         /// <returns></returns>
-        public static async Task<bool> TryCheckIsTimeStempProductUpdateServerAndLocalSame()
+        public static async Task<bool> TryCheckIsTimeStampProductUpdateServerAndLocalSame()
         {
-            var rezult = false;
+            var result = false;
             // Sets SettingsPath from configuration as a side effect, replacing any node set
             // earlier.
             SetSettingsNode(Parametry.ApiControllerSettings);
@@ -746,13 +746,13 @@ namespace BranoNo.Services.OnLine
                     downloaded = await TryGetSettings(client);
                     if (downloaded.Length > 0)
                     {
-                        string timeStemp = string.Empty;
-                        if (downloaded.Settings.TryGetValue("info_last_product", out timeStemp))
+                        string timeStamp = string.Empty;
+                        if (downloaded.Settings.TryGetValue("info_last_product", out timeStamp))
                         {
                             // The key must be present and match exactly. A missing key means not
                             // the same, so a download follows.
-                            if (timeStemp == _currentDbHelper.GetLastProductsUpdateTimeStemp())
-                            { rezult = true; }
+                            if (timeStamp == _currentDbHelper.GetLastProductsUpdateTimeStemp())
+                            { result = true; }
                             
                         }
                     }
@@ -762,7 +762,7 @@ namespace BranoNo.Services.OnLine
                     throw e;
                 }
 
-                return rezult;
+                return result;
             }
         }
 
@@ -772,7 +772,7 @@ namespace BranoNo.Services.OnLine
         /// <returns></returns>
         public static async Task<bool> TryGetBaseFromServer()
         {
-            var rezult = false;
+            var result = false;
 
             // A fixed public download path. Any existing file there is deleted first.
             var fileInDevice = "/storage/emulated/0/Download/JretailDownloadDatabase.db";
@@ -787,10 +787,10 @@ namespace BranoNo.Services.OnLine
                 }
 
                 var client = new WebClient();
-                client.Headers.Add($"X-DeviceId", $"{DeviceId}");
+                client.Headers.Add("X-DeviceId", $"{DeviceId}");
 
-                var thread = (Parametry.currentLanguageSymbol.ToLower() == "en") ? $"{Parametry.currentLanguageSymbol.ToLower()}" + "-US" : $"{Parametry.currentLanguageSymbol.ToLower()}" + "-" + $"{Parametry.currentLanguageSymbol.ToUpper()}";
-                client.Headers.Add($"Accept-Language", $"{thread}");
+                var languageTag = (Parametry.currentLanguageSymbol.ToLower() == "en") ? Parametry.currentLanguageSymbol.ToLower() + "-US" : Parametry.currentLanguageSymbol.ToLower() + "-" + Parametry.currentLanguageSymbol.ToUpper();
+                client.Headers.Add("Accept-Language", languageTag);
 
                 await client.DownloadFileTaskAsync(url, fileInDevice);
                 
@@ -823,14 +823,14 @@ namespace BranoNo.Services.OnLine
 
                 }
                 //jeżeli wszystko poszło jak trzeba
-                rezult = true;
+                result = true;
             }
             catch (Exception e)
             {
                 throw e;
             }
 
-            return rezult;
+            return result;
         }
 
         /// <summary>
@@ -839,36 +839,36 @@ namespace BranoNo.Services.OnLine
         /// </summary>
         public static async Task<bool> TryImportProductsOnServerFromExternalSource()
         {
-            var rezult = false;
+            var result = false;
             try
             {
                 var client = new HttpClient() { Timeout = TimeSpan.FromSeconds(30) };
                 var url = $"{Parametry.ApiRootFullPath}/{Parametry.ApiControllerImport}";
                 var request = PrepareRequestWithHeaders(url, HttpMethod.Post);
 
-                var responz = await Task.Run<HttpResponseMessage>(() =>
+                var response = await Task.Run<HttpResponseMessage>(() =>
                 {
                     var tokenSource = new CancellationTokenSource();
-                    var thread = client.SendAsync(request, tokenSource.Token);
-                    if (Task.WaitAny(new Task[] { thread }, 20000) < 0)
+                    var task = client.SendAsync(request, tokenSource.Token);
+                    if (Task.WaitAny(new Task[] { task }, 20000) < 0)
                     {
                         // if not return before - timeout
                         tokenSource.Cancel();
                         throw new SocketException((int)StatusEnum.SOCKET_ERROR);
                     }
-                    return thread.GetAwaiter().GetResult();
+                    return task.GetAwaiter().GetResult();
                 })
                 .ConfigureAwait(false);
 
-                var resultStr = await responz.Content.ReadAsStringAsync();
+                var resultStr = await response.Content.ReadAsStringAsync();
 
-                rezult = true;
+                result = true;
             }
             catch(Exception)
             {
 
             }
-            return rezult;
+            return result;
 
         }
     }
