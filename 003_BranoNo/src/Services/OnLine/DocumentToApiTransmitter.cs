@@ -175,7 +175,7 @@ namespace BranoNo.Services.OnLine
                 return StatusEnum.Busy;
             }
 
-            UniqueTransmissionIdentifier = $"{DateTime.Now}--{Guid.NewGuid().ToString()}";
+            UniqueTransmissionIdentifier = $"{DateTime.Now}--{Guid.NewGuid()}";
 
             OperationStatusObject.OperationType = ApiOperationEnum.SendDocumentsToApi;
             OperationStatusObject.OperationStatus = StatusEnum.Processing;
@@ -306,12 +306,12 @@ namespace BranoNo.Services.OnLine
 
         private async static Task<List<InventoryDocument>> ReadDocumentsFromDbAsync()
         {
-            var task = await Task.Run(() =>
+            var documents = await Task.Run(() =>
             {
                 var docsList = ReadDocumentsFromDb();
                 return docsList;
             });
-            return task;
+            return documents;
         }
 
         /// <summary>
