@@ -1281,7 +1281,7 @@ namespace BranoNo
                 var folder = "/storage/emulated/0/Download/Jretail/";
                 var TextFileVfr_Name = $@"{Parametry.FtpProductsFileName}";
                 var fan = folder + TextFileVfr_Name;
-                IFtpOrSftClientService ftpOrSftClientService = null;
+                IFtpOrSftpClientService ftpOrSftClientService = null;
                 if (!UseSftp)
                 {
                     ftpOrSftClientService = new FtpClientService();
@@ -1390,7 +1390,7 @@ namespace BranoNo
                 var folder = "/storage/emulated/0/Download/Jretail/";
                 var TextFileVfr_Name = $@"{Parametry.FtpProductsFileName}";
                 var fan = folder + TextFileVfr_Name;
-                IFtpOrSftClientService ftpOrSftClientService = null;
+                IFtpOrSftpClientService ftpOrSftClientService = null;
                 if (!UseSftp)
                 {
                     ftpOrSftClientService = new FtpClientService();

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace BranoNo.Services.OnLine
 {
-    public class FtpClientService: IFtpOrSftClientService
+    public class FtpClientService: IFtpOrSftpClientService
     {
         private FtpUrlAndLogin SetFtpUrlAndLogin()
         {

@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace BranoNo.Services.OnLine
 {
-    public class SftpClientService : IFtpOrSftClientService
+    public class SftpClientService : IFtpOrSftpClientService
     {
         private SftpUrlAndLogin SetSftpUrlAndLogin()
         {

@@ -1,6 +1,6 @@
 namespace BranoNo.Services.OnLine
 {
-    public interface IFtpOrSftClientService
+    public interface IFtpOrSftpClientService
     {
         (bool result, string FileFullPathInFtp) IsFileInFtp(string[] filesInFtp, string searchFileName);
         void DownloadFileFromFtp(string fileNameOnFtp, string fileFullNameDestination);
