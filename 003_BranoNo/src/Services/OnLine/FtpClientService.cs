@@ -71,19 +71,19 @@ namespace BranoNo.Services.OnLine
             {
                 foreach (var line in filesInFtp)
                 {
-                    string[] methodFtpLine = line.Split(";");
-                    if ((methodFtpLine!=null) && (methodFtpLine.Length>5))
+                    string[] lineFields = line.Split(";");
+                    if ((lineFields!=null) && (lineFields.Length>5))
                         {
-                        int fileNameIndex = methodFtpLine.Length;
-                        if (methodFtpLine[fileNameIndex - 1]==searchFileName)
+                        int fileNameIndex = lineFields.Length;
+                        if (lineFields[fileNameIndex - 1]==searchFileName)
                         {
                             //Filename found in FTP
                             isFileInFtp= true;
                             for (int i = 5; i > 1; i--)
                             {
-                                returnLine = returnLine + methodFtpLine[fileNameIndex - i] + ";";
+                                returnLine = returnLine + lineFields[fileNameIndex - i] + ";";
                             }
-                            returnLine = returnLine + methodFtpLine[fileNameIndex - 1];
+                            returnLine = returnLine + lineFields[fileNameIndex - 1];
                         }
                     }
                 }
@@ -136,13 +136,13 @@ namespace BranoNo.Services.OnLine
                 using FtpWebResponse response = (FtpWebResponse)reqFTP.GetResponse();
                 using Stream responseStream = response.GetResponseStream();
                 using FileStream writeStream = new FileStream(fileFullNameDestination, FileMode.Create);
-                int Length = 2048;
-                Byte[] buffer = new Byte[Length];
-                int bytesRead = responseStream.Read(buffer, 0, Length);
+                int bufferLength = 2048;
+                Byte[] buffer = new Byte[bufferLength];
+                int bytesRead = responseStream.Read(buffer, 0, bufferLength);
                 while (bytesRead > 0)
                 {
                     writeStream.Write(buffer, 0, bytesRead);
-                    bytesRead = responseStream.Read(buffer, 0, Length);
+                    bytesRead = responseStream.Read(buffer, 0, bufferLength);
                 }
 
                 writeStream.Close();

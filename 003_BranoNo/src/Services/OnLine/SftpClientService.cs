@@ -71,11 +71,11 @@ namespace BranoNo.Services.OnLine
             {
                 foreach (var line in filesInFtp)
                 {
-                    string[] methodFtpLine = line.Split(";");
-                    if ((methodFtpLine != null) && (methodFtpLine.Length == 2))
+                    string[] lineFields = line.Split(";");
+                    if ((lineFields != null) && (lineFields.Length == 2))
                     {
-                        int fileNameIndex = methodFtpLine.Length;
-                        if (methodFtpLine[fileNameIndex - 1].Contains(searchFileName))
+                        int fileNameIndex = lineFields.Length;
+                        if (lineFields[fileNameIndex - 1].Contains(searchFileName))
                         {
                             //Filename found in FTP
                             isFileInFtp = true;
@@ -106,8 +106,7 @@ namespace BranoNo.Services.OnLine
                         + ";" + file.FullName);
                 }
             }
-            string[] ftpFiles = new string[] { };
-            ftpFiles = ftpFilesList.ToArray();
+            string[] ftpFiles = ftpFilesList.ToArray();
             return ftpFiles;
         }
 
