@@ -24,8 +24,7 @@ namespace BranoNo.Utilities
 			{
 				if (string.IsNullOrEmpty(dokumentText) || dokumentText == "?")
 				{
-					AssetManager assets = assetManager;
-					using (StreamReader sr = new StreamReader(assets.Open("doc_type_Android_v5.6.txt")))
+					using (StreamReader sr = new StreamReader(assetManager.Open("doc_type_Android_v5.6.txt")))
 					{
 						dokumentText = sr.ReadToEnd();
 					}
@@ -37,7 +36,7 @@ namespace BranoNo.Utilities
 				xmlDoc.LoadXml(dokumentText);
 
 				XmlNodeList listNode = xmlDoc.SelectNodes("/dokumenty/dokument");
-				foreach (XmlNode node  in listNode)
+				foreach (XmlNode node in listNode)
 				{
 					//sprawdzam czy poszczególne pola istnieją
 					bool isNazwaFound = false, isOpisFound = false, isDomyslnyFound = false, isPokazNaLiscieFound = false,
