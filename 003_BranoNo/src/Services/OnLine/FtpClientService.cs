@@ -27,7 +27,7 @@ namespace BranoNo.Services.OnLine
             StreamReader reader = null;
             try
             {
-                FtpWebRequest reqFTP = (FtpWebRequest)FtpWebRequest.Create(new Uri(ftpUrlAndLogin.url));
+                FtpWebRequest reqFTP = (FtpWebRequest)WebRequest.Create(new Uri(ftpUrlAndLogin.url));
                 reqFTP.UseBinary = true;
                 reqFTP.Method = "NLST";
                 reqFTP.Credentials = new NetworkCredential(ftpUrlAndLogin.ftpUserName, ftpUrlAndLogin.ftpPassWord);
@@ -94,7 +94,7 @@ namespace BranoNo.Services.OnLine
         public string[] GetFilesListWithPropertiesFromFtp()
         {
             FtpUrlAndLogin ftpUrlAndLogin = SetFtpUrlAndLogin();
-            FtpWebRequest reqFTP = (FtpWebRequest)FtpWebRequest.Create(new Uri(ftpUrlAndLogin.url));
+            FtpWebRequest reqFTP = (FtpWebRequest)WebRequest.Create(new Uri(ftpUrlAndLogin.url));
             reqFTP.Method = WebRequestMethods.Ftp.ListDirectoryDetails;
             reqFTP.Credentials = new NetworkCredential(
                 ftpUrlAndLogin.ftpUserName,
@@ -123,7 +123,7 @@ namespace BranoNo.Services.OnLine
                 {
                     return;
                 }
-                FtpWebRequest reqFTP = (FtpWebRequest)FtpWebRequest.Create(
+                FtpWebRequest reqFTP = (FtpWebRequest)WebRequest.Create(
                     ftpUrlAndLogin.url + "/" + fileNameOnFtp);
                 reqFTP.UseBinary = true;
                 reqFTP.Method = WebRequestMethods.Ftp.DownloadFile;

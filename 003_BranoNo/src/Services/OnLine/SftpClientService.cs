@@ -27,7 +27,7 @@ namespace BranoNo.Services.OnLine
             StreamReader reader = null;
             try
             {
-                System.Net.FtpWebRequest reqFTP = (System.Net.FtpWebRequest)System.Net.FtpWebRequest.Create(new Uri(ftpUrlAndLogin.url));
+                System.Net.FtpWebRequest reqFTP = (System.Net.FtpWebRequest)System.Net.WebRequest.Create(new Uri(ftpUrlAndLogin.url));
                 reqFTP.UseBinary = true;
                 reqFTP.Method = "NLST";
                 reqFTP.Credentials = new System.Net.NetworkCredential(ftpUrlAndLogin.ftpUserName, ftpUrlAndLogin.ftpPassWord);
