@@ -25,7 +25,7 @@ namespace BranoNo
         TextView lblHeader, lblSelect;
 
         //Zmienne globalne klasy
-        private IList<DocTable1> listItsms;
+        private IList<DocTable1> listItems;
         private ListView lv;
         int newDokId = -1;
         bool IsFirstEnter = true;

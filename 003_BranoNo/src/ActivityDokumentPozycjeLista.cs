@@ -63,9 +63,9 @@ namespace BranoNo
 
         private static string SCAN = "com.google.zxing.client.android";
 
-        IList<Table_ReadDocPositionInfo> listItsms;
+        IList<Table_ReadDocPositionInfo> listItems;
         ListView lv_docinfo;
-        IList<DocTable1> listDocInfoItsms;
+        IList<DocTable1> listDocInfoItems;
 
         bool Par_local_pokazywac_imager;
 
@@ -468,20 +468,20 @@ namespace BranoNo
             SQLiteHelper db = new SQLiteHelper(this);
             try
             {
-                listItsms = db.GetAllDocPos(dokId, Parametry.Par05_filtr_tryb_szukania, null);
+                listItems = db.GetAllDocPos(dokId, Parametry.Par05_filtr_tryb_szukania, null);
             }
             catch (Exception x)
             {
                 Toast.MakeText(this, x.Message ?? "", ToastLength.Long).Show();
-                listItsms = db.GetAllDocPos(dokId, "", null);
+                listItems = db.GetAllDocPos(dokId, "", null);
             }
 
 
 
-            this.lv.Adapter = new SQLiteBaseAdapter_ReadDocPositions(this, listItsms);
+            this.lv.Adapter = new SQLiteBaseAdapter_ReadDocPositions(this, listItems);
             txtInfoDocPosNag.Visibility = ViewStates.Gone;
-            listDocInfoItsms = db.GetDocById(Parametry.DocId);
-            this.lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItsms);
+            listDocInfoItems = db.GetDocById(Parametry.DocId);
+            this.lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItems);
             // LoadDocPosList runs after every filter, menu, edit and delete action. Removing the
             // handlers before adding them keeps exactly one subscription, so a single tap never
             // fires the handler twice.
@@ -586,7 +586,7 @@ namespace BranoNo
                             menu_docpoz.Menu.Close();
                         });
                         // e.Position is captured from the long-click and used as an index into
-                        // listItsms. It is valid only while the adapter still holds that same
+                        // listItems. It is valid only while the adapter still holds that same
                         // list.
                         UsuwaniePozycji(e.Position);
                     }
@@ -619,10 +619,10 @@ namespace BranoNo
             string kod_result = "";
             try
             {
-                // The row index must match listItsms. Any error here or below, including a bad
+                // The row index must match listItems. Any error here or below, including a bad
                 // number, is returned as message text instead of being thrown. An empty string
                 // means success.
-                Table_ReadDocPositionInfo docInfo = listItsms[no];
+                Table_ReadDocPositionInfo docInfo = listItems[no];
 
                 item_Kod = docInfo.KodKreskowy;
                 SQLiteHelper dBase = new SQLiteHelper(this);
@@ -660,7 +660,7 @@ namespace BranoNo
         //delete position :
         public void UsuwaniePozycji(int no)
         {
-            Table_ReadDocPositionInfo docInfo = listItsms[no];
+            Table_ReadDocPositionInfo docInfo = listItems[no];
 
             AlertDialog.Builder alertPositionDelete = new AlertDialog.Builder(this);
             alertPositionDelete.SetTitle(GetString(Resource.String.strDocPositions));
@@ -670,7 +670,7 @@ namespace BranoNo
             {
                 SQLiteHelper db = new SQLiteHelper(this);
                 db.DeleteDocPosWithId(Parametry.DocId, docInfo.Table2Id);
-                // Reloading discards the old listItsms, so row indexes captured earlier are stale
+                // Reloading discards the old listItems, so row indexes captured earlier are stale
                 // after a delete.
                 LoadDocPosList(no);
             });
@@ -687,7 +687,7 @@ namespace BranoNo
         //edit position :
         public void EdycjaPozycji(int no)
         {
-            Table_ReadDocPositionInfo docInfo = listItsms[no];
+            Table_ReadDocPositionInfo docInfo = listItems[no];
             // get document_position.xml view
             LayoutInflater li = LayoutInflater.From(this);
             View promptsView = li.Inflate(Resource.Layout.document_position, null);

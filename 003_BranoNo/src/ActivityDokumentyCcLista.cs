@@ -53,7 +53,7 @@ namespace BranoNo
 
         private TextView _lr_docsType;
 
-        private IList<DocTable1> listItsms;
+        private IList<DocTable1> listItems;
 
         private PopupMenu menu;
 
@@ -398,17 +398,17 @@ namespace BranoNo
             {
                 // The list holds only documents of this kind, matched by the text filter and the
                 // send-status filter.
-                listItsms = db.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_CC, filterDocsBySendStatus);
+                listItems = db.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_CC, filterDocsBySendStatus);
             }
             catch (System.Exception e)
             {
                 // poprawa, bo wywala się bez przyczyny
-                listItsms = db.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_CC, filterDocsBySendStatus);
+                listItems = db.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_CC, filterDocsBySendStatus);
             }
 
-            // Every reload replaces listItsms, and positions passed from list clicks index into
+            // Every reload replaces listItems, and positions passed from list clicks index into
             // this list.
-            lv.Adapter = new SQLiteBaseAdapter_ReadDocs(this, listItsms);
+            lv.Adapter = new SQLiteBaseAdapter_ReadDocs(this, listItems);
 
 
             // The scan and preview settings are reset to their defaults each time the list loads,
@@ -444,7 +444,7 @@ namespace BranoNo
         // kliknięcie na LISTVIEW w wyniku wpisania i wyszukania tekstu w polu SEARCH
         private void lv_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-                var listItem = listItsms[e.Position];
+                var listItem = listItems[e.Position];
 
             if (listItem != null)
             {
@@ -649,7 +649,7 @@ namespace BranoNo
                 {
                     // The menu is rebuilt on each open, so this delete-all item is reachable only
                     // in the sent-documents view. UsunDokumenty deletes the documents in
-                    // listItsms.
+                    // listItems.
                     UsunDokumenty();
                 }
 
@@ -693,7 +693,7 @@ namespace BranoNo
             {
                 // The export mark and the sent state of the pressed document select which options
                 // appear. If reading them fails, both stay false.
-                DocTable1 _aktualnyDok = listItsms[e.Position];
+                DocTable1 _aktualnyDok = listItems[e.Position];
                 czy_eksportowac = _aktualnyDok.DocDoEksportu;
                 if(_aktualnyDok.DocSendStatus.GetValueOrDefault() == 1)
                 {
@@ -881,7 +881,7 @@ namespace BranoNo
         // Lista pozycji
         public void ListaPozycji(int no)
         {
-            DocTable1 _linepos = listItsms[no];
+            DocTable1 _linepos = listItems[no];
             Parametry.DocId = _linepos.DocId;
             Parametry.Par06_last_docname = _linepos.DocName;
             // The same global document state as a normal open is set, but the preview list is
@@ -913,7 +913,7 @@ namespace BranoNo
 
         public void DokumentZmienTypLoadMenu(int no)
         {
-            DocTable1 _linepos = listItsms[no];
+            DocTable1 _linepos = listItems[no];
             // The current type is left out of the choices.
             string _oldtype = _linepos.DocType;
 
@@ -975,7 +975,7 @@ namespace BranoNo
 
         public void DokumentZmienTyp(int no, string new_type)
         {
-            DocTable1 _linepos = listItsms[no];
+            DocTable1 _linepos = listItems[no];
 
             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.dokumenty_lista));
@@ -1011,7 +1011,7 @@ namespace BranoNo
             {
                 // The export helper receives only the document id. Any failure is shown as a
                 // message instead of ending the screen.
-                DocTable1 _linepos = listItsms[no];
+                DocTable1 _linepos = listItems[no];
 
                 Local_ImportExportFromFile fileAnalysis = new Local_ImportExportFromFile(this, GetString(Resource.String.dokumenty_exportUdostepnienieCC));
                 fileAnalysis.DokumentCCUdostepnij(_linepos.DocId);
@@ -1026,7 +1026,7 @@ namespace BranoNo
         // Zmienia nazwę dokumentu
         public void DokumentZmienNazwe(int no)
         {
-            DocTable1 _linepos = listItsms[no];
+            DocTable1 _linepos = listItems[no];
 
             LayoutInflater inflater = LayoutInflater.From(this);
             View updatecategoryview = inflater.Inflate(Resource.Layout.popup_text, null);
@@ -1078,7 +1078,7 @@ namespace BranoNo
                 if (new_type != "")
                 {
 
-                    DocTable1 _linepos = listItsms[no];
+                    DocTable1 _linepos = listItems[no];
                     // The update object carries only the id and the new type.
                     DocTable1 _updDok = new DocTable1();
                     _updDok.DocId = _linepos.DocId;
@@ -1122,7 +1122,7 @@ namespace BranoNo
                 if (input != "")
                 {
 
-                    DocTable1 _linepos = listItsms[no];
+                    DocTable1 _linepos = listItems[no];
                     DocTable1 _updDok = new DocTable1();
                     _updDok.DocId = _linepos.DocId;
                     _updDok.DocName = input;
@@ -1164,7 +1164,7 @@ namespace BranoNo
             try
             {
 
-                DocTable1 _linepos = listItsms[no];
+                DocTable1 _linepos = listItems[no];
 
                 // DocTable1 - obiekt klasy do kopiowania
                 DocTable1 _updDok = new DocTable1();
@@ -1202,7 +1202,7 @@ namespace BranoNo
             try
             {
 
-                DocTable1 _linepos = listItsms[no];
+                DocTable1 _linepos = listItems[no];
 
                 // DocTable1 - obiekt klasy do kopiowania
                 DocTable1 _updDok = new DocTable1();
@@ -1237,7 +1237,7 @@ namespace BranoNo
         {
             // The document is captured before the dialog opens, so the delete uses the id chosen
             // when the dialog was shown.
-            DocTable1 _linepos = listItsms[no];
+            DocTable1 _linepos = listItems[no];
 
             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.dokumenty_lista));
@@ -1271,7 +1271,7 @@ namespace BranoNo
             {
                 // Every document in the currently loaded list is deleted, so the active text and
                 // send-status filters decide what is removed.
-                foreach (DocTable1 singleItem in listItsms)
+                foreach (DocTable1 singleItem in listItems)
                 {
                     DocTable1 _Dok = singleItem;
                     SQLiteHelper db = new SQLiteHelper(this);

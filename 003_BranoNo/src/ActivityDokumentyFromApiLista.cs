@@ -45,8 +45,8 @@ namespace BranoNo
         ListView lv;
         CheckBox lvSelect;
         TextView _lblHeader, _lr_docsType;
-        IList<DocTable1> listItsms_Old;
-        IList<InventoryDocument> listItsms = new List<InventoryDocument>();
+        IList<DocTable1> listItems_Old;
+        IList<InventoryDocument> listItems = new List<InventoryDocument>();
         List<InventoryDocument> list;
         PopupMenu menu, menu_doc_type_change;
         private static string SCAN = "com.google.zxing.client.android";
@@ -363,30 +363,30 @@ namespace BranoNo
                 localMessage.ShowMessage(DocumentToApiTransmitter.StatusDisplayText, true);
                 DocumentToApiTransmitter.StatusDisplayText = string.Empty;
             }
-            // The order is reversed before filtering. The position in listItsms is the row
-            // position, and every click handler indexes listItsms with it.
+            // The order is reversed before filtering. The position in listItems is the row
+            // position, and every click handler indexes listItems with it.
             list.Reverse();
-            listItsms = list;
+            listItems = list;
             // Par510 decides which documents are listed. Only_CC keeps only documents with DocIsCC
             // equal to 1. Any other setting keeps only the rest, so the two groups never appear
             // together.
             if (Parametry.Par510_DocsFromAPI == Parametry.DocsOnListEnum.Only_CC)
             {
-                listItsms = listItsms.Where(x => x.DocIsCC == 1).ToList();
+                listItems = listItems.Where(x => x.DocIsCC == 1).ToList();
             }
             else
             {
-                listItsms = listItsms.Where(x => x.DocIsCC != 1).ToList();
+                listItems = listItems.Where(x => x.DocIsCC != 1).ToList();
             }
 
 
             //jesli jest filtr
             if (!string.IsNullOrEmpty(filterDocOpis))
-                listItsms = listItsms.Where(x => x.Name.Contains(filterDocOpis ?? "")).ToList();
+                listItems = listItems.Where(x => x.Name.Contains(filterDocOpis ?? "")).ToList();
 
-            // The adapter receives the same filtered list object that listItsms refers to.
+            // The adapter receives the same filtered list object that listItems refers to.
             // Selection flags and click positions therefore both refer to this list.
-            lv.Adapter = new SQLiteBaseAdapter_ReadDocsFromApi(this, listItsms);
+            lv.Adapter = new SQLiteBaseAdapter_ReadDocsFromApi(this, listItems);
             return list;
         }
 
@@ -425,17 +425,17 @@ namespace BranoNo
             {
 
                 // On failure the list is emptied. The adapter is not replaced, though, so the rows
-                // on screen can differ from listItsms until the next successful load.
-                listItsms = new List<InventoryDocument>();
+                // on screen can differ from listItems until the next successful load.
+                listItems = new List<InventoryDocument>();
 
             }
         }
 
         private void lv_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            // e.Position is used directly as an index into listItsms. This depends on the adapter
-            // having been built from the current listItsms.
-            var v = listItsms[e.Position];
+            // e.Position is used directly as an index into listItems. This depends on the adapter
+            // having been built from the current listItems.
+            var v = listItems[e.Position];
             Parametry.DocId = Convert.ToInt32(v.Id);
             Parametry.Par06_last_docname = v.Name;
             Parametry.SetParametersForDocType(v.DocumentType);
@@ -485,7 +485,7 @@ namespace BranoNo
         {
             // Only documents whose IsSelectedToDownloadFromAPI flag is set are sent to
             // SetDocumentsFromApiAsync. With no selection, the button does nothing.
-            var listOfSelectedDocs = listItsms.Where(x => x.IsSelectedToDownloadFromAPI == true).ToList();
+            var listOfSelectedDocs = listItems.Where(x => x.IsSelectedToDownloadFromAPI == true).ToList();
             if (listOfSelectedDocs?.Count > 0)
             {
 
@@ -600,7 +600,7 @@ namespace BranoNo
             Boolean czy_eksportowac = false;
             try
             {
-                var doc = listItsms[e.Position];
+                var doc = listItems[e.Position];
                 // The export flag starts from the stored state of the document with this id, the
                 // one the export item below updates.
                 czy_eksportowac = new SQLiteHelper(this).GetDocsAll().FirstOrDefault(x => x.DocId == Convert.ToInt32(doc.Id))?.DocDoEksportu ?? false;
@@ -701,7 +701,7 @@ namespace BranoNo
 
         public void ListaPozycji(int no)
         {
-            var v = listItsms[no];
+            var v = listItems[no];
             Parametry.DocId = Convert.ToInt32(v.Id);
             Parametry.Par06_last_docname = v.Name;
             Parametry.SetParametersForDocType(v.DocumentType);
@@ -723,7 +723,7 @@ namespace BranoNo
 
         public void DokumentZmienTypLoadMenu(int no)
         {
-            var v = listItsms[no];
+            var v = listItems[no];
             string current_DocType = v.DocumentType;
 
             try
@@ -785,7 +785,7 @@ namespace BranoNo
 
         public void DokumentZmienTyp(int no, string new_type)
         {
-            var v = listItsms[no];
+            var v = listItems[no];
             var alert = new AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.page_inwent));
             alert.SetMessage(GetString(Resource.String.button_popup_Edit_Type) + ": " + v.Name + " " + GetString(Resource.String.form_add_doc_type_dot) + " " + v.DocumentType + " " + GetString(Resource.String.form_doc_values_zamien_plural) + " " + new_type + " ?");
@@ -805,7 +805,7 @@ namespace BranoNo
 
         public void DokumentZmienNazwe(int no)
         {
-            var v = listItsms[no];
+            var v = listItems[no];
 
             LayoutInflater layoutInflater = LayoutInflater.From(this);
             View view = layoutInflater.Inflate(Resource.Layout.inputbox3, null);
@@ -851,7 +851,7 @@ namespace BranoNo
                 // empty string is checked, so whitespace passes.
                 if (new_type != "")
                 {
-                    var v = listItsms[no];
+                    var v = listItems[no];
 
                     DocTable1 doc = new DocTable1();
 
@@ -898,7 +898,7 @@ namespace BranoNo
                 // An empty name is refused. A name made only of spaces is still saved.
                 if (input != "")
                 {
-                    var v = listItsms[no];
+                    var v = listItems[no];
 
                     DocTable1 doc = new DocTable1();
 
@@ -942,7 +942,7 @@ namespace BranoNo
             try
             {
 
-                var v = listItsms[no];
+                var v = listItems[no];
 
                 DocTable1 doc = new DocTable1();
 
@@ -975,7 +975,7 @@ namespace BranoNo
 
         public void UsunDokument(int no)
         {
-            var v = listItsms[no];
+            var v = listItems[no];
             var alert = new AlertDialog.Builder(this);
 
             alert.SetTitle(Resource.String.page_inwent);

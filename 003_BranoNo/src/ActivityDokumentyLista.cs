@@ -43,7 +43,7 @@ namespace BranoNo
 
         private TextView _lr_docsType;
 
-        IList<DocTable1> listItsms;
+        IList<DocTable1> listItems;
         PopupMenu menu;
         PopupMenu menu_doc_type_change;
         BranoNo.Utilities.Message localMessage;
@@ -349,14 +349,14 @@ namespace BranoNo
             {
                 // The same query is simply retried once on any exception. A second failure
                 // propagates out of LoadDocsList.
-                listItsms = localDocSQL.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_NoCC, filterDocsBySendStatus);
+                listItems = localDocSQL.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_NoCC, filterDocsBySendStatus);
             }
             catch
             {
-                listItsms = localDocSQL.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_NoCC, filterDocsBySendStatus);
+                listItems = localDocSQL.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_NoCC, filterDocsBySendStatus);
             }
 
-            lv.Adapter = new SQLiteBaseAdapter_ReadDocs(this, listItsms);
+            lv.Adapter = new SQLiteBaseAdapter_ReadDocs(this, listItems);
 
             // setting to default   Par02
             Par02_grupuj = false;
@@ -386,7 +386,7 @@ namespace BranoNo
 
         void lv_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            var itm = listItsms[e.Position];
+            var itm = listItems[e.Position];
 
             if (itm != null)
             {
@@ -621,7 +621,7 @@ namespace BranoNo
 
             try
             {
-                DocTable1 itm = listItsms[e.Position];
+                DocTable1 itm = listItems[e.Position];
 
                 czy_eksportowac = itm.DocDoEksportu;
 
@@ -790,7 +790,7 @@ namespace BranoNo
         /// </summary>
         public void ListaPozycji(int no)
         {
-            var itm = listItsms[no];
+            var itm = listItems[no];
 
             // load DocId
             DocId = itm.DocId;
@@ -825,7 +825,7 @@ namespace BranoNo
         /// </summary>
         public void DokumentZmienTypLoadMenu(int no)
         {
-            DocTable1 itm = listItsms[no];
+            DocTable1 itm = listItems[no];
             String docType = itm.DocType;
 
             try
@@ -888,7 +888,7 @@ namespace BranoNo
         /// </summary>
         public void DokumentZmienTyp(int no, String new_type)
         {
-            var itm = listItsms[no];
+            var itm = listItems[no];
 
             AlertDialog.Builder alert = new AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.Dokumenty));
@@ -918,7 +918,7 @@ namespace BranoNo
         {
             try
             {
-                DocTable1 itm = listItsms[no];
+                DocTable1 itm = listItems[no];
 
                 Local_ImportExportFromFile sharePath = new Local_ImportExportFromFile(this, GetString(Resource.String.share));
                 sharePath.DokumentUdostepnij(itm.DocId);
@@ -936,7 +936,7 @@ namespace BranoNo
         /// </summary>
         public void DokumentZmienNazwe(int no)
         {
-            var itm = listItsms[no];
+            var itm = listItems[no];
 
             LayoutInflater factory = LayoutInflater.From(this);
             View addNewInvSumItemView = factory.Inflate(Resource.Layout.text_input_box_data, null);
@@ -985,7 +985,7 @@ namespace BranoNo
                 // Only the exact empty string is refused; a value made of spaces passes.
                 if (new_type != "")
                 {
-                    DocTable1 itm = listItsms[no];
+                    DocTable1 itm = listItems[no];
 
                     DocTable1 aDocTable1 = new DocTable1();
                     aDocTable1.DocId = itm.DocId;
@@ -1032,7 +1032,7 @@ namespace BranoNo
 
                 if (input != "")
                 {
-                    DocTable1 itm = listItsms[no];
+                    DocTable1 itm = listItems[no];
 
                     DocTable1 aDocTable1 = new DocTable1();
                     aDocTable1.DocId = itm.DocId;
@@ -1076,7 +1076,7 @@ namespace BranoNo
 
             try
             {
-                DocTable1 itm = listItsms[no];
+                DocTable1 itm = listItems[no];
 
                 DocTable1 aDocTable1 = new DocTable1();
                 aDocTable1.DocId = itm.DocId;
@@ -1115,7 +1115,7 @@ namespace BranoNo
 
             try
             {
-                DocTable1 itm = listItsms[no];
+                DocTable1 itm = listItems[no];
 
                 DocTable1 aDocTable1 = new DocTable1();
                 aDocTable1.DocId = itm.DocId;
@@ -1149,7 +1149,7 @@ namespace BranoNo
         /// </summary>
         public void UsunDokument(int no)
         {
-            var itm = listItsms[no];
+            var itm = listItems[no];
 
             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.Dokumenty));
@@ -1184,7 +1184,7 @@ namespace BranoNo
 
                 // Deletes every row currently loaded, meaning the filtered sent-only view this
                 // action is offered in, not the whole database.
-                foreach (var item in listItsms)
+                foreach (var item in listItems)
                 {
                     var itm = item;
 
