@@ -329,18 +329,18 @@ namespace BranoNo
         /// </summary>
         private int WritePositionsAndOpenDoc()
         {
-            int DokId = 0;
+            int positionCount = 0;
             SQLiteHelper db = new SQLiteHelper(this);
 
             foreach (Table_ReadCodeInfoSimple pos in listaZgodnychProduktow)
             {
                 db.AddNewDocPosEwidST(pos, newDokId);
-                DokId += 1;
+                positionCount += 1;
             }
 
             RunOnUiThread(() => OpenNewDocumentToAddPositions(newDokId, txtNewDocName.Text, txtNewDocType.Text));
 
-            return DokId;
+            return positionCount;
         }
 
         [Obsolete]
@@ -479,7 +479,7 @@ namespace BranoNo
         void spinner_ItemSelected(object sender, AdapterView.ItemSelectedEventArgs e)
         {
             Spinner spinner = (Spinner)sender;
-            txtNewDocType.Text = (spinner.GetItemAtPosition(e.Position)).ToString();
+            txtNewDocType.Text = spinner.GetItemAtPosition(e.Position).ToString();
         }
 
         #endregion
