@@ -939,14 +939,14 @@ namespace BranoNo
             var itm = listItems[no];
 
             LayoutInflater factory = LayoutInflater.From(this);
-            View addNewInvSumItemView = factory.Inflate(Resource.Layout.text_input_box_data, null);
+            View docNameView = factory.Inflate(Resource.Layout.text_input_box_data, null);
 
             AlertDialog.Builder alert = new AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.Dokumenty));
             alert.SetMessage(GetString(Resource.String.Zmien_nazwe) + ": " + itm.DocName + " " + GetString(Resource.String.LcaseTyp).ToLower() + ": " + itm.DocType);
-            alert.SetView(addNewInvSumItemView);
+            alert.SetView(docNameView);
 
-            EditText userdata = addNewInvSumItemView.FindViewById<EditText>(Resource.Id.txtDocName);
+            EditText userdata = docNameView.FindViewById<EditText>(Resource.Id.txtDocName);
             userdata.Text = itm.DocName;
             userdata.SetSelection(userdata.Text.Length);
             userdata.RequestFocus();
@@ -1038,9 +1038,9 @@ namespace BranoNo
                     aDocTable1.DocId = itm.DocId;
                     aDocTable1.DocName = input;
 
-                    SQLiteHelper localUpdate_DocType = new SQLiteHelper(this);
+                    SQLiteHelper localUpdate_DocName = new SQLiteHelper(this);
 
-                    String localErrMessage = localUpdate_DocType.UpdateDocName_Simple(aDocTable1);
+                    String localErrMessage = localUpdate_DocName.UpdateDocName_Simple(aDocTable1);
 
                     if (localErrMessage != "")
                     {
@@ -1082,9 +1082,9 @@ namespace BranoNo
                 aDocTable1.DocId = itm.DocId;
                 aDocTable1.DocDoEksportu = new_eksport;
 
-                SQLiteHelper localUpdate_DocType = new SQLiteHelper(this);
+                SQLiteHelper localUpdate_DocDoEksportu = new SQLiteHelper(this);
 
-                String localErrMessage = localUpdate_DocType.UpdateDocDoEksportu_Simple(aDocTable1);
+                String localErrMessage = localUpdate_DocDoEksportu.UpdateDocDoEksportu_Simple(aDocTable1);
 
                 if (localErrMessage != "")
                 {
@@ -1096,7 +1096,7 @@ namespace BranoNo
                     LoadDocsList();
                 }
 
-                localUpdate_DocType.Close();
+                localUpdate_DocDoEksportu.Close();
             }
             catch (Exception exAll)
             {
@@ -1121,9 +1121,9 @@ namespace BranoNo
                 aDocTable1.DocId = itm.DocId;
                 aDocTable1.DocSendStatus = (int)eSendStatus;
 
-                SQLiteHelper localUpdate_DocType = new SQLiteHelper(this);
+                SQLiteHelper localUpdate_DocSendStatus = new SQLiteHelper(this);
 
-                String localErrMessage = localUpdate_DocType.UpdateDocSendStatus_Simple(aDocTable1);
+                String localErrMessage = localUpdate_DocSendStatus.UpdateDocSendStatus_Simple(aDocTable1);
 
                 if (localErrMessage != "")
                 {
@@ -1186,10 +1186,8 @@ namespace BranoNo
                 // action is offered in, not the whole database.
                 foreach (var item in listItems)
                 {
-                    var itm = item;
-
                     SQLiteHelper localDocSQL = new SQLiteHelper(this);
-                    localDocSQL.DeleteDoc(itm.DocId);
+                    localDocSQL.DeleteDoc(item.DocId);
                 }
 
                 LoadDocsList();
@@ -1208,8 +1206,6 @@ namespace BranoNo
         int GetDocsToExportCount()
         {
             int localRetVal = 0;
-
-            localRetVal = 0;
 
             try
             {
