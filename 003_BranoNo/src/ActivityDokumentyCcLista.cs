@@ -125,7 +125,7 @@ namespace BranoNo
             };
 
             // skaner kodów
-            btnSkaner.Click += async delegate
+            btnSkaner.Click += delegate
             {
                 // The task is not awaited, so scanner errors are shown by RunSkanerAsync's own
                 // catch block.
@@ -525,9 +525,7 @@ namespace BranoNo
                 DocumentToApiTransmitter.DocumentUpdaterStatusChanged += DocumentToApiTransmitter.DocumentsOperationIndicator;
                 // Start transmisji dokumentów z telemtra za pomocą webApi
 
-                var docsApiResult = await DocumentToApiTransmitter.TrySendDocumentsToApiAsync();
-
-                apiCallStatus = docsApiResult;
+                apiCallStatus = await DocumentToApiTransmitter.TrySendDocumentsToApiAsync();
 
                 // The status object is put back to InProcess after the send.
                 DocumentToApiTransmitter.OperationStatusObject.OperationStatus = StatusEnum.InProcess;
@@ -553,8 +551,7 @@ namespace BranoNo
                 {
                     if (SendStatus)
                     {
-                        var forceExportTransmitStatus = await DocumentToApiTransmitter.TryToForceDocumentExport();
-                        apiCallStatus = forceExportTransmitStatus;
+                        apiCallStatus = await DocumentToApiTransmitter.TryToForceDocumentExport();
                     }
                 }
             }
@@ -617,7 +614,7 @@ namespace BranoNo
             menu.Menu.GetItem(2).SetIcon(Resource.Drawable.icon_delete);
             // Delete-all appears only while sent documents are listed and the list is not empty.
             // It is enabled only for Par0_kierownik.
-            bool DeleteStatus = (lv.Count > 0 && SendStatus) ? true : false;
+            bool DeleteStatus = lv.Count > 0 && SendStatus;
             menu.Menu.GetItem(2).SetVisible(DeleteStatus);
             menu.Menu.GetItem(2).SetEnabled(Parametry.Par0_kierownik);
 
@@ -682,7 +679,7 @@ namespace BranoNo
             {
                 // If the first constructor throws, the menu is anchored to the first visible list
                 // row instead.
-                menu = new PopupMenu(this, ((ViewGroup)lv).GetChildAt(0));
+                menu = new PopupMenu(this, lv.GetChildAt(0));
 
             }
 
@@ -928,11 +925,11 @@ namespace BranoNo
 
                 // The type menu is anchored to the first visible list row. The previous menu is
                 // disposed first.
-                menu_doc_type_change = new PopupMenu(this, ((ViewGroup)lv).GetChildAt(0), GravityFlags.Right);
+                menu_doc_type_change = new PopupMenu(this, lv.GetChildAt(0), GravityFlags.Right);
             }
             catch
             {
-                menu_doc_type_change = new PopupMenu(this, ((ViewGroup)lv).GetChildAt(0));
+                menu_doc_type_change = new PopupMenu(this, lv.GetChildAt(0));
 
             }
 
@@ -1264,7 +1261,7 @@ namespace BranoNo
         {
             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.dokumenty_lista));
-            alert.SetMessage((GetString(Resource.String.dokumenty_delete_all) ?? ""));
+            alert.SetMessage(GetString(Resource.String.dokumenty_delete_all) ?? "");
 
             alert.SetCancelable(false);
             alert.SetPositiveButton(GetString(Resource.String.komunikaty_delete), (sender, args) =>
@@ -1273,9 +1270,8 @@ namespace BranoNo
                 // send-status filters decide what is removed.
                 foreach (DocTable1 singleItem in listItems)
                 {
-                    DocTable1 _Dok = singleItem;
                     SQLiteHelper db = new SQLiteHelper(this);
-                    db.DeleteDoc(_Dok.DocId); 
+                    db.DeleteDoc(singleItem.DocId); 
                 }
 
                 LoadDocsList();
