@@ -685,7 +685,7 @@ namespace BranoNo
 
             // EKSPORTUJ DOKUMENT - menu
             bool czy_eksportowac = false;
-            bool czy_polsane = false;
+            bool czy_wyslane = false;
             try
             {
                 // The export mark and the sent state of the pressed document select which options
@@ -694,7 +694,7 @@ namespace BranoNo
                 czy_eksportowac = _aktualnyDok.DocDoEksportu;
                 if(_aktualnyDok.DocSendStatus.GetValueOrDefault() == 1)
                 {
-                    czy_polsane = true;
+                    czy_wyslane = true;
                 }
             }
             catch
@@ -755,7 +755,7 @@ namespace BranoNo
             menu.Menu.GetItem(_poz).SetIcon(Resource.Drawable.icon_csv_computer);
 
             // jeżeli wysłane to ukryj opcje - tylko możliwe usunięcie 
-            if (czy_polsane)
+            if (czy_wyslane)
             {
                 // For a sent document, every item except delete (index 1) is hidden. Only a
                 // restore option is added afterwards.
@@ -984,10 +984,10 @@ namespace BranoNo
             alert.SetCancelable(false)
                 .SetPositiveButton(GetString(Resource.String.komunikaty_yes), (e, i) =>
                 {
-                    var _oldName = UpdateDocType(no, new_type);
-                    if (_oldName != "")
+                    var _errorMsg = UpdateDocType(no, new_type);
+                    if (_errorMsg != "")
                     {
-                        localMessage.ShowMessage(_oldName, true);
+                        localMessage.ShowMessage(_errorMsg, true);
                     }
                 })
                 .SetNeutralButton(GetString(Resource.String.komunikaty_no), (e, i) =>
@@ -1026,15 +1026,15 @@ namespace BranoNo
             DocTable1 _linepos = listItems[no];
 
             LayoutInflater inflater = LayoutInflater.From(this);
-            View updatecategoryview = inflater.Inflate(Resource.Layout.popup_text, null);
+            View docNameView = inflater.Inflate(Resource.Layout.popup_text, null);
 
             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
 
             alert.SetTitle(GetString(Resource.String.dokumenty_lista));
             alert.SetMessage(GetString(Resource.String.dokumenty_rename) + ": " + _linepos.DocName + " " + GetString(Resource.String.dokumenty_doc_type).ToLower() + ": " + _linepos.DocType);
-            alert.SetView(updatecategoryview);
+            alert.SetView(docNameView);
 
-            Android.Widget.EditText userdata = updatecategoryview.FindViewById<Android.Widget.EditText>(Resource.Id.editTextDialogUserInput);
+            Android.Widget.EditText userdata = docNameView.FindViewById<Android.Widget.EditText>(Resource.Id.editTextDialogUserInput);
             // The field is prefilled with the current name, and the cursor is placed at its end
             // for editing.
             userdata.Text = _linepos.DocName;
@@ -1044,10 +1044,10 @@ namespace BranoNo
             alert.SetCancelable(false)
                 .SetPositiveButton(GetString(Resource.String.komunikaty_yes), (e, i) =>
                 {
-                    var _oldName = UpdateDocName(no, userdata.Text);
-                    if (_oldName != "")
+                    var _errorMsg = UpdateDocName(no, userdata.Text);
+                    if (_errorMsg != "")
                     {
-                        localMessage.ShowMessage(_oldName, true);
+                        localMessage.ShowMessage(_errorMsg, true);
                     }
                     Keyboard.HideKeyboard(userdata, Application);
                 })
@@ -1068,7 +1068,7 @@ namespace BranoNo
         // ZMIANA TYPU DOKUMENTU
         public string UpdateDocType(int no, string new_type)
         {
-            string _valueChange = "";
+            string _errorMsg = "";
             try
             {
                 // An empty type is refused with a message and nothing is written.
@@ -1104,16 +1104,16 @@ namespace BranoNo
             }
             catch (System.Exception ex)
             {
-                _valueChange = ex.Message.ToString();
+                _errorMsg = ex.Message.ToString();
             }
 
-            return _valueChange;
+            return _errorMsg;
         }
 
         // ZMIANA NAZWY DOKUMENTU
         public string UpdateDocName(int no, string input)
         {
-            string _valueChange = "";
+            string _errorMsg = "";
             try
             {
                 if (input != "")
@@ -1147,17 +1147,17 @@ namespace BranoNo
             }
             catch (System.Exception ex)
             {
-                _valueChange = ex.Message.ToString();
+                _errorMsg = ex.Message.ToString();
             }
 
-            return _valueChange;
+            return _errorMsg;
         }
 
         // Ustawia znacznik eksportu dokumentu
 
         public string UpdateDocDoEksportu(int no, bool new_eksport)
         {
-            string _valueChange = "";
+            string _errorMsg = "";
             try
             {
 
@@ -1184,10 +1184,10 @@ namespace BranoNo
             }
             catch (System.Exception ex)
             {
-                _valueChange = ex.Message.ToString();
+                _errorMsg = ex.Message.ToString();
             }
 
-            return _valueChange;
+            return _errorMsg;
         }
 
         /// <summary>
@@ -1195,7 +1195,7 @@ namespace BranoNo
         /// </summary>
         public string UpdateDocSendStatus(int no, EnumDocSendStatus eSendStatus)
         {
-            string _valueChange = "";
+            string _errorMsg = "";
             try
             {
 
@@ -1222,10 +1222,10 @@ namespace BranoNo
             }
             catch (System.Exception ex)
             {
-                _valueChange = ex.Message.ToString();
+                _errorMsg = ex.Message.ToString();
             }
 
-            return _valueChange;
+            return _errorMsg;
         }
 
         // USUWA DOKUMENT
