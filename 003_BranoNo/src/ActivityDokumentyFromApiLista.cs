@@ -153,7 +153,7 @@ namespace BranoNo
 
         private void SetUpActivityElements()
         {
-            // Get our bunons    
+            // Get our buttons    
             btnAdd = FindViewById<ImageButton>(Resource.Id.imageButtonAdd);
             btnMenu = FindViewById<ImageButton>(Resource.Id.imageButtonMenu);
             btnMenu.Visibility = ViewStates.Invisible;
@@ -195,11 +195,9 @@ namespace BranoNo
 
                 var result = await scanner.Scan();
 
-                ZXing.Result scanResult = result;
-
-                if (scanResult != null)
+                if (result != null)
                 {
-                    txtSearch.Text = scanResult.ToString();
+                    txtSearch.Text = result.ToString();
                     // The sound plays only after a successful decode, before the search starts.
                     SoundMy.soundPoolGlobal.Play(SoundMy.smGlobal[2], 1, 1, 1, 0, 1);
                     SearchDoc();
