@@ -257,8 +257,8 @@ namespace BranoNo
                     // data just reloads the list.
                     var barcode = data.GetStringExtra("barcode") ?? "";
                     txtSearch.Text = barcode ?? "";
-                    var test = new View.KeyEventArgs(true, Keycode.Enter, null);
-                    TxtSearch_KeyPress(this, test);
+                    var enterKeyArgs = new View.KeyEventArgs(true, Keycode.Enter, null);
+                    TxtSearch_KeyPress(this, enterKeyArgs);
                 }
                 else
                 {
@@ -272,9 +272,8 @@ namespace BranoNo
             try
             {
                 var scanner = new MobileBarcodeScanner();
-                ZXing.Result result = null;
                 // Scan() returns null when the user cancels, and in that case nothing is searched.
-                result = await scanner.Scan();
+                ZXing.Result result = await scanner.Scan();
                 if (result != null)
                 {
                     txtSearch.Text = result.ToString();
@@ -321,7 +320,7 @@ namespace BranoNo
         public void ShowKeyboard(View pView)
         {
             pView.RequestFocus();
-            var imm = (Android.Views.InputMethods.InputMethodManager)(Application).GetSystemService(Android.Content.Context.InputMethodService);
+            var imm = (Android.Views.InputMethods.InputMethodManager)Application.GetSystemService(Android.Content.Context.InputMethodService);
             // A forced show, followed by a toggle with ImplicitOnly, opens the keyboard even when
             // the field already had focus.
             imm.ShowSoftInput(pView, Android.Views.InputMethods.ShowFlags.Forced);
@@ -329,7 +328,7 @@ namespace BranoNo
         }
         public void HideKeyboard(View pView)
         {
-            var imm = (Android.Views.InputMethods.InputMethodManager)(Application).GetSystemService(Android.Content.Context.InputMethodService);
+            var imm = (Android.Views.InputMethods.InputMethodManager)Application.GetSystemService(Android.Content.Context.InputMethodService);
             imm.HideSoftInputFromWindow(pView.WindowToken, HideSoftInputFlags.None);
         }
         private void ShowFilter()
@@ -603,7 +602,6 @@ namespace BranoNo
                 {
                     Toast.MakeText(this, GetString(Resource.String.strNoEditable), ToastLength.Long).Show();
                 }
-                ;
 
             };
 
@@ -616,7 +614,6 @@ namespace BranoNo
         public string UpdatePozycji(int no, string input)
         {
             string item_Kod = "";
-            string kod_result = "";
             try
             {
                 // The row index must match listItems. Any error here or below, including a bad
@@ -652,8 +649,7 @@ namespace BranoNo
             catch (Exception ex)
             {
 
-                kod_result = ex.Message;
-                return kod_result;
+                return ex.Message;
 
             }
         }
@@ -707,10 +703,10 @@ namespace BranoNo
                     {
                         // The returned error text is shown to the user. The list reloads
                         // whether or not the save worked.
-                        string ilosc_zmiana_temp = UpdatePozycji(no, userdata.Text);
-                        if (ilosc_zmiana_temp != "")
+                        string komunikat_bledu = UpdatePozycji(no, userdata.Text);
+                        if (komunikat_bledu != "")
                         {
-                            Toast.MakeText(this, ilosc_zmiana_temp, ToastLength.Long).Show();
+                            Toast.MakeText(this, komunikat_bledu, ToastLength.Long).Show();
                         }
                         // The barcode is recorded so later screens can tell which entry was
                         // changed last.
