@@ -61,7 +61,7 @@ namespace BranoNo
             };
             btnTagsToDoc_Known.Click += (sender, e) =>
             {
-                this.SetResult((Result.FirstUser + 1));
+                this.SetResult(Result.FirstUser + 1);
 
                 Finish();
             };
@@ -69,7 +69,7 @@ namespace BranoNo
             {
                 // This choice is wired up but its button is hidden in SetUpActivityElements, so it
                 // can only fire if that visibility is changed.
-                this.SetResult((Result.FirstUser + 2));
+                this.SetResult(Result.FirstUser + 2);
 
                 Finish();
             };
