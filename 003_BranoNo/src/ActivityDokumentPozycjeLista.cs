@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Android.App;
-using Android.Bluetooth;
 using Android.Content;
-using Android.Content.PM;
 using Android.Database;
 using Android.OS;
-using Android.Provider;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using Java.Lang.Reflect;
 using Java.Util;
 using BranoNo.Configuration;
 
@@ -22,11 +18,9 @@ using ElapsedEventArgs = System.Timers.ElapsedEventArgs;
 using ZXing.Mobile;
 using BranoNo.Services.LocalDB;
 using static BranoNo.Configuration.Parametry;
-using System.Timers;
 using Android.Graphics;
 using Result = Android.App.Result;
 using BranoNo.DataStructures;
-using ZXing;
 
 namespace BranoNo
 {

@@ -8,7 +8,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Java.Lang;
 using Java.Lang.Reflect;
 using System.Timers;
 

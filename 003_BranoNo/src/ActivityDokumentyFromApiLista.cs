@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Util;
 using Android.Media;
 using Android.Text;
 using Android.Views.InputMethods;
@@ -16,16 +15,12 @@ using BranoNo.Services.LocalDB;
 using BranoNo.Utilities;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net.NetworkInformation;
 using System.Linq;
 using System.Timers;
-using System.Threading;
 using JRetailCommon.Models.Documents;
 using JRetailCommon.Models.Enums;
-using JRetailCommon.Models;
 using System.Threading.Tasks;
-using System.Collections;
 
 namespace BranoNo
 {
