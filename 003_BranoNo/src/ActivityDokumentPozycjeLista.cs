@@ -3,16 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Android.App;
-using Android.Bluetooth;
 using Android.Content;
-using Android.Content.PM;
 using Android.Database;
 using Android.OS;
-using Android.Provider;
 using Android.Views;
 using Android.Views.InputMethods;
 using Android.Widget;
-using Java.Lang.Reflect;
 using Java.Util;
 using BranoNo.Configuration;
 
@@ -22,11 +18,9 @@ using ElapsedEventArgs = System.Timers.ElapsedEventArgs;
 using ZXing.Mobile;
 using BranoNo.Services.LocalDB;
 using static BranoNo.Configuration.Parametry;
-using System.Timers;
 using Android.Graphics;
 using Result = Android.App.Result;
 using BranoNo.DataStructures;
-using ZXing;
 
 namespace BranoNo
 {
@@ -63,9 +57,9 @@ namespace BranoNo
 
         private static string SCAN = "com.google.zxing.client.android";
 
-        IList<Table_ReadDocPositionInfo> listItsms;
+        IList<Table_ReadDocPositionInfo> listItems;
         ListView lv_docinfo;
-        IList<DocTable1> listDocInfoItsms;
+        IList<DocTable1> listDocInfoItems;
 
         bool Par_local_pokazywac_imager;
 
@@ -257,8 +251,8 @@ namespace BranoNo
                     // data just reloads the list.
                     var barcode = data.GetStringExtra("barcode") ?? "";
                     txtSearch.Text = barcode ?? "";
-                    var test = new View.KeyEventArgs(true, Keycode.Enter, null);
-                    TxtSearch_KeyPress(this, test);
+                    var enterKeyArgs = new View.KeyEventArgs(true, Keycode.Enter, null);
+                    TxtSearch_KeyPress(this, enterKeyArgs);
                 }
                 else
                 {
@@ -272,9 +266,8 @@ namespace BranoNo
             try
             {
                 var scanner = new MobileBarcodeScanner();
-                ZXing.Result result = null;
                 // Scan() returns null when the user cancels, and in that case nothing is searched.
-                result = await scanner.Scan();
+                ZXing.Result result = await scanner.Scan();
                 if (result != null)
                 {
                     txtSearch.Text = result.ToString();
@@ -321,7 +314,7 @@ namespace BranoNo
         public void ShowKeyboard(View pView)
         {
             pView.RequestFocus();
-            var imm = (Android.Views.InputMethods.InputMethodManager)(Application).GetSystemService(Android.Content.Context.InputMethodService);
+            var imm = (Android.Views.InputMethods.InputMethodManager)Application.GetSystemService(Android.Content.Context.InputMethodService);
             // A forced show, followed by a toggle with ImplicitOnly, opens the keyboard even when
             // the field already had focus.
             imm.ShowSoftInput(pView, Android.Views.InputMethods.ShowFlags.Forced);
@@ -329,7 +322,7 @@ namespace BranoNo
         }
         public void HideKeyboard(View pView)
         {
-            var imm = (Android.Views.InputMethods.InputMethodManager)(Application).GetSystemService(Android.Content.Context.InputMethodService);
+            var imm = (Android.Views.InputMethods.InputMethodManager)Application.GetSystemService(Android.Content.Context.InputMethodService);
             imm.HideSoftInputFromWindow(pView.WindowToken, HideSoftInputFlags.None);
         }
         private void ShowFilter()
@@ -468,20 +461,20 @@ namespace BranoNo
             SQLiteHelper db = new SQLiteHelper(this);
             try
             {
-                listItsms = db.GetAllDocPos(dokId, Parametry.Par05_filtr_tryb_szukania, null);
+                listItems = db.GetAllDocPos(dokId, Parametry.Par05_filtr_tryb_szukania, null);
             }
             catch (Exception x)
             {
                 Toast.MakeText(this, x.Message ?? "", ToastLength.Long).Show();
-                listItsms = db.GetAllDocPos(dokId, "", null);
+                listItems = db.GetAllDocPos(dokId, "", null);
             }
 
 
 
-            this.lv.Adapter = new SQLiteBaseAdapter_ReadDocPositions(this, listItsms);
+            this.lv.Adapter = new SQLiteBaseAdapter_ReadDocPositions(this, listItems);
             txtInfoDocPosNag.Visibility = ViewStates.Gone;
-            listDocInfoItsms = db.GetDocById(Parametry.DocId);
-            this.lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItsms);
+            listDocInfoItems = db.GetDocById(Parametry.DocId);
+            this.lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItems);
             // LoadDocPosList runs after every filter, menu, edit and delete action. Removing the
             // handlers before adding them keeps exactly one subscription, so a single tap never
             // fires the handler twice.
@@ -586,7 +579,7 @@ namespace BranoNo
                             menu_docpoz.Menu.Close();
                         });
                         // e.Position is captured from the long-click and used as an index into
-                        // listItsms. It is valid only while the adapter still holds that same
+                        // listItems. It is valid only while the adapter still holds that same
                         // list.
                         UsuwaniePozycji(e.Position);
                     }
@@ -603,7 +596,6 @@ namespace BranoNo
                 {
                     Toast.MakeText(this, GetString(Resource.String.strNoEditable), ToastLength.Long).Show();
                 }
-                ;
 
             };
 
@@ -616,13 +608,12 @@ namespace BranoNo
         public string UpdatePozycji(int no, string input)
         {
             string item_Kod = "";
-            string kod_result = "";
             try
             {
-                // The row index must match listItsms. Any error here or below, including a bad
+                // The row index must match listItems. Any error here or below, including a bad
                 // number, is returned as message text instead of being thrown. An empty string
                 // means success.
-                Table_ReadDocPositionInfo docInfo = listItsms[no];
+                Table_ReadDocPositionInfo docInfo = listItems[no];
 
                 item_Kod = docInfo.KodKreskowy;
                 SQLiteHelper dBase = new SQLiteHelper(this);
@@ -652,15 +643,14 @@ namespace BranoNo
             catch (Exception ex)
             {
 
-                kod_result = ex.Message;
-                return kod_result;
+                return ex.Message;
 
             }
         }
         //delete position :
         public void UsuwaniePozycji(int no)
         {
-            Table_ReadDocPositionInfo docInfo = listItsms[no];
+            Table_ReadDocPositionInfo docInfo = listItems[no];
 
             AlertDialog.Builder alertPositionDelete = new AlertDialog.Builder(this);
             alertPositionDelete.SetTitle(GetString(Resource.String.strDocPositions));
@@ -670,7 +660,7 @@ namespace BranoNo
             {
                 SQLiteHelper db = new SQLiteHelper(this);
                 db.DeleteDocPosWithId(Parametry.DocId, docInfo.Table2Id);
-                // Reloading discards the old listItsms, so row indexes captured earlier are stale
+                // Reloading discards the old listItems, so row indexes captured earlier are stale
                 // after a delete.
                 LoadDocPosList(no);
             });
@@ -687,7 +677,7 @@ namespace BranoNo
         //edit position :
         public void EdycjaPozycji(int no)
         {
-            Table_ReadDocPositionInfo docInfo = listItsms[no];
+            Table_ReadDocPositionInfo docInfo = listItems[no];
             // get document_position.xml view
             LayoutInflater li = LayoutInflater.From(this);
             View promptsView = li.Inflate(Resource.Layout.document_position, null);
@@ -707,10 +697,10 @@ namespace BranoNo
                     {
                         // The returned error text is shown to the user. The list reloads
                         // whether or not the save worked.
-                        string ilosc_zmiana_temp = UpdatePozycji(no, userdata.Text);
-                        if (ilosc_zmiana_temp != "")
+                        string komunikat_bledu = UpdatePozycji(no, userdata.Text);
+                        if (komunikat_bledu != "")
                         {
-                            Toast.MakeText(this, ilosc_zmiana_temp, ToastLength.Long).Show();
+                            Toast.MakeText(this, komunikat_bledu, ToastLength.Long).Show();
                         }
                         // The barcode is recorded so later screens can tell which entry was
                         // changed last.

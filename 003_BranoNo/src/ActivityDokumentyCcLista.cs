@@ -8,7 +8,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Java.Lang;
 using Java.Lang.Reflect;
 using System.Timers;
 
@@ -53,7 +52,7 @@ namespace BranoNo
 
         private TextView _lr_docsType;
 
-        private IList<DocTable1> listItsms;
+        private IList<DocTable1> listItems;
 
         private PopupMenu menu;
 
@@ -125,7 +124,7 @@ namespace BranoNo
             };
 
             // skaner kodów
-            btnSkaner.Click += async delegate
+            btnSkaner.Click += delegate
             {
                 // The task is not awaited, so scanner errors are shown by RunSkanerAsync's own
                 // catch block.
@@ -398,17 +397,17 @@ namespace BranoNo
             {
                 // The list holds only documents of this kind, matched by the text filter and the
                 // send-status filter.
-                listItsms = db.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_CC, filterDocsBySendStatus);
+                listItems = db.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_CC, filterDocsBySendStatus);
             }
             catch (System.Exception e)
             {
                 // poprawa, bo wywala się bez przyczyny
-                listItsms = db.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_CC, filterDocsBySendStatus);
+                listItems = db.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_CC, filterDocsBySendStatus);
             }
 
-            // Every reload replaces listItsms, and positions passed from list clicks index into
+            // Every reload replaces listItems, and positions passed from list clicks index into
             // this list.
-            lv.Adapter = new SQLiteBaseAdapter_ReadDocs(this, listItsms);
+            lv.Adapter = new SQLiteBaseAdapter_ReadDocs(this, listItems);
 
 
             // The scan and preview settings are reset to their defaults each time the list loads,
@@ -444,7 +443,7 @@ namespace BranoNo
         // kliknięcie na LISTVIEW w wyniku wpisania i wyszukania tekstu w polu SEARCH
         private void lv_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-                var listItem = listItsms[e.Position];
+                var listItem = listItems[e.Position];
 
             if (listItem != null)
             {
@@ -525,9 +524,7 @@ namespace BranoNo
                 DocumentToApiTransmitter.DocumentUpdaterStatusChanged += DocumentToApiTransmitter.DocumentsOperationIndicator;
                 // Start transmisji dokumentów z telemtra za pomocą webApi
 
-                var docsApiResult = await DocumentToApiTransmitter.TrySendDocumentsToApiAsync();
-
-                apiCallStatus = docsApiResult;
+                apiCallStatus = await DocumentToApiTransmitter.TrySendDocumentsToApiAsync();
 
                 // The status object is put back to InProcess after the send.
                 DocumentToApiTransmitter.OperationStatusObject.OperationStatus = StatusEnum.InProcess;
@@ -553,8 +550,7 @@ namespace BranoNo
                 {
                     if (SendStatus)
                     {
-                        var forceExportTransmitStatus = await DocumentToApiTransmitter.TryToForceDocumentExport();
-                        apiCallStatus = forceExportTransmitStatus;
+                        apiCallStatus = await DocumentToApiTransmitter.TryToForceDocumentExport();
                     }
                 }
             }
@@ -617,7 +613,7 @@ namespace BranoNo
             menu.Menu.GetItem(2).SetIcon(Resource.Drawable.icon_delete);
             // Delete-all appears only while sent documents are listed and the list is not empty.
             // It is enabled only for Par0_kierownik.
-            bool DeleteStatus = (lv.Count > 0 && SendStatus) ? true : false;
+            bool DeleteStatus = lv.Count > 0 && SendStatus;
             menu.Menu.GetItem(2).SetVisible(DeleteStatus);
             menu.Menu.GetItem(2).SetEnabled(Parametry.Par0_kierownik);
 
@@ -649,7 +645,7 @@ namespace BranoNo
                 {
                     // The menu is rebuilt on each open, so this delete-all item is reachable only
                     // in the sent-documents view. UsunDokumenty deletes the documents in
-                    // listItsms.
+                    // listItems.
                     UsunDokumenty();
                 }
 
@@ -682,22 +678,22 @@ namespace BranoNo
             {
                 // If the first constructor throws, the menu is anchored to the first visible list
                 // row instead.
-                menu = new PopupMenu(this, ((ViewGroup)lv).GetChildAt(0));
+                menu = new PopupMenu(this, lv.GetChildAt(0));
 
             }
 
             // EKSPORTUJ DOKUMENT - menu
             bool czy_eksportowac = false;
-            bool czy_polsane = false;
+            bool czy_wyslane = false;
             try
             {
                 // The export mark and the sent state of the pressed document select which options
                 // appear. If reading them fails, both stay false.
-                DocTable1 _aktualnyDok = listItsms[e.Position];
+                DocTable1 _aktualnyDok = listItems[e.Position];
                 czy_eksportowac = _aktualnyDok.DocDoEksportu;
                 if(_aktualnyDok.DocSendStatus.GetValueOrDefault() == 1)
                 {
-                    czy_polsane = true;
+                    czy_wyslane = true;
                 }
             }
             catch
@@ -758,7 +754,7 @@ namespace BranoNo
             menu.Menu.GetItem(_poz).SetIcon(Resource.Drawable.icon_csv_computer);
 
             // jeżeli wysłane to ukryj opcje - tylko możliwe usunięcie 
-            if (czy_polsane)
+            if (czy_wyslane)
             {
                 // For a sent document, every item except delete (index 1) is hidden. Only a
                 // restore option is added afterwards.
@@ -881,7 +877,7 @@ namespace BranoNo
         // Lista pozycji
         public void ListaPozycji(int no)
         {
-            DocTable1 _linepos = listItsms[no];
+            DocTable1 _linepos = listItems[no];
             Parametry.DocId = _linepos.DocId;
             Parametry.Par06_last_docname = _linepos.DocName;
             // The same global document state as a normal open is set, but the preview list is
@@ -913,7 +909,7 @@ namespace BranoNo
 
         public void DokumentZmienTypLoadMenu(int no)
         {
-            DocTable1 _linepos = listItsms[no];
+            DocTable1 _linepos = listItems[no];
             // The current type is left out of the choices.
             string _oldtype = _linepos.DocType;
 
@@ -928,11 +924,11 @@ namespace BranoNo
 
                 // The type menu is anchored to the first visible list row. The previous menu is
                 // disposed first.
-                menu_doc_type_change = new PopupMenu(this, ((ViewGroup)lv).GetChildAt(0), GravityFlags.Right);
+                menu_doc_type_change = new PopupMenu(this, lv.GetChildAt(0), GravityFlags.Right);
             }
             catch
             {
-                menu_doc_type_change = new PopupMenu(this, ((ViewGroup)lv).GetChildAt(0));
+                menu_doc_type_change = new PopupMenu(this, lv.GetChildAt(0));
 
             }
 
@@ -975,7 +971,7 @@ namespace BranoNo
 
         public void DokumentZmienTyp(int no, string new_type)
         {
-            DocTable1 _linepos = listItsms[no];
+            DocTable1 _linepos = listItems[no];
 
             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.dokumenty_lista));
@@ -987,10 +983,10 @@ namespace BranoNo
             alert.SetCancelable(false)
                 .SetPositiveButton(GetString(Resource.String.komunikaty_yes), (e, i) =>
                 {
-                    var _oldName = UpdateDocType(no, new_type);
-                    if (_oldName != "")
+                    var _errorMsg = UpdateDocType(no, new_type);
+                    if (_errorMsg != "")
                     {
-                        localMessage.ShowMessage(_oldName, true);
+                        localMessage.ShowMessage(_errorMsg, true);
                     }
                 })
                 .SetNeutralButton(GetString(Resource.String.komunikaty_no), (e, i) =>
@@ -1011,7 +1007,7 @@ namespace BranoNo
             {
                 // The export helper receives only the document id. Any failure is shown as a
                 // message instead of ending the screen.
-                DocTable1 _linepos = listItsms[no];
+                DocTable1 _linepos = listItems[no];
 
                 Local_ImportExportFromFile fileAnalysis = new Local_ImportExportFromFile(this, GetString(Resource.String.dokumenty_exportUdostepnienieCC));
                 fileAnalysis.DokumentCCUdostepnij(_linepos.DocId);
@@ -1026,18 +1022,18 @@ namespace BranoNo
         // Zmienia nazwę dokumentu
         public void DokumentZmienNazwe(int no)
         {
-            DocTable1 _linepos = listItsms[no];
+            DocTable1 _linepos = listItems[no];
 
             LayoutInflater inflater = LayoutInflater.From(this);
-            View updatecategoryview = inflater.Inflate(Resource.Layout.popup_text, null);
+            View docNameView = inflater.Inflate(Resource.Layout.popup_text, null);
 
             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
 
             alert.SetTitle(GetString(Resource.String.dokumenty_lista));
             alert.SetMessage(GetString(Resource.String.dokumenty_rename) + ": " + _linepos.DocName + " " + GetString(Resource.String.dokumenty_doc_type).ToLower() + ": " + _linepos.DocType);
-            alert.SetView(updatecategoryview);
+            alert.SetView(docNameView);
 
-            Android.Widget.EditText userdata = updatecategoryview.FindViewById<Android.Widget.EditText>(Resource.Id.editTextDialogUserInput);
+            Android.Widget.EditText userdata = docNameView.FindViewById<Android.Widget.EditText>(Resource.Id.editTextDialogUserInput);
             // The field is prefilled with the current name, and the cursor is placed at its end
             // for editing.
             userdata.Text = _linepos.DocName;
@@ -1047,10 +1043,10 @@ namespace BranoNo
             alert.SetCancelable(false)
                 .SetPositiveButton(GetString(Resource.String.komunikaty_yes), (e, i) =>
                 {
-                    var _oldName = UpdateDocName(no, userdata.Text);
-                    if (_oldName != "")
+                    var _errorMsg = UpdateDocName(no, userdata.Text);
+                    if (_errorMsg != "")
                     {
-                        localMessage.ShowMessage(_oldName, true);
+                        localMessage.ShowMessage(_errorMsg, true);
                     }
                     Keyboard.HideKeyboard(userdata, Application);
                 })
@@ -1071,14 +1067,14 @@ namespace BranoNo
         // ZMIANA TYPU DOKUMENTU
         public string UpdateDocType(int no, string new_type)
         {
-            string _valueChange = "";
+            string _errorMsg = "";
             try
             {
                 // An empty type is refused with a message and nothing is written.
                 if (new_type != "")
                 {
 
-                    DocTable1 _linepos = listItsms[no];
+                    DocTable1 _linepos = listItems[no];
                     // The update object carries only the id and the new type.
                     DocTable1 _updDok = new DocTable1();
                     _updDok.DocId = _linepos.DocId;
@@ -1107,22 +1103,22 @@ namespace BranoNo
             }
             catch (System.Exception ex)
             {
-                _valueChange = ex.Message.ToString();
+                _errorMsg = ex.Message.ToString();
             }
 
-            return _valueChange;
+            return _errorMsg;
         }
 
         // ZMIANA NAZWY DOKUMENTU
         public string UpdateDocName(int no, string input)
         {
-            string _valueChange = "";
+            string _errorMsg = "";
             try
             {
                 if (input != "")
                 {
 
-                    DocTable1 _linepos = listItsms[no];
+                    DocTable1 _linepos = listItems[no];
                     DocTable1 _updDok = new DocTable1();
                     _updDok.DocId = _linepos.DocId;
                     _updDok.DocName = input;
@@ -1150,21 +1146,21 @@ namespace BranoNo
             }
             catch (System.Exception ex)
             {
-                _valueChange = ex.Message.ToString();
+                _errorMsg = ex.Message.ToString();
             }
 
-            return _valueChange;
+            return _errorMsg;
         }
 
         // Ustawia znacznik eksportu dokumentu
 
         public string UpdateDocDoEksportu(int no, bool new_eksport)
         {
-            string _valueChange = "";
+            string _errorMsg = "";
             try
             {
 
-                DocTable1 _linepos = listItsms[no];
+                DocTable1 _linepos = listItems[no];
 
                 // DocTable1 - obiekt klasy do kopiowania
                 DocTable1 _updDok = new DocTable1();
@@ -1187,10 +1183,10 @@ namespace BranoNo
             }
             catch (System.Exception ex)
             {
-                _valueChange = ex.Message.ToString();
+                _errorMsg = ex.Message.ToString();
             }
 
-            return _valueChange;
+            return _errorMsg;
         }
 
         /// <summary>
@@ -1198,11 +1194,11 @@ namespace BranoNo
         /// </summary>
         public string UpdateDocSendStatus(int no, EnumDocSendStatus eSendStatus)
         {
-            string _valueChange = "";
+            string _errorMsg = "";
             try
             {
 
-                DocTable1 _linepos = listItsms[no];
+                DocTable1 _linepos = listItems[no];
 
                 // DocTable1 - obiekt klasy do kopiowania
                 DocTable1 _updDok = new DocTable1();
@@ -1225,10 +1221,10 @@ namespace BranoNo
             }
             catch (System.Exception ex)
             {
-                _valueChange = ex.Message.ToString();
+                _errorMsg = ex.Message.ToString();
             }
 
-            return _valueChange;
+            return _errorMsg;
         }
 
         // USUWA DOKUMENT
@@ -1237,7 +1233,7 @@ namespace BranoNo
         {
             // The document is captured before the dialog opens, so the delete uses the id chosen
             // when the dialog was shown.
-            DocTable1 _linepos = listItsms[no];
+            DocTable1 _linepos = listItems[no];
 
             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.dokumenty_lista));
@@ -1264,18 +1260,17 @@ namespace BranoNo
         {
             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.dokumenty_lista));
-            alert.SetMessage((GetString(Resource.String.dokumenty_delete_all) ?? ""));
+            alert.SetMessage(GetString(Resource.String.dokumenty_delete_all) ?? "");
 
             alert.SetCancelable(false);
             alert.SetPositiveButton(GetString(Resource.String.komunikaty_delete), (sender, args) =>
             {
                 // Every document in the currently loaded list is deleted, so the active text and
                 // send-status filters decide what is removed.
-                foreach (DocTable1 singleItem in listItsms)
+                foreach (DocTable1 singleItem in listItems)
                 {
-                    DocTable1 _Dok = singleItem;
                     SQLiteHelper db = new SQLiteHelper(this);
-                    db.DeleteDoc(_Dok.DocId); 
+                    db.DeleteDoc(singleItem.DocId); 
                 }
 
                 LoadDocsList();

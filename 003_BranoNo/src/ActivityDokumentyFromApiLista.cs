@@ -4,7 +4,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Util;
 using Android.Media;
 using Android.Text;
 using Android.Views.InputMethods;
@@ -16,16 +15,12 @@ using BranoNo.Services.LocalDB;
 using BranoNo.Utilities;
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net.NetworkInformation;
 using System.Linq;
 using System.Timers;
-using System.Threading;
 using JRetailCommon.Models.Documents;
 using JRetailCommon.Models.Enums;
-using JRetailCommon.Models;
 using System.Threading.Tasks;
-using System.Collections;
 
 namespace BranoNo
 {
@@ -45,8 +40,8 @@ namespace BranoNo
         ListView lv;
         CheckBox lvSelect;
         TextView _lblHeader, _lr_docsType;
-        IList<DocTable1> listItsms_Old;
-        IList<InventoryDocument> listItsms = new List<InventoryDocument>();
+        IList<DocTable1> listItems_Old;
+        IList<InventoryDocument> listItems = new List<InventoryDocument>();
         List<InventoryDocument> list;
         PopupMenu menu, menu_doc_type_change;
         private static string SCAN = "com.google.zxing.client.android";
@@ -153,7 +148,7 @@ namespace BranoNo
 
         private void SetUpActivityElements()
         {
-            // Get our bunons    
+            // Get our buttons    
             btnAdd = FindViewById<ImageButton>(Resource.Id.imageButtonAdd);
             btnMenu = FindViewById<ImageButton>(Resource.Id.imageButtonMenu);
             btnMenu.Visibility = ViewStates.Invisible;
@@ -195,11 +190,9 @@ namespace BranoNo
 
                 var result = await scanner.Scan();
 
-                ZXing.Result scanResult = result;
-
-                if (scanResult != null)
+                if (result != null)
                 {
-                    txtSearch.Text = scanResult.ToString();
+                    txtSearch.Text = result.ToString();
                     // The sound plays only after a successful decode, before the search starts.
                     SoundMy.soundPoolGlobal.Play(SoundMy.smGlobal[2], 1, 1, 1, 0, 1);
                     SearchDoc();
@@ -363,30 +356,30 @@ namespace BranoNo
                 localMessage.ShowMessage(DocumentToApiTransmitter.StatusDisplayText, true);
                 DocumentToApiTransmitter.StatusDisplayText = string.Empty;
             }
-            // The order is reversed before filtering. The position in listItsms is the row
-            // position, and every click handler indexes listItsms with it.
+            // The order is reversed before filtering. The position in listItems is the row
+            // position, and every click handler indexes listItems with it.
             list.Reverse();
-            listItsms = list;
+            listItems = list;
             // Par510 decides which documents are listed. Only_CC keeps only documents with DocIsCC
             // equal to 1. Any other setting keeps only the rest, so the two groups never appear
             // together.
             if (Parametry.Par510_DocsFromAPI == Parametry.DocsOnListEnum.Only_CC)
             {
-                listItsms = listItsms.Where(x => x.DocIsCC == 1).ToList();
+                listItems = listItems.Where(x => x.DocIsCC == 1).ToList();
             }
             else
             {
-                listItsms = listItsms.Where(x => x.DocIsCC != 1).ToList();
+                listItems = listItems.Where(x => x.DocIsCC != 1).ToList();
             }
 
 
             //jesli jest filtr
             if (!string.IsNullOrEmpty(filterDocOpis))
-                listItsms = listItsms.Where(x => x.Name.Contains(filterDocOpis ?? "")).ToList();
+                listItems = listItems.Where(x => x.Name.Contains(filterDocOpis ?? "")).ToList();
 
-            // The adapter receives the same filtered list object that listItsms refers to.
+            // The adapter receives the same filtered list object that listItems refers to.
             // Selection flags and click positions therefore both refer to this list.
-            lv.Adapter = new SQLiteBaseAdapter_ReadDocsFromApi(this, listItsms);
+            lv.Adapter = new SQLiteBaseAdapter_ReadDocsFromApi(this, listItems);
             return list;
         }
 
@@ -425,17 +418,17 @@ namespace BranoNo
             {
 
                 // On failure the list is emptied. The adapter is not replaced, though, so the rows
-                // on screen can differ from listItsms until the next successful load.
-                listItsms = new List<InventoryDocument>();
+                // on screen can differ from listItems until the next successful load.
+                listItems = new List<InventoryDocument>();
 
             }
         }
 
         private void lv_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            // e.Position is used directly as an index into listItsms. This depends on the adapter
-            // having been built from the current listItsms.
-            var v = listItsms[e.Position];
+            // e.Position is used directly as an index into listItems. This depends on the adapter
+            // having been built from the current listItems.
+            var v = listItems[e.Position];
             Parametry.DocId = Convert.ToInt32(v.Id);
             Parametry.Par06_last_docname = v.Name;
             Parametry.SetParametersForDocType(v.DocumentType);
@@ -485,7 +478,7 @@ namespace BranoNo
         {
             // Only documents whose IsSelectedToDownloadFromAPI flag is set are sent to
             // SetDocumentsFromApiAsync. With no selection, the button does nothing.
-            var listOfSelectedDocs = listItsms.Where(x => x.IsSelectedToDownloadFromAPI == true).ToList();
+            var listOfSelectedDocs = listItems.Where(x => x.IsSelectedToDownloadFromAPI == true).ToList();
             if (listOfSelectedDocs?.Count > 0)
             {
 
@@ -600,7 +593,7 @@ namespace BranoNo
             Boolean czy_eksportowac = false;
             try
             {
-                var doc = listItsms[e.Position];
+                var doc = listItems[e.Position];
                 // The export flag starts from the stored state of the document with this id, the
                 // one the export item below updates.
                 czy_eksportowac = new SQLiteHelper(this).GetDocsAll().FirstOrDefault(x => x.DocId == Convert.ToInt32(doc.Id))?.DocDoEksportu ?? false;
@@ -701,7 +694,7 @@ namespace BranoNo
 
         public void ListaPozycji(int no)
         {
-            var v = listItsms[no];
+            var v = listItems[no];
             Parametry.DocId = Convert.ToInt32(v.Id);
             Parametry.Par06_last_docname = v.Name;
             Parametry.SetParametersForDocType(v.DocumentType);
@@ -723,7 +716,7 @@ namespace BranoNo
 
         public void DokumentZmienTypLoadMenu(int no)
         {
-            var v = listItsms[no];
+            var v = listItems[no];
             string current_DocType = v.DocumentType;
 
             try
@@ -785,7 +778,7 @@ namespace BranoNo
 
         public void DokumentZmienTyp(int no, string new_type)
         {
-            var v = listItsms[no];
+            var v = listItems[no];
             var alert = new AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.page_inwent));
             alert.SetMessage(GetString(Resource.String.button_popup_Edit_Type) + ": " + v.Name + " " + GetString(Resource.String.form_add_doc_type_dot) + " " + v.DocumentType + " " + GetString(Resource.String.form_doc_values_zamien_plural) + " " + new_type + " ?");
@@ -805,7 +798,7 @@ namespace BranoNo
 
         public void DokumentZmienNazwe(int no)
         {
-            var v = listItsms[no];
+            var v = listItems[no];
 
             LayoutInflater layoutInflater = LayoutInflater.From(this);
             View view = layoutInflater.Inflate(Resource.Layout.inputbox3, null);
@@ -851,7 +844,7 @@ namespace BranoNo
                 // empty string is checked, so whitespace passes.
                 if (new_type != "")
                 {
-                    var v = listItsms[no];
+                    var v = listItems[no];
 
                     DocTable1 doc = new DocTable1();
 
@@ -898,7 +891,7 @@ namespace BranoNo
                 // An empty name is refused. A name made only of spaces is still saved.
                 if (input != "")
                 {
-                    var v = listItsms[no];
+                    var v = listItems[no];
 
                     DocTable1 doc = new DocTable1();
 
@@ -942,7 +935,7 @@ namespace BranoNo
             try
             {
 
-                var v = listItsms[no];
+                var v = listItems[no];
 
                 DocTable1 doc = new DocTable1();
 
@@ -975,7 +968,7 @@ namespace BranoNo
 
         public void UsunDokument(int no)
         {
-            var v = listItsms[no];
+            var v = listItems[no];
             var alert = new AlertDialog.Builder(this);
 
             alert.SetTitle(Resource.String.page_inwent);

@@ -1,15 +1,12 @@
 using System;
-using System.Net.Http;
 using System.Collections.Generic;
 using System.Timers;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Media;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Android.Content.Res;
 using Android.Views.InputMethods;
 using ZXing.Mobile;
 using System.Threading.Tasks;
@@ -19,7 +16,6 @@ using Java.Lang.Reflect;
 using BranoNo.Utilities;
 using JRetailCommon.Models.Enums;
 using BranoNo.Services.OnLine;
-using BranoNo.Configuration;
 using static BranoNo.Configuration.Parametry;
 using Android.Text;
 using Android.Runtime;
@@ -43,7 +39,7 @@ namespace BranoNo
 
         private TextView _lr_docsType;
 
-        IList<DocTable1> listItsms;
+        IList<DocTable1> listItems;
         PopupMenu menu;
         PopupMenu menu_doc_type_change;
         BranoNo.Utilities.Message localMessage;
@@ -349,14 +345,14 @@ namespace BranoNo
             {
                 // The same query is simply retried once on any exception. A second failure
                 // propagates out of LoadDocsList.
-                listItsms = localDocSQL.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_NoCC, filterDocsBySendStatus);
+                listItems = localDocSQL.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_NoCC, filterDocsBySendStatus);
             }
             catch
             {
-                listItsms = localDocSQL.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_NoCC, filterDocsBySendStatus);
+                listItems = localDocSQL.GetDocsAll(filterDocOpis, SQLiteHelper.DocsOnListEnum.Only_NoCC, filterDocsBySendStatus);
             }
 
-            lv.Adapter = new SQLiteBaseAdapter_ReadDocs(this, listItsms);
+            lv.Adapter = new SQLiteBaseAdapter_ReadDocs(this, listItems);
 
             // setting to default   Par02
             Par02_grupuj = false;
@@ -386,7 +382,7 @@ namespace BranoNo
 
         void lv_ItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            var itm = listItsms[e.Position];
+            var itm = listItems[e.Position];
 
             if (itm != null)
             {
@@ -621,7 +617,7 @@ namespace BranoNo
 
             try
             {
-                DocTable1 itm = listItsms[e.Position];
+                DocTable1 itm = listItems[e.Position];
 
                 czy_eksportowac = itm.DocDoEksportu;
 
@@ -790,7 +786,7 @@ namespace BranoNo
         /// </summary>
         public void ListaPozycji(int no)
         {
-            var itm = listItsms[no];
+            var itm = listItems[no];
 
             // load DocId
             DocId = itm.DocId;
@@ -825,7 +821,7 @@ namespace BranoNo
         /// </summary>
         public void DokumentZmienTypLoadMenu(int no)
         {
-            DocTable1 itm = listItsms[no];
+            DocTable1 itm = listItems[no];
             String docType = itm.DocType;
 
             try
@@ -888,7 +884,7 @@ namespace BranoNo
         /// </summary>
         public void DokumentZmienTyp(int no, String new_type)
         {
-            var itm = listItsms[no];
+            var itm = listItems[no];
 
             AlertDialog.Builder alert = new AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.Dokumenty));
@@ -918,7 +914,7 @@ namespace BranoNo
         {
             try
             {
-                DocTable1 itm = listItsms[no];
+                DocTable1 itm = listItems[no];
 
                 Local_ImportExportFromFile sharePath = new Local_ImportExportFromFile(this, GetString(Resource.String.share));
                 sharePath.DokumentUdostepnij(itm.DocId);
@@ -936,17 +932,17 @@ namespace BranoNo
         /// </summary>
         public void DokumentZmienNazwe(int no)
         {
-            var itm = listItsms[no];
+            var itm = listItems[no];
 
             LayoutInflater factory = LayoutInflater.From(this);
-            View addNewInvSumItemView = factory.Inflate(Resource.Layout.text_input_box_data, null);
+            View docNameView = factory.Inflate(Resource.Layout.text_input_box_data, null);
 
             AlertDialog.Builder alert = new AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.Dokumenty));
             alert.SetMessage(GetString(Resource.String.Zmien_nazwe) + ": " + itm.DocName + " " + GetString(Resource.String.LcaseTyp).ToLower() + ": " + itm.DocType);
-            alert.SetView(addNewInvSumItemView);
+            alert.SetView(docNameView);
 
-            EditText userdata = addNewInvSumItemView.FindViewById<EditText>(Resource.Id.txtDocName);
+            EditText userdata = docNameView.FindViewById<EditText>(Resource.Id.txtDocName);
             userdata.Text = itm.DocName;
             userdata.SetSelection(userdata.Text.Length);
             userdata.RequestFocus();
@@ -985,7 +981,7 @@ namespace BranoNo
                 // Only the exact empty string is refused; a value made of spaces passes.
                 if (new_type != "")
                 {
-                    DocTable1 itm = listItsms[no];
+                    DocTable1 itm = listItems[no];
 
                     DocTable1 aDocTable1 = new DocTable1();
                     aDocTable1.DocId = itm.DocId;
@@ -1032,15 +1028,15 @@ namespace BranoNo
 
                 if (input != "")
                 {
-                    DocTable1 itm = listItsms[no];
+                    DocTable1 itm = listItems[no];
 
                     DocTable1 aDocTable1 = new DocTable1();
                     aDocTable1.DocId = itm.DocId;
                     aDocTable1.DocName = input;
 
-                    SQLiteHelper localUpdate_DocType = new SQLiteHelper(this);
+                    SQLiteHelper localUpdate_DocName = new SQLiteHelper(this);
 
-                    String localErrMessage = localUpdate_DocType.UpdateDocName_Simple(aDocTable1);
+                    String localErrMessage = localUpdate_DocName.UpdateDocName_Simple(aDocTable1);
 
                     if (localErrMessage != "")
                     {
@@ -1076,15 +1072,15 @@ namespace BranoNo
 
             try
             {
-                DocTable1 itm = listItsms[no];
+                DocTable1 itm = listItems[no];
 
                 DocTable1 aDocTable1 = new DocTable1();
                 aDocTable1.DocId = itm.DocId;
                 aDocTable1.DocDoEksportu = new_eksport;
 
-                SQLiteHelper localUpdate_DocType = new SQLiteHelper(this);
+                SQLiteHelper localUpdate_DocDoEksportu = new SQLiteHelper(this);
 
-                String localErrMessage = localUpdate_DocType.UpdateDocDoEksportu_Simple(aDocTable1);
+                String localErrMessage = localUpdate_DocDoEksportu.UpdateDocDoEksportu_Simple(aDocTable1);
 
                 if (localErrMessage != "")
                 {
@@ -1096,7 +1092,7 @@ namespace BranoNo
                     LoadDocsList();
                 }
 
-                localUpdate_DocType.Close();
+                localUpdate_DocDoEksportu.Close();
             }
             catch (Exception exAll)
             {
@@ -1115,15 +1111,15 @@ namespace BranoNo
 
             try
             {
-                DocTable1 itm = listItsms[no];
+                DocTable1 itm = listItems[no];
 
                 DocTable1 aDocTable1 = new DocTable1();
                 aDocTable1.DocId = itm.DocId;
                 aDocTable1.DocSendStatus = (int)eSendStatus;
 
-                SQLiteHelper localUpdate_DocType = new SQLiteHelper(this);
+                SQLiteHelper localUpdate_DocSendStatus = new SQLiteHelper(this);
 
-                String localErrMessage = localUpdate_DocType.UpdateDocSendStatus_Simple(aDocTable1);
+                String localErrMessage = localUpdate_DocSendStatus.UpdateDocSendStatus_Simple(aDocTable1);
 
                 if (localErrMessage != "")
                 {
@@ -1149,7 +1145,7 @@ namespace BranoNo
         /// </summary>
         public void UsunDokument(int no)
         {
-            var itm = listItsms[no];
+            var itm = listItems[no];
 
             Android.App.AlertDialog.Builder alert = new Android.App.AlertDialog.Builder(this);
             alert.SetTitle(GetString(Resource.String.Dokumenty));
@@ -1184,12 +1180,10 @@ namespace BranoNo
 
                 // Deletes every row currently loaded, meaning the filtered sent-only view this
                 // action is offered in, not the whole database.
-                foreach (var item in listItsms)
+                foreach (var item in listItems)
                 {
-                    var itm = item;
-
                     SQLiteHelper localDocSQL = new SQLiteHelper(this);
-                    localDocSQL.DeleteDoc(itm.DocId);
+                    localDocSQL.DeleteDoc(item.DocId);
                 }
 
                 LoadDocsList();
@@ -1208,8 +1202,6 @@ namespace BranoNo
         int GetDocsToExportCount()
         {
             int localRetVal = 0;
-
-            localRetVal = 0;
 
             try
             {

@@ -2,10 +2,8 @@ using System;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Com.Zebra.Rfid.Api3;
 using BranoNo;
 using BranoNo.Configuration;
 using BranoNo.Utilities;
@@ -61,7 +59,7 @@ namespace BranoNo
             };
             btnTagsToDoc_Known.Click += (sender, e) =>
             {
-                this.SetResult((Result.FirstUser + 1));
+                this.SetResult(Result.FirstUser + 1);
 
                 Finish();
             };
@@ -69,7 +67,7 @@ namespace BranoNo
             {
                 // This choice is wired up but its button is hidden in SetUpActivityElements, so it
                 // can only fire if that visibility is changed.
-                this.SetResult((Result.FirstUser + 2));
+                this.SetResult(Result.FirstUser + 2);
 
                 Finish();
             };
