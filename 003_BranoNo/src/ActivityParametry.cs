@@ -298,7 +298,7 @@ namespace BranoNo
             SQLiteHelper sqlite_helper = new SQLiteHelper(this);
             string productCount = sqlite_helper.GetTowaryCount();
             string docCount = sqlite_helper.GetDocCount();
-            string lastProductsUpdate= sqlite_helper.GetLastProductsUpdateTimeStemp();
+            string lastProductsUpdate= sqlite_helper.GetLastProductsUpdateTimeStamp();
             string weightBarcodeFormats= sqlite_helper.GetWeightBarcodeFormats();
 
             string result =

@@ -550,8 +550,8 @@ namespace BranoNo
                 if (ftpOrSftp_Settings_local != null && ftpOrSftp_Settings_local?.FtpSftpUseEnum != 0 && FtpLicence() && arg1.Item.TitleFormatted.ToString() == menu.Menu.GetItem(7 + count_listExtendedLabel).TitleFormatted.ToString())
                 {
                     //czyszczenie dat dokumentów i etykiet w konfiguracji
-                    FtpOrSftp_ClearTimeStemp_Labels();
-                    FtpOrSftp_ClearTimeStemp();
+                    FtpOrSftp_ClearTimeStamp_Labels();
+                    FtpOrSftp_ClearTimeStamp();
                 }
                 if (arg1.Item.TitleFormatted.ToString() == "   " + GetString(Resource.String.app_menu_wgrajnoweczcionki))
                 {
@@ -743,7 +743,7 @@ namespace BranoNo
             {
                 SQLiteHelper dbhelper = new SQLiteHelper(this);
 
-                string filesupdatelastdate_timestamp = dbhelper.GetLastProductsUpdateTimeStemp();
+                string filesupdatelastdate_timestamp = dbhelper.GetLastProductsUpdateTimeStamp();
                 dbhelper.Close();
 
                 // No import stamp shows "???" in red. A stamp older than one day is shown in red.
@@ -1246,7 +1246,7 @@ namespace BranoNo
         private void Czytaj_Sftp()
         {
         }
-        private void FtpOrSftp_ClearTimeStemp()
+        private void FtpOrSftp_ClearTimeStamp()
         {
             SQLiteHelper dbhelper = new SQLiteHelper(this);
             // Emptying a stored stamp makes the next check treat the server file as changed and
@@ -1352,7 +1352,7 @@ namespace BranoNo
                 localMessage.ShowMessageWithMore(ftp_or_sftp + ". " + this.GetString(Resource.String.app_info_btnodpytajponownie), ex.Message ?? "");
             }
         }
-        private void FtpOrSftp_ClearTimeStemp_Labels()
+        private void FtpOrSftp_ClearTimeStamp_Labels()
         {
             SQLiteHelper dbhelper = new SQLiteHelper(this);
             // Both the label ("L") and the sale label ("S") stamps for numbers 1 to 6 are emptied.

@@ -555,7 +555,7 @@ LEFT JOIN Table2 ON(DocId = DocId1)" + filtr + @"GROUP BY DocId, DocOpis, DocTyp
 
         // ########################################################################################
         // #############################  Pobiera ostatni czas UpdateProduct ######################
-        public string GetLastProductsUpdateTimeStemp()
+        public string GetLastProductsUpdateTimeStamp()
         {
             string _oResult = "?";
             SQLiteDatabase db = this.ReadableDatabase;
@@ -1804,11 +1804,11 @@ or ? =''
 
         // ########################################################################################
         // ## zapisuje datę ostatniego updejtu, informacja kiedy pobrano asortymenty ##
-        public void SetProductUpdateTimeStemp(string timeStemp)
+        public void SetProductUpdateTimeStamp(string timeStamp)
         {
             Dictionary<string, string> _tmpSettings = new Dictionary<string, string>
             {
-                { "info_last_product", timeStemp }
+                { "info_last_product", timeStamp }
             };
 
             StatusEnum _result = ReplaceOrInsertSettings(_tmpSettings, true);
@@ -1826,11 +1826,11 @@ or ? =''
 
         // ########################################################################################
         #region CopyProductFromDownloadedToLocal
-        public void SetShareDBToDownloadTimeStemp(string timeStemp)
+        public void SetShareDBToDownloadTimeStamp(string timeStamp)
         {
             Dictionary<string, string> _tmpSettings = new Dictionary<string, string>
             {
-                { "info_last_share_usb", timeStemp }
+                { "info_last_share_usb", timeStamp }
             };
 
             StatusEnum _result = ReplaceOrInsertSettings(_tmpSettings, true);
@@ -1944,18 +1944,18 @@ or ? =''
 
             _cursor.Close();
 
-            ICursor _dbDownloadedCursorUpdateTimeStemp = _dbDownload.RawQuery("select Wartosc from Table1info where Parametr_Name = 'info_last_product'", null);
+            ICursor _dbDownloadedCursorUpdateTimeStamp = _dbDownload.RawQuery("select Wartosc from Table1info where Parametr_Name = 'info_last_product'", null);
             // The product timestamp is copied only when the source holds exactly one
             // info_last_product row with a non-null value.
-            if (_dbDownloadedCursorUpdateTimeStemp != null && _dbDownloadedCursorUpdateTimeStemp.Count == 1)
+            if (_dbDownloadedCursorUpdateTimeStamp != null && _dbDownloadedCursorUpdateTimeStamp.Count == 1)
             {
-                _dbDownloadedCursorUpdateTimeStemp.MoveToFirst();
-                if (!_dbDownloadedCursorUpdateTimeStemp.IsNull(0))
+                _dbDownloadedCursorUpdateTimeStamp.MoveToFirst();
+                if (!_dbDownloadedCursorUpdateTimeStamp.IsNull(0))
                 {
-                    this.SetProductUpdateTimeStemp(_dbDownloadedCursorUpdateTimeStemp.GetString(0));
+                    this.SetProductUpdateTimeStamp(_dbDownloadedCursorUpdateTimeStamp.GetString(0));
                 }
             }
-            _dbDownloadedCursorUpdateTimeStemp.Close();
+            _dbDownloadedCursorUpdateTimeStamp.Close();
 
             _dbDownload.Close();
             _dbLocal.Close();
@@ -2189,7 +2189,7 @@ or ? =''
             // The update time is written in local time as "yyyy-MM-dd HH:mm:ss", for example
             // "2024-01-31 14:05:09". The flag lets the write go through even though
             // ReplaceOrInsertSettings normally skips info_last_product.
-            this.SetProductUpdateTimeStemp(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+            this.SetProductUpdateTimeStamp(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
 
             db.Close();
 

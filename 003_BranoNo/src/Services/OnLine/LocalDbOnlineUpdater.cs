@@ -598,7 +598,7 @@ namespace BranoNo.Services.OnLine
             _currentDbHelper.ClearProductTable();
             // Clears the stored timestamp too, so the next V2 update cannot treat the empty table
             // as current.
-            _currentDbHelper.SetProductUpdateTimeStemp("");
+            _currentDbHelper.SetProductUpdateTimeStamp("");
         }
 
         /// <summary>
@@ -751,7 +751,7 @@ namespace BranoNo.Services.OnLine
                         {
                             // The key must be present and match exactly. A missing key means not
                             // the same, so a download follows.
-                            if (timeStamp == _currentDbHelper.GetLastProductsUpdateTimeStemp())
+                            if (timeStamp == _currentDbHelper.GetLastProductsUpdateTimeStamp())
                             { result = true; }
                             
                         }
