@@ -35,8 +35,8 @@ namespace BranoNo
         TableLayout tblrowsKeyboard;
         RelativeLayout relativeLayout_menu;
         ListView lv, lv_docinfo;
-        IList<Table_ReadCodeInfo> listItsms;
-        IList<DocTable1> listDocInfoItsms;
+        IList<Table_ReadCodeInfo> listItems;
+        IList<DocTable1> listDocInfoItems;
         BranoNo.Utilities.Message localMessage;
         System.Timers.Timer t;
 
@@ -146,14 +146,14 @@ namespace BranoNo
         private void LoadKodInfo(string kod, string komunikat)
         {
             SQLiteHelper dbhelper = new SQLiteHelper(this);
-            listDocInfoItsms = dbhelper.GetDocById(Parametry.DocId);
-            listItsms = dbhelper.GetReadCodeInfo(kod, Parametry.DocId, komunikat);
+            listDocInfoItems = dbhelper.GetDocById(Parametry.DocId);
+            listItems = dbhelper.GetReadCodeInfo(kod, Parametry.DocId, komunikat);
             dbhelper.Close();
-            DocTable1 doc = listDocInfoItsms.Count > 0 ? listDocInfoItsms[0] : null;
-            lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItsms);
-            lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfo(this, listItsms, doc?.DocType);
+            DocTable1 doc = listDocInfoItems.Count > 0 ? listDocInfoItems[0] : null;
+            lv_docinfo.Adapter = new SQLiteBaseAdapter_ReadDocInfo(this, listDocInfoItems);
+            lv.Adapter = new SQLiteBaseAdapter_ReadCodeInfo(this, listItems, doc?.DocType);
 
-            Table_ReadCodeInfo info = listItsms[0];
+            Table_ReadCodeInfo info = listItems[0];
             iloscPozNaDokumencie = doc?.DocIleRekordow ?? 0;
             dokumentZadany = doc?.Kolor > 0;
             naDokumencie = !string.IsNullOrEmpty(info.IloscSpisana) || !string.IsNullOrEmpty(info.IloscZadana);
@@ -188,7 +188,7 @@ namespace BranoNo
                 Odmowa(Parametry.DistributionChangeDEMO(GetString(Resource.String.MaxSprzedazBaza)), KOM_DEMO);
                 return;
             }
-            bool wBazie = listItsms[0].Nazwa != "? " + GetString(Resource.String.b_spojnik2);
+            bool wBazie = listItems[0].Nazwa != "? " + GetString(Resource.String.b_spojnik2);
             int par54 = Parametry.Par54_pozwalac_na_pozycje_nie_bedaca_w_bazie;
             int regulaBaza = wBazie ? TAK : par54 == 0 ? TAK : par54 == 1 ? NIE : PYTAJ;
             // p9 dotyczy dokumentów z ilościami zadanymi
